@@ -1,0 +1,53 @@
+using NPC;
+using UnityEngine;
+
+namespace AI
+{
+    public class AtRange : ActionListener
+    {
+        public override bool CheckActionShouldConsider(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+            return true;
+        }
+
+        public override void OnActionPlanned(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+
+        }
+
+        public override void OnActionEngaged(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+            LocomotionBase locomotion = agent.baseNPC.GetLocomotion();
+            if (locomotion != null)
+            {
+                float range = unpacked.range;
+                locomotion.SetTarget(new GoToRangeFromObject(unpacked.navTarget, range));
+            }
+        }
+
+        public override bool CheckActionPrepared(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+            return true;
+        }
+
+        public override void OnActionStarted(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+
+        }
+
+        public override void OnActionFailed(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+
+        }
+
+        public override void OnActionInterrupted(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+
+        }
+
+        public override void OnActionFinished(UnpackedAction unpacked, SmartObject obj, Agent agent)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class AbilitySwapArgs : System.EventArgs
+{
+    public AbilitySlot.uiInfo uiInfo;
+}

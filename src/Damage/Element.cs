@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum Element
+{
+    none,
+    fire,
+    ice,
+    healing
+}
