@@ -95,7 +95,7 @@ namespace AI
         {
             List<UnpackedAction> retlist = new List<UnpackedAction>();
             
-            if(action.targetType == Action.TargetingTypes.NULL)
+            if(action.targetType == Action.TargetingTypes.NONE)
             {
                 retlist.Add(this);
                 return retlist;

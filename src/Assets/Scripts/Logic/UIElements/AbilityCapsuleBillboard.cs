@@ -57,7 +57,7 @@ public class AbilityCapsuleBillboard : MonoBehaviour
             return;
         }
 
-        if (abilitySlot._heldAbility.abilityType != AbilityBase.AbilityType.Base
+        if (abilitySlot._heldAbility.abilityType != AbilityType.A_Basic
             && abilitySlot._heldAbility.totalDurability != 0
             && abilitySlot.Durability == 0
             && transform.parent != null)

@@ -255,14 +255,3 @@ public class Ability : ScriptableObject
         return tags;
     }
 }
-public enum AbilityType
-{
-    non,
-    A_Special
-}
-
-public enum AimMarker
-{
-    straightLine,
-    circular,
-}

@@ -41,7 +41,7 @@ public class AbilityCapsuleButtonPopup : InteractPopup
         {
             if (swapText)
                 swapText.SetActive(true);
-            if (slot._heldAbility.abilityType == AbilityType.non)
+            if (slot._heldAbility.abilityType == AbilityType.A_Basic)
             {
                 specialButtonPrompt?.SetActive(false);
                 basicButtonPrompt?.SetActive(true);

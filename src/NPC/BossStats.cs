@@ -1,0 +1,57 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+namespace NPC
+{
+    // The boss's stats: its phase advances as its health falls past the thresholds.
+    public class BossStats : EnemyStats
+    {
+        private static BossStats currentBoss;
+
+        [SerializeField] private float secondPhaseHealthPercent = 0.66f;
+        [SerializeField] private float thirdPhaseHealthPercent = 0.33f;
+        [SerializeField] private Transform secondPhasePoint;
+        [SerializeField] private Transform thirdPhasePoint;
+
+        private int phase = 1;
+
+        public override void Start()
+        {
+            base.Start();
+            currentBoss = this;
+        }
+
+        public override float TakeDamage(float damageAmount, bool ignoreInvulnerabilty, Vector3 knockback, float hitStun, Element elementType, GameObject damageSource)
+        {
+            float retVal = base.TakeDamage(damageAmount, ignoreInvulnerabilty, knockback, hitStun, elementType, damageSource);
+            float threshold = phase == 1 ? secondPhaseHealthPercent : thirdPhaseHealthPercent;
+            if (phase < 3 && GetHealthPercent() <= threshold)
+            {
+                phase++;
+                GetComponent<BossAnimationSetup>().SetNextPhase();
+                MusicController.Instance?.SetBossPhase((MusicController.BossPhases)(phase - 1));
+            }
+            return retVal;
+        }
+
+        public int GetPhase()
+        {
+            return phase;
+        }
+
+        public static int GetBossPhase()
+        {
+            return currentBoss ? currentBoss.phase : 1;
+        }
+
+        public void WarpSecond()
+        {
+            GetComponent<NavMeshAgent>().Warp(secondPhasePoint.position);
+        }
+
+        public void WarpThird()
+        {
+            GetComponent<NavMeshAgent>().Warp(thirdPhasePoint.position);
+        }
+    }
+}

@@ -1,0 +1,136 @@
+// A stand-in for Unity's Input System package: action assets and maps, PlayerInput delivery, PlayerInputManager and devices.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.InputSystem
+{
+    public enum InputActionPhase { Disabled, Waiting, Started, Performed, Canceled }
+    public enum InputDeviceChange { Added, Removed }
+
+    public class InputDevice
+    {
+        internal readonly int number;
+        internal InputDevice(int number) { this.number = number; }
+    }
+
+    public sealed class InputAction
+    {
+        internal readonly bool isValue;
+        public string name { get; }
+        internal InputAction(string name, bool isValue) { this.name = name; this.isValue = isValue; }
+
+        public struct CallbackContext
+        {
+            internal object value;
+            public InputAction action { get; internal set; }
+            public InputActionPhase phase { get; internal set; }
+            public bool started => phase == InputActionPhase.Started;
+            public bool performed => phase == InputActionPhase.Performed;
+            public bool canceled => phase == InputActionPhase.Canceled;
+            public T ReadValue<T>() where T : struct => value is T t ? t : default;
+        }
+    }
+
+    public sealed class InputActionMap
+    {
+        public string name { get; }
+        internal readonly List<InputAction> actions;
+        internal InputActionMap(string name, IEnumerable<InputAction> actions) { this.name = name; this.actions = actions.ToList(); }
+        internal InputAction Find(string action) => actions.FirstOrDefault(a => a.name == action);
+    }
+
+    public class InputActionAsset : ScriptableObject
+    {
+        internal readonly List<InputActionMap> maps = new List<InputActionMap>();
+        internal InputActionMap FindActionMap(string map) => maps.FirstOrDefault(m => m.name == map);
+
+        // A map's actions; those whose names are listed as values carry a Vector2, the rest are buttons.
+        internal InputActionAsset AddMap(string map, string[] actions, params string[] values)
+        {
+            maps.Add(new InputActionMap(map, actions.Select(a => new InputAction(a, values.Contains(a)))));
+            return this;
+        }
+    }
+
+    public class InputValue
+    {
+        internal object value;
+        public T Get<T>() where T : struct => value is T t ? t : default;
+        public bool isPressed => value is float f ? f > 0.5f : value is Vector2 v && v != Vector2.zero;
+    }
+
+    public class PlayerInput : MonoBehaviour
+    {
+        [Serializable]
+        public class ActionEvent : UnityEvent<InputAction.CallbackContext>
+        {
+            public string actionName = "";
+        }
+
+        [SerializeField] InputActionAsset m_Actions;
+        [SerializeField] string m_DefaultActionMap = "";
+        [SerializeField] internal List<ActionEvent> m_ActionEvents = new List<ActionEvent>();
+        internal InputDevice device;
+        InputActionMap current;
+
+        public InputActionAsset actions => m_Actions;
+        internal InputActionMap currentActionMap => current ?? (current = m_Actions?.FindActionMap(m_DefaultActionMap) ?? m_Actions?.maps.FirstOrDefault());
+        public void SwitchCurrentActionMap(string mapNameOrId) => current = m_Actions.FindActionMap(mapNameOrId);
+
+        // One change of an action: a press (started, performed), a release (canceled) or a new value.
+        internal void Deliver(string actionName, bool release, Vector2? axis)
+        {
+            InputAction action = currentActionMap?.Find(actionName);
+            if (action == null || !isActiveAndEnabled) return;
+            object value = action.isValue ? axis ?? Vector2.zero : (object)(release ? 0f : 1f);
+            bool cancel = release || action.isValue && (Vector2)value == Vector2.zero;
+            var phases = cancel ? new[] { InputActionPhase.Canceled } : new[] { InputActionPhase.Started, InputActionPhase.Performed };
+            List<ActionEvent> wired = m_ActionEvents.Where(e => e.actionName == actionName || e.actionName.EndsWith("/" + actionName)).ToList();
+            if (m_ActionEvents.Count > 0)
+            {
+                foreach (InputActionPhase p in phases)
+                    foreach (ActionEvent e in wired) e.Invoke(new InputAction.CallbackContext { action = action, phase = p, value = value });
+                return;
+            }
+            // Without wired events the actions go to the On<Action> methods of the object's components.
+            var ctx = new InputAction.CallbackContext { action = action, phase = phases.Last(), value = value };
+            foreach (MonoBehaviour b in gameObject.GetComponents<MonoBehaviour>())
+            {
+                var m = Messages.Find(b.GetType(), "On" + actionName);
+                if (m == null) continue;
+                var ps = m.GetParameters();
+                if (ps.Length == 0) { if (!cancel) Messages.Invoke(b, m, null); }
+                else if (ps[0].ParameterType == typeof(InputValue)) { if (!cancel || action.isValue) Messages.Invoke(b, m, new object[] { new InputValue { value = value } }); }
+                else if (ps[0].ParameterType == typeof(InputAction.CallbackContext)) Messages.Invoke(b, m, new object[] { ctx });
+            }
+        }
+    }
+
+    public class PlayerInputManager : MonoBehaviour
+    {
+        public GameObject playerPrefab;
+        public event Action<PlayerInput> onPlayerJoined;
+        public event Action<PlayerInput> onPlayerLeft;
+
+        internal void RaiseJoined(PlayerInput p) => onPlayerJoined?.Invoke(p);
+        internal void RaiseLeft(PlayerInput p) => onPlayerLeft?.Invoke(p);
+    }
+
+    public static class InputSystem
+    {
+        public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
+        internal static void RaiseDeviceChange(InputDevice device, InputDeviceChange change) => onDeviceChange?.Invoke(device, change);
+    }
+}
+
+namespace UnityEngine.InputSystem.UI
+{
+    public class InputSystemUIInputModule : EventSystems.UIBehaviour
+    {
+        public InputActionAsset actionsAsset { get; set; }
+    }
+
+    public class MultiplayerEventSystem : EventSystems.EventSystem { }
+}

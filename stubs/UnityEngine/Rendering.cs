@@ -1,0 +1,151 @@
+// A stand-in for Unity's rendering, audio and animation types: they hold their values.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+        public Color color { get; set; } = Color.white;
+        public Material(Material source)
+        {
+            color = source.color;
+            name = source.name;
+            properties = new Dictionary<string, object>(source.properties);
+        }
+        public void SetFloat(string name, float value) => properties[name] = value;
+        public float GetFloat(string name) => properties.TryGetValue(name, out object v) ? (float)v : 0;
+        public void SetColor(string name, Color value) => properties[name] = value;
+    }
+    public class Mesh : Object
+    {
+        public Vector3[] vertices { get; set; } = new Vector3[0];
+        public int[] triangles { get; set; } = new int[0];
+        public void RecalculateNormals() { }
+    }
+    public class Sprite : Object { }
+    public class Texture : Object { }
+    public class RenderTexture : Texture { }
+
+    public class Renderer : Component
+    {
+        public bool enabled { get; set; } = true;
+        public Material material { get; set; }
+        public Material[] materials { get; set; } = new Material[0];
+        public Material[] sharedMaterials { get => materials; set => materials = value; }
+        public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
+    }
+    public class MeshRenderer : Renderer { }
+    public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } }
+    public class LineRenderer : Renderer
+    {
+        Vector3[] positions = new Vector3[0];
+        public int positionCount { get => positions.Length; set => Array.Resize(ref positions, value); }
+        public void SetPosition(int index, Vector3 position) => positions[index] = position;
+        public bool loop { get; set; }
+        public float startWidth { get; set; } = 1;
+        public float endWidth { get; set; } = 1;
+        public Color startColor { get; set; } = Color.white;
+        public Color endColor { get; set; } = Color.white;
+    }
+    public class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
+        public Mesh sharedMesh { get => mesh; set => mesh = value; }
+    }
+
+    public class Light : Behaviour { public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1; }
+
+    public class Camera : Behaviour
+    {
+        public static Camera main => GameObject.FindGameObjectsWithTag("MainCamera").Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+        public Color backgroundColor { get; set; }
+        public RenderTexture targetTexture { get; set; }
+        public int cullingMask { get; set; } = -1;
+        public float fieldOfView { get; set; } = 60;
+        public float aspect { get; set; } = 16f / 9f;
+        public void Render() { }
+
+        // A perspective projection: viewport x and y run 0..1 across the view, z is the distance along the view.
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            Vector3 l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
+            float h = Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2) * l.z, w = h * aspect;
+            return new Vector3(l.x / (2 * w) + 0.5f, l.y / (2 * h) + 0.5f, l.z);
+        }
+        public Vector3 ViewportToWorldPoint(Vector3 v)
+        {
+            float h = Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2) * v.z, w = h * aspect;
+            return transform.position + transform.rotation * new Vector3((v.x - 0.5f) * 2 * w, (v.y - 0.5f) * 2 * h, v.z);
+        }
+    }
+
+    [Serializable]
+    public class AnimationCurve
+    {
+        public float Evaluate(float time) => time;
+    }
+
+    [Serializable]
+    public struct GradientColorKey
+    {
+        public Color color; public float time;
+        public GradientColorKey(Color col, float time) { color = col; this.time = time; }
+    }
+    [Serializable]
+    public struct GradientAlphaKey
+    {
+        public float alpha; public float time;
+        public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
+    }
+    [Serializable]
+    public class Gradient
+    {
+        public GradientColorKey[] colorKeys { get; set; } = new GradientColorKey[0];
+        public GradientAlphaKey[] alphaKeys { get; set; } = new GradientAlphaKey[0];
+        public void SetKeys(GradientColorKey[] c, GradientAlphaKey[] a) { colorKeys = c; alphaKeys = a; }
+    }
+
+    public class ParticleSystem : Component
+    {
+        public struct MinMaxGradient
+        {
+            public Color colorMin, colorMax;
+            public MinMaxGradient(Color color) { colorMin = colorMax = color; }
+            public MinMaxGradient(Color min, Color max) { colorMin = min; colorMax = max; }
+            public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
+        }
+        public struct MainModule
+        {
+            internal ParticleSystem system;
+            public float duration => system.duration;
+            public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
+        }
+        float duration = 5;
+        MinMaxGradient startColor = Color.white;
+        public MainModule main => new MainModule { system = this };
+        public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
+        public bool isPlaying { get; private set; }
+    }
+
+    public class AudioClip : Object { }
+    public class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public float volume { get; set; } = 1;
+        public bool loop { get; set; }
+        public bool isPlaying { get; private set; }
+        public void Play() { isPlaying = true; Console.WriteLine("AudioSource.Play " + clip?.name + " on " + name); }
+        public void PlayOneShot(AudioClip c) => Console.WriteLine("AudioSource.PlayOneShot " + c?.name + " on " + name);
+        public void Stop() { isPlaying = false; }
+        public void Pause() { isPlaying = false; }
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off, On }
+}
