@@ -114,8 +114,14 @@ namespace UnityEngine.InputSystem
         public event Action<PlayerInput> onPlayerJoined;
         public event Action<PlayerInput> onPlayerLeft;
 
-        internal void RaiseJoined(PlayerInput p) => onPlayerJoined?.Invoke(p);
-        internal void RaiseLeft(PlayerInput p) => onPlayerLeft?.Invoke(p);
+
+        // A new device joins: a player from the prefab, paired with it.
+        internal void Join(InputDevice device)
+        {
+            PlayerInput player = Instantiate(playerPrefab).GetComponent<PlayerInput>();
+            player.device = device;
+            onPlayerJoined?.Invoke(player);
+        }
     }
 
     public static class InputSystem

@@ -111,6 +111,16 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.target == c);
         }
 
+        // A fresh player: every object, queue and coroutine is gone.
+        internal static void Reset()
+        {
+            foreach (GameObject go in Live.Where(g => g.transform.parent == null)) DestroyNow(go);
+            destroyQueue.Clear();
+            coroutines.Clear();
+            invokes.Clear();
+            Time.timeScale = 1;
+        }
+
         // Tears down everything but what survives scene loads.
         internal static void Unload()
         {

@@ -83,9 +83,35 @@ namespace UnityEngine
     }
 
     [Serializable]
+    public struct Keyframe
+    {
+        public float time, value, inTangent, outTangent;
+        public Keyframe(float time, float value, float inTangent = 0, float outTangent = 0)
+        {
+            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
+        }
+    }
+
+    // Cubic Hermite segments between keys, held at the end values outside them.
+    [Serializable]
     public class AnimationCurve
     {
-        public float Evaluate(float time) => time;
+        public Keyframe[] keys = new Keyframe[0];
+        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        public float Evaluate(float time)
+        {
+            if (keys.Length == 0) return 0;
+            if (time <= keys[0].time) return keys[0].value;
+            for (int i = 1; i < keys.Length; i++)
+            {
+                Keyframe a = keys[i - 1], b = keys[i];
+                if (time > b.time) continue;
+                float dt = b.time - a.time, t = (time - a.time) / dt, t2 = t * t, t3 = t2 * t;
+                return (2 * t3 - 3 * t2 + 1) * a.value + (t3 - 2 * t2 + t) * dt * a.outTangent
+                    + (-2 * t3 + 3 * t2) * b.value + (t3 - t2) * dt * b.inTangent;
+            }
+            return keys[keys.Length - 1].value;
+        }
     }
 
     [Serializable]
