@@ -58,7 +58,6 @@ namespace UnityEngine.InputSystem
     {
         internal object value;
         public T Get<T>() where T : struct => value is T t ? t : default;
-        public bool isPressed => value is float f ? f > 0.5f : value is Vector2 v && v != Vector2.zero;
     }
 
     public class PlayerInput : MonoBehaviour

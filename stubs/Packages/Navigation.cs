@@ -1,4 +1,7 @@
-// A stand-in for Unity's navigation (UnityEngine.AI, Unity.AI.Navigation).
+// A stand-in for Unity's navigation (UnityEngine.AI, Unity.AI.Navigation): the walkable tops of the scene's static colliders.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace UnityEngine.AI
 {
     public struct NavMeshHit
@@ -9,32 +12,63 @@ namespace UnityEngine.AI
     public static class NavMesh
     {
         public const int AllAreas = -1;
+        // Each walkable area: the top of a collider, as its lowest and highest corner.
+        internal static readonly List<(Vector3 min, Vector3 max)> areas = new List<(Vector3, Vector3)>();
+
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
             hit = default;
-            return false;
+            float best = maxDistance;
+            bool found = false;
+            foreach (var (min, max) in areas)
+            {
+                var p = new Vector3(Mathf.Clamp(sourcePosition.x, min.x, max.x), max.y, Mathf.Clamp(sourcePosition.z, min.z, max.z));
+                float d = Vector3.Distance(p, sourcePosition);
+                if (d <= best) { best = d; hit = new NavMeshHit { position = p }; found = true; }
+            }
+            return found;
         }
     }
 
     public class NavMeshAgent : Behaviour
     {
+        bool hasDestination;
         public float speed { get; set; } = 3.5f;
         public bool isStopped { get; set; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public Vector3 destination { get; set; }
-        public bool isOnNavMesh => false;
-        public bool hasPath => false;
-        public float remainingDistance => 0;
-        public bool SetDestination(Vector3 target) { destination = target; return false; }
+        public bool isOnNavMesh => NavMesh.SamplePosition(transform.position, out _, 1, NavMesh.AllAreas);
+        public bool hasPath => hasDestination && isOnNavMesh && NavMesh.SamplePosition(destination, out _, 1, NavMesh.AllAreas);
+        public bool SetDestination(Vector3 target)
+        {
+            destination = target;
+            hasDestination = true;
+            return isOnNavMesh;
+        }
         public bool Warp(Vector3 newPosition) { transform.position = newPosition; return true; }
     }
 }
 
 namespace Unity.AI.Navigation
 {
-    public class NavMeshSurface : UnityEngine.MonoBehaviour
+    using UnityEngine;
+    using UnityEngine.AI;
+
+    public class NavMeshSurface : MonoBehaviour
     {
-        public void BuildNavMesh() { }
+        // The tops of the solid colliders that nothing moves.
+        public void BuildNavMesh()
+        {
+            NavMesh.areas.Clear();
+            foreach (Collider c in FindObjectsOfType<Collider>().Where(c => !c.isTrigger && c.enabled && !c.GetComponentInParent<Rigidbody>()))
+            {
+                Vector3 centre = c.Centre;
+                float top = c.ClosestPoint(centre + Vector3.up * 1000).y;
+                float x0 = c.ClosestPoint(centre + Vector3.left * 1000).x, x1 = c.ClosestPoint(centre + Vector3.right * 1000).x;
+                float z0 = c.ClosestPoint(centre + Vector3.back * 1000).z, z1 = c.ClosestPoint(centre + Vector3.forward * 1000).z;
+                NavMesh.areas.Add((new Vector3(x0, top, z0), new Vector3(x1, top, z1)));
+            }
+        }
     }
 }

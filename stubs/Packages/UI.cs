@@ -22,18 +22,14 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = Color.white;
         public Material material { get; set; }
-        public RectTransform rectTransform => transform as RectTransform;
     }
     public class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1;
     }
-    public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
-    public class Text : MaskableGraphic { public string text { get; set; } = ""; }
 
     public class Selectable : EventSystems.UIBehaviour
     {
@@ -51,7 +47,6 @@ namespace UnityEngine.UI
     public class Slider : Selectable
     {
         public float value { get; set; }
-        public float maxValue { get; set; } = 1;
     }
 
 }
@@ -70,5 +65,4 @@ namespace TMPro
         public void SetText(string sourceText) => text = sourceText;
     }
     public class TextMeshProUGUI : TMP_Text { }
-    public class TextMeshPro : TMP_Text { }
 }

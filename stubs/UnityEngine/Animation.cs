@@ -15,9 +15,7 @@ namespace UnityEngine
         public void SetTrigger(string name) => parameters[name] = true;
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void SetBool(string name, bool value) => parameters[name] = value;
-        public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public void SetInteger(string name, int value) => parameters[name] = value;
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
     }
 
@@ -25,7 +23,6 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public class Animation : Behaviour

@@ -26,7 +26,6 @@ namespace UnityEngine.Events
         internal void AddPersistent(Object target, string methodName, object argument, bool hasArgument) =>
             persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument, hasArgument = hasArgument });
 
-        public int GetPersistentEventCount() => persistentCalls.Count;
 
         protected void InvokePersistent(object dynamicArg)
         {

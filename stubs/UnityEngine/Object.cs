@@ -15,7 +15,6 @@ namespace UnityEngine
         string objectName = "";
 
         public virtual string name { get { return objectName; } set { objectName = value; } }
-        public int GetInstanceID() => id;
 
         // Destroyed objects compare equal to null, as in Unity.
         static bool IsNull(Object o) => o is null || o.destroyed;
@@ -30,10 +29,6 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if (!IsNull(obj)) Engine.ScheduleDestroy(obj, t);
-        }
-        public static void DestroyImmediate(Object obj)
-        {
-            if (!IsNull(obj)) Engine.DestroyNow(obj);
         }
         public static void DontDestroyOnLoad(Object obj)
         {
@@ -164,7 +159,6 @@ namespace UnityEngine
             return Engine.Live.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
         public static GameObject FindWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             Tags.Check(tag);
@@ -183,7 +177,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) => owner.CompareTag(tag);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) { component = owner.GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
@@ -222,17 +215,10 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)Messages.Find(GetType(), methodName).Invoke(this, null));
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in Engine.coroutines.Where(c => c.Root == routine)) c.done = true; }
         public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines.Where(c => c.owner == this)) c.done = true; }
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + time));
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
-        public void CancelInvoke(string methodName) => Engine.invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking(string methodName) => Engine.invokes.Any(i => i.target == this && i.method == methodName);
 
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

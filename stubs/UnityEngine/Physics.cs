@@ -14,7 +14,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
         public LayerMask excludeLayers { get; set; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
 
         // The nearest point of the collider to p (p itself when inside).
         public virtual Vector3 ClosestPoint(Vector3 p) => transform.position;
@@ -97,12 +96,10 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider { }
 
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1;
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
@@ -114,9 +111,9 @@ namespace UnityEngine
             float dt = Time.fixedDeltaTime;
             velocity += mode switch
             {
-                ForceMode.Force => force * dt / mass,
+                ForceMode.Force => force * dt,
                 ForceMode.Acceleration => force * dt,
-                ForceMode.Impulse => force / mass,
+                ForceMode.Impulse => force,
                 _ => force,
             };
         }

@@ -161,11 +161,9 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1;
         public bool loop { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; Console.WriteLine("AudioSource.Play " + clip?.name + " on " + name); }
-        public void PlayOneShot(AudioClip c) => Console.WriteLine("AudioSource.PlayOneShot " + c?.name + " on " + name);
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
     }

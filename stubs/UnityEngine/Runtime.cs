@@ -44,13 +44,8 @@ namespace UnityEngine
     {
         static System.Random generator = new System.Random();
         public static void InitState(int seed) => generator = new System.Random(seed);
-        public static float value => (float)generator.NextDouble();
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : generator.Next(minInclusive, maxExclusive);
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
-        public static Vector2 insideUnitCircle
-        {
-            get { float a = Range(0, 2 * Mathf.PI), r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
-        }
     }
 
     public static class Application

@@ -155,7 +155,6 @@ namespace UnityEngine
             go.transform.localPosition = source.transform.localPosition;
             go.transform.localRotation = source.transform.localRotation;
             go.transform.localScale = source.transform.localScale;
-            if (source.transform is RectTransform rs && go.transform is RectTransform rd) { rd.anchoredPosition = rs.anchoredPosition; rd.sizeDelta = rs.sizeDelta; }
             foreach (Component c in source.components.Where(c => !(c is Transform)))
             {
                 var nc = (Component)Activator.CreateInstance(c.GetType(), true);

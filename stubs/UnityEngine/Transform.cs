@@ -21,20 +21,6 @@ namespace UnityEngine
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (parentT == null) return;
-            parentT.children.Remove(this);
-            parentT.children.Insert(Mathf.Clamp(index, 0, parentT.children.Count), this);
-        }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentT) if (t == p) return true;
-            return false;
-        }
-
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
@@ -93,16 +79,13 @@ namespace UnityEngine
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
-        public void Translate(Vector3 d, Space relativeTo = Space.Self) => position += relativeTo == Space.Self ? TransformDirection(d) : d;
         public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
         {
             Quaternion q = Quaternion.Euler(euler);
             if (relativeTo == Space.Self) localRotation = localRotation * q;
             else rotation = q * rotation;
         }
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
@@ -118,9 +101,5 @@ namespace UnityEngine
         }
     }
 
-    public sealed class RectTransform : Transform
-    {
-        public Vector2 anchoredPosition { get; set; }
-        public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-    }
+    public sealed class RectTransform : Transform { }
 }
