@@ -72,7 +72,10 @@ namespace UnityEngine.InputSystem
         [SerializeField] string m_DefaultActionMap = "";
         [SerializeField] internal List<ActionEvent> m_ActionEvents = new List<ActionEvent>();
         internal InputDevice device;
+        internal PlayerInputManager manager;
         InputActionMap current;
+
+        void OnDestroy() { if (manager) manager.Left(this); }
 
         public InputActionAsset actions => m_Actions;
         internal InputActionMap currentActionMap => current ?? (current = m_Actions?.FindActionMap(m_DefaultActionMap) ?? m_Actions?.maps.FirstOrDefault());
@@ -119,8 +122,11 @@ namespace UnityEngine.InputSystem
         {
             PlayerInput player = Instantiate(playerPrefab).GetComponent<PlayerInput>();
             player.device = device;
+            player.manager = this;
             onPlayerJoined?.Invoke(player);
         }
+
+        internal void Left(PlayerInput player) => onPlayerLeft?.Invoke(player);
     }
 
     public static class InputSystem
