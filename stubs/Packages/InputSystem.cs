@@ -141,6 +141,15 @@ namespace UnityEngine.InputSystem.UI
     public class InputSystemUIInputModule : EventSystems.UIBehaviour
     {
         public InputActionAsset actionsAsset { get; set; }
+
+        // The UI actions of a device: Navigate moves the event system's selection, Submit clicks it.
+        internal void Process(string action, bool release, Vector2? axis)
+        {
+            var events = GetComponent<EventSystems.EventSystem>();
+            if (!isActiveAndEnabled || release || events == null) return;
+            if (action == "Navigate" && axis != null && axis != Vector2.zero) events.Navigate(axis.Value);
+            if (action == "Submit") events.Submit();
+        }
     }
 
     public class MultiplayerEventSystem : EventSystems.EventSystem { }

@@ -1,18 +1,64 @@
 // A stand-in for Unity UI (UnityEngine.UI, UnityEngine.EventSystems) and TextMeshPro: the widgets hold their values.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour { }
 
+    public enum EventTriggerType { Select, Submit }
+
+    // Calls wired to a UI object's events, as the inspector wires them.
+    public class EventTrigger : MonoBehaviour
+    {
+        [Serializable]
+        public class Entry
+        {
+            public EventTriggerType eventID;
+            public UnityEvent callback = new UnityEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+        internal void Raise(EventTriggerType id) { foreach (Entry e in triggers.Where(e => e.eventID == id)) e.callback.Invoke(); }
+    }
+
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; private set; }
         public GameObject firstSelectedGameObject;
-        public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
-        void OnEnable() { current = this; }
+        internal GameObject selected;
+
+        internal void Select(GameObject go)
+        {
+            if (go == selected) return;
+            selected = go;
+            go?.GetComponent<EventTrigger>()?.Raise(EventTriggerType.Select);
+        }
+
+        void OnEnable()
+        {
+            current = this;
+            if (firstSelectedGameObject) Select(firstSelectedGameObject);
+        }
+
+        // Navigate moves the selection to the next or previous active button in the hierarchy; Submit clicks it.
+        internal void Navigate(Vector2 direction)
+        {
+            List<UI.Button> buttons = FindObjectsOfType<UI.Button>().Where(b => b.interactable).ToList();
+            int at = buttons.FindIndex(b => b.gameObject == selected);
+            int step = direction.y < 0 || direction.x > 0 ? 1 : -1;
+            if (at < 0) Select(buttons.FirstOrDefault()?.gameObject);
+            else if (at + step >= 0 && at + step < buttons.Count) Select(buttons[at + step].gameObject);
+        }
+
+        internal void Submit()
+        {
+            var button = selected ? selected.GetComponent<UI.Button>() : null;
+            if (button == null || !button.isActiveAndEnabled || !button.interactable) return;
+            selected.GetComponent<EventTrigger>()?.Raise(EventTriggerType.Submit);
+            button.onClick.Invoke();
+        }
     }
 }
 
@@ -34,7 +80,7 @@ namespace UnityEngine.UI
     public class Selectable : EventSystems.UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public virtual void Select() => EventSystems.EventSystem.current?.SetSelectedGameObject(gameObject);
+        public virtual void Select() { if (EventSystems.EventSystem.current) EventSystems.EventSystem.current.Select(gameObject); }
     }
 
     public class Button : Selectable

@@ -119,6 +119,7 @@ namespace UnityEngine
             coroutines.Clear();
             invokes.Clear();
             Time.timeScale = 1;
+            AkSoundEngine.Reset();
         }
 
         // Tears down everything but what survives scene loads.
