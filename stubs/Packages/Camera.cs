@@ -1,14 +1,25 @@
-// A stand-in for Cinemachine and the Visual Effect Graph (UnityEngine.VFX).
+// A stand-in for Cinemachine (a target group and a virtual camera that frames it, posing the main camera) and the Visual Effect Graph.
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace Cinemachine
 {
-    public class CinemachineTargetGroup : MonoBehaviour
+    public class CinemachineTargetGroup : MonoBehaviour, ITicked
     {
         internal readonly List<(Transform t, float weight, float radius)> members = new List<(Transform, float, float)>();
         public void AddMember(Transform t, float weight, float radius) => members.Add((t, weight, radius));
         public void RemoveMember(Transform t) => members.RemoveAll(m => m.t == t);
+
+        // The group's transform stands at the weighted centre of its members.
+        void ITicked.Tick(int phase)
+        {
+            var live = members.Where(m => m.t && m.weight > 0).ToList();
+            if (phase != 1 || live.Count == 0) return;
+            transform.position = live.Aggregate(Vector3.zero, (sum, m) => sum + m.t.position * m.weight) / live.Sum(m => m.weight);
+        }
+
+        internal float Spread => members.Where(m => m.t).Select(m => Vector3.Distance(m.t.position, transform.position) + m.radius).DefaultIfEmpty(0).Max();
     }
 
     public class CinemachineComponentBase : MonoBehaviour
@@ -21,11 +32,27 @@ namespace Cinemachine
         public float m_MaximumDistance = 5000;
     }
 
-    public class CinemachineVirtualCamera : MonoBehaviour
+    // Looks along its own forward at what it follows, from a distance that fits a target group's spread, and poses the main camera.
+    public class CinemachineVirtualCamera : MonoBehaviour, ITicked
     {
+        const float MinimumDistance = 10;
         public Transform Follow;
         public bool PreviousStateIsValid { get; set; }
+
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => GetComponent<T>();
+
+        void ITicked.Tick(int phase)
+        {
+            if (phase != 1 || !isActiveAndEnabled || Follow == null) return;
+            Camera main = Camera.main;
+            float fov = main ? main.fieldOfView : 60;
+            float spread = Follow.GetComponent<CinemachineTargetGroup>()?.Spread ?? 0;
+            float max = GetComponent<CinemachineFramingTransposer>()?.m_MaximumDistance ?? float.MaxValue;
+            float distance = Mathf.Min(Mathf.Max(MinimumDistance, spread / Mathf.Tan(fov * Mathf.Deg2Rad / 2)), max);
+            transform.position = Follow.position - transform.forward * distance;
+            PreviousStateIsValid = true;
+            if (main) main.transform.SetPositionAndRotation(transform.position, transform.rotation);
+        }
     }
 }
 
@@ -34,10 +61,10 @@ namespace UnityEngine.VFX
     public class VisualEffect : Behaviour
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
-        public Vector4 GetVector4(string name) => values.TryGetValue(name, out object v) ? (Vector4)v : default;
-        public void SetVector4(string name, Vector4 v) => values[name] = v;
         public void Play() { }
         public void Stop() { }
+        public Vector4 GetVector4(string name) => values.TryGetValue(name, out object v) ? (Vector4)v : default;
+        public void SetVector4(string name, Vector4 v) => values[name] = v;
         public Gradient GetGradient(string name) => values.TryGetValue(name, out object v) ? (Gradient)v : new Gradient();
         public void SetGradient(string name, Gradient g) => values[name] = g;
     }

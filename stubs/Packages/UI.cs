@@ -27,7 +27,7 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; private set; }
         public GameObject firstSelectedGameObject;
-        internal GameObject selected;
+        [NonSerialized] internal GameObject selected;
 
         internal void Select(GameObject go)
         {

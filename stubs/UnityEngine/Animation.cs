@@ -1,5 +1,7 @@
-// A stand-in for Unity's Animator and Animation: they hold their parameters.
+// A stand-in for Unity's Animator: a controller asset's states, entered by triggers and bools, calling their StateMachineBehaviours.
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,14 +11,64 @@ namespace UnityEngine
         public bool IsName(string name) => state == name;
     }
 
-    public class Animator : Behaviour
+    // A controller asset: the first state is the default one; a state with a length goes on to its next state (or the default) when it ends.
+    internal sealed class RuntimeAnimatorController : Object
     {
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-        public void SetTrigger(string name) => parameters[name] = true;
-        public void ResetTrigger(string name) => parameters.Remove(name);
-        public void SetBool(string name, bool value) => parameters[name] = value;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
+        [Serializable]
+        internal sealed class State
+        {
+            public string name = "", trigger = "", boolean = "", next = "";
+            public float length;
+            public List<string> behaviours = new List<string>();
+        }
+        public List<State> states = new List<State>();
+    }
+
+    internal interface ITicked { void Tick(int phase); }
+
+    public class Animator : Behaviour, ITicked
+    {
+        [SerializeField] RuntimeAnimatorController m_Controller;
+        [NonSerialized] readonly HashSet<string> triggers = new HashSet<string>();
+        [NonSerialized] readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        [NonSerialized] readonly Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]> behaviours = new Dictionary<RuntimeAnimatorController.State, StateMachineBehaviour[]>();
+        [NonSerialized] RuntimeAnimatorController.State current;
+        [NonSerialized] float timeInState;
+
+        public void SetTrigger(string name) => triggers.Add(name);
+        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void SetBool(string name, bool value) => bools[name] = value;
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { state = current?.name };
+
+        void ITicked.Tick(int phase)
+        {
+            if (phase != 0 || m_Controller == null || m_Controller.states.Count == 0 || !isActiveAndEnabled) return;
+            List<RuntimeAnimatorController.State> states = m_Controller.states;
+            if (current == null) Enter(states[0]);
+            timeInState += Time.deltaTime;
+            var byTrigger = states.FirstOrDefault(s => s.trigger != "" && triggers.Contains(s.trigger));
+            var byBool = states.FirstOrDefault(s => s != current && s.boolean != "" && bools.TryGetValue(s.boolean, out bool b) && b);
+            if (byTrigger != null) { triggers.Remove(byTrigger.trigger); Enter(byTrigger); }
+            else if (byBool != null) Enter(byBool);
+            else if (current.boolean != "" && !(bools.TryGetValue(current.boolean, out bool on) && on)) Enter(states[0]);
+            else if (current.length > 0 && timeInState >= current.length) Enter(states.FirstOrDefault(s => s.name == current.next) ?? states[0]);
+        }
+
+        void Enter(RuntimeAnimatorController.State state)
+        {
+            var info = new AnimatorStateInfo { state = state.name };
+            if (current != null) foreach (StateMachineBehaviour b in Behaviours(current)) b.OnStateExit(this, info, 0);
+            current = state;
+            timeInState = 0;
+            foreach (StateMachineBehaviour b in Behaviours(state)) b.OnStateEnter(this, info, 0);
+        }
+
+        StateMachineBehaviour[] Behaviours(RuntimeAnimatorController.State state)
+        {
+            if (!behaviours.TryGetValue(state, out StateMachineBehaviour[] list))
+                behaviours[state] = list = state.behaviours.Select(n => (StateMachineBehaviour)ScriptableObject.CreateInstance(Assets.FindType(n))).ToArray();
+            return list;
+        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject
@@ -28,6 +80,5 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public bool Play() => true;
-        public bool Play(string animation) => true;
     }
 }

@@ -142,6 +142,12 @@ namespace UnityEngine
             }
         }
 
+        // The stand-in's own parts that run each frame: animators after Update (0), cameras after LateUpdate (1).
+        static void Tick(int phase)
+        {
+            foreach (ITicked t in Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<ITicked>()).ToList()) t.Tick(phase);
+        }
+
         // One frame of dt seconds of unscaled time.
         internal static void Frame(float dt)
         {
@@ -163,7 +169,9 @@ namespace UnityEngine
             }
             phase = 0;
             foreach (Coroutine co in coroutines.ToList()) if (!co.done && co.Ready()) co.Step();
+            Tick(0);
             foreach (MonoBehaviour b in Running()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "LateUpdate");
+            Tick(1);
             phase = 1;
             foreach (Coroutine co in coroutines.ToList()) if (!co.done && co.Ready()) co.Step();
             phase = 0;

@@ -21,6 +21,27 @@ namespace UnityEngine
 
         internal float Distance(Vector3 p) => (p - ClosestPoint(p)).magnitude;
 
+        // A sphere around the collider, for a quick test before the exact one.
+        internal virtual float Reach => Vector3.Scale(transform.lossyScale, Vector3.one).magnitude;
+
+        // The collider as a core and a radius around it: a sphere's centre, a capsule's segment, a box's centre and least half size.
+        internal virtual Vector3 Core(Vector3 towards, out float radius) { radius = 0; return Centre; }
+
+        // For a point inside the collider: the way out and how far the surface is.
+        internal virtual Vector3 Escape(Vector3 inside, out float depth) { depth = 0; return Vector3.up; }
+
+        // Whether the two touch, and the normal and depth to push this one out of the other.
+        internal bool Touch(Collider other, out Vector3 normal, out float depth)
+        {
+            Vector3 c = Core(other.Centre, out float r), q = other.ClosestPoint(c);
+            for (int i = 0; i < 2; i++) { c = Core(q, out r); q = other.ClosestPoint(c); }
+            Vector3 d = c - q;
+            float gap = d.magnitude;
+            if (gap > 1e-4f) { normal = d / gap; depth = r - gap; }
+            else { normal = other.Escape(c, out float inside); depth = r + inside; }
+            return depth >= -0.01f;
+        }
+
         // The distance to the collider is convex along a ray: find its least value, then the first point that touches.
         internal bool Raycast(Vector3 origin, Vector3 dir, float max, out RaycastHit hit)
         {
@@ -52,12 +73,23 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
         internal override Vector3 Centre => transform.TransformPoint(center);
+        internal override float Reach => Vector3.Scale(transform.lossyScale, size).magnitude / 2;
+        Vector3 Half { get { Vector3 h = Vector3.Scale(transform.lossyScale, size) / 2; return new Vector3(Mathf.Abs(h.x), Mathf.Abs(h.y), Mathf.Abs(h.z)); } }
+        internal override Vector3 Core(Vector3 towards, out float radius) { Vector3 h = Half; radius = Mathf.Min(h.x, Mathf.Min(h.y, h.z)); return Centre; }
+        internal override Vector3 Escape(Vector3 inside, out float depth)
+        {
+            Vector3 l = Quaternion.Inverse(transform.rotation) * (inside - Centre), h = Half;
+            int axis = 0;
+            for (int i = 1; i < 3; i++) if (h[i] - Mathf.Abs(l[i]) < h[axis] - Mathf.Abs(l[axis])) axis = i;
+            depth = h[axis] - Mathf.Abs(l[axis]);
+            Vector3 n = Vector3.zero;
+            n[axis] = l[axis] < 0 ? -1 : 1;
+            return transform.rotation * n;
+        }
         public override Vector3 ClosestPoint(Vector3 p)
         {
-            Vector3 h = Vector3.Scale(transform.lossyScale, size) / 2;
-            Vector3 local = Quaternion.Inverse(transform.rotation) * (p - Centre);
-            Vector3 c = new Vector3(Mathf.Clamp(local.x, -Mathf.Abs(h.x), Mathf.Abs(h.x)), Mathf.Clamp(local.y, -Mathf.Abs(h.y), Mathf.Abs(h.y)), Mathf.Clamp(local.z, -Mathf.Abs(h.z), Mathf.Abs(h.z)));
-            return Centre + transform.rotation * c;
+            Vector3 h = Half, local = Quaternion.Inverse(transform.rotation) * (p - Centre);
+            return Centre + transform.rotation * new Vector3(Mathf.Clamp(local.x, -h.x, h.x), Mathf.Clamp(local.y, -h.y, h.y), Mathf.Clamp(local.z, -h.z, h.z));
         }
     }
 
@@ -66,11 +98,19 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         internal override Vector3 Centre => transform.TransformPoint(center);
+        internal override float Reach => WorldRadius;
         internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z))); } }
         public override Vector3 ClosestPoint(Vector3 p)
         {
             Vector3 d = p - Centre;
             return d.magnitude <= WorldRadius ? p : Centre + d.normalized * WorldRadius;
+        }
+        internal override Vector3 Core(Vector3 towards, out float r) { r = WorldRadius; return Centre; }
+        internal override Vector3 Escape(Vector3 inside, out float depth)
+        {
+            Vector3 d = inside - Centre;
+            depth = WorldRadius - d.magnitude;
+            return d.magnitude > 1e-4f ? d.normalized : Vector3.up;
         }
     }
 
@@ -81,21 +121,31 @@ namespace UnityEngine
         public float height { get; set; } = 2;
         public int direction { get; set; } = 1;
         internal override Vector3 Centre => transform.TransformPoint(center);
-        public override Vector3 ClosestPoint(Vector3 p)
+        internal override float Reach => Mathf.Max(height / 2, radius) * Mathf.Max(Mathf.Abs(transform.lossyScale.x), Mathf.Max(Mathf.Abs(transform.lossyScale.y), Mathf.Abs(transform.lossyScale.z)));
+
+        // The segment between the two half-sphere centres, nearest a point, and the radius, in world space.
+        internal override Vector3 Core(Vector3 p, out float r)
         {
             Vector3 s = transform.lossyScale;
-            float along = Mathf.Abs(s[direction]);
-            float r = radius * Mathf.Max(Mathf.Abs(s[(direction + 1) % 3]), Mathf.Abs(s[(direction + 2) % 3]));
+            r = radius * Mathf.Max(Mathf.Abs(s[(direction + 1) % 3]), Mathf.Abs(s[(direction + 2) % 3]));
             Vector3 axis = Vector3.zero;
             axis[direction] = 1;
             axis = transform.rotation * axis;
-            float half = Mathf.Max(0, height * along / 2 - r);
-            Vector3 q = Centre + axis * Mathf.Clamp(Vector3.Dot(p - Centre, axis), -half, half);
-            Vector3 d = p - q;
+            float half = Mathf.Max(0, height * Mathf.Abs(s[direction]) / 2 - r);
+            return Centre + axis * Mathf.Clamp(Vector3.Dot(p - Centre, axis), -half, half);
+        }
+        public override Vector3 ClosestPoint(Vector3 p)
+        {
+            Vector3 q = Core(p, out float r), d = p - q;
             return d.magnitude <= r ? p : q + d.normalized * r;
         }
+        internal override Vector3 Escape(Vector3 inside, out float depth)
+        {
+            Vector3 d = inside - Core(inside, out float r);
+            depth = r - d.magnitude;
+            return d.magnitude > 1e-4f ? d.normalized : Vector3.up;
+        }
     }
-
 
     public class Rigidbody : Component
     {
@@ -190,6 +240,73 @@ namespace UnityEngine
             return Colliders(layerMask, q).Where(c => Inside(c.ClosestPoint(center))).ToArray();
         }
 
-        internal static void Step() { }
+        static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+
+        static bool Ignores(Collider a, Collider b)
+        {
+            Rigidbody ra = a.GetComponentInParent<Rigidbody>(true), rb = b.GetComponentInParent<Rigidbody>(true);
+            if (ra != null && ra == rb) return true;
+            bool Excludes(Collider c, Rigidbody r, int layer) => ((c.excludeLayers | (r != null ? (int)r.excludeLayers : 0)) & 1 << layer) != 0;
+            return Excludes(a, ra, b.gameObject.layer) || Excludes(b, rb, a.gameObject.layer) || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer);
+        }
+
+        // One fixed step: bodies move, solid colliders push them out, then the trigger and collision messages.
+        internal static void Step()
+        {
+            float dt = Time.fixedDeltaTime;
+            List<Collider> all = Engine.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
+            List<Rigidbody> bodies = Engine.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
+            foreach (Rigidbody body in bodies.Where(b => !b.isKinematic))
+            {
+                Vector3 v = body.velocity + (body.useGravity ? gravity * dt : Vector3.zero);
+                if ((body.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
+                if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
+                body.transform.position += v * dt;
+                foreach (Collider own in body.GetComponentsInChildren<Collider>().Where(c => c.enabled && !c.isTrigger))
+                    foreach (Collider other in all)
+                    {
+                        if (other.isTrigger || other.GetComponentInParent<Rigidbody>(true) == body || Ignores(own, other)) continue;
+                        if ((own.Centre - other.Centre).magnitude > own.Reach + other.Reach) continue;
+                        if (!own.Touch(other, out Vector3 n, out float depth) || depth <= 0) continue;
+                        body.transform.position += n * depth;
+                        float into = Vector3.Dot(v, n);
+                        if (into < 0) v -= n * into;
+                    }
+                body.velocity = v;
+            }
+
+            var now = new HashSet<(Collider, Collider)>();
+            var moving = all.Where(c => c.GetComponentInParent<Rigidbody>(true) != null).ToList();
+            foreach (Collider a in moving)
+                foreach (Collider b in all)
+                {
+                    if (a == b || now.Contains((b, a)) || Ignores(a, b)) continue;
+                    if ((a.Centre - b.Centre).magnitude > a.Reach + b.Reach + 0.02f) continue;
+                    if (a.Touch(b, out _, out _)) now.Add((a, b));
+                }
+            foreach (var pair in now) Send(pair.Item1, pair.Item2, touching.Contains(pair) || touching.Contains((pair.Item2, pair.Item1)) ? "Stay" : "Enter");
+            foreach (var pair in touching.Where(p => !now.Contains(p) && !now.Contains((p.Item2, p.Item1))).ToList())
+                if (pair.Item1 && pair.Item2) Send(pair.Item1, pair.Item2, "Exit");
+            touching.Clear();
+            touching.UnionWith(now);
+        }
+
+        // Trigger messages to both sides where either is a trigger; collision messages where a body is not kinematic.
+        static void Send(Collider a, Collider b, string phase)
+        {
+            bool trigger = a.isTrigger || b.isTrigger;
+            if (!trigger && !new[] { a, b }.Any(c => c.GetComponentInParent<Rigidbody>(true) is Rigidbody r && !r.isKinematic)) return;
+            foreach (var (self, other) in new[] { (a, b), (b, a) })
+            {
+                object arg = trigger ? (object)other : new Collision { collider = other, contacts = new[] { new ContactPoint { point = other.ClosestPoint(self.Centre), normal = (self.Centre - other.ClosestPoint(self.Centre)).normalized } } };
+                var targets = new List<GameObject> { self.gameObject };
+                Rigidbody body = self.GetComponentInParent<Rigidbody>(true);
+                if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);
+                foreach (GameObject go in targets)
+                    foreach (MonoBehaviour m in go.components.OfType<MonoBehaviour>().ToList())
+                        if (!m.destroyed && m.isActiveAndEnabled) Messages.Call(m, (trigger ? "OnTrigger" : "OnCollision") + phase, arg);
+            }
+        }
     }
 }

@@ -9,6 +9,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> properties = new Dictionary<string, object>();
         public Color color { get; set; } = Color.white;
+        internal Material() { }
         public Material(Material source)
         {
             color = source.color;
@@ -31,10 +32,22 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
+        Material[] shared = new Material[0];
+        [NonSerialized] Material instance;
         public bool enabled { get; set; } = true;
-        public Material material { get; set; }
-        public Material[] materials { get; set; } = new Material[0];
-        public Material[] sharedMaterials { get => materials; set => materials = value; }
+        // The first material, made this renderer's own copy on first use.
+        public Material material
+        {
+            get
+            {
+                if (shared.Length == 0) return null;
+                if (instance == null || shared[0] != instance) shared[0] = instance = new Material(shared[0]) { name = shared[0].name + " (Instance)" };
+                return instance;
+            }
+            set { if (shared.Length == 0) shared = new Material[1]; shared[0] = value; }
+        }
+        public Material[] materials { get => (Material[])shared.Clone(); set => shared = (Material[])value.Clone(); }
+        public Material[] sharedMaterials { get => (Material[])shared.Clone(); set => shared = (Material[])value.Clone(); }
         public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
     }
     public class MeshRenderer : Renderer { }
@@ -64,8 +77,8 @@ namespace UnityEngine
         public Color backgroundColor { get; set; }
         public RenderTexture targetTexture { get; set; }
         public int cullingMask { get; set; } = -1;
-        public float fieldOfView { get; set; } = 60;
-        public float aspect { get; set; } = 16f / 9f;
+        internal float fieldOfView { get; set; } = 60;
+        internal float aspect { get; set; } = 16f / 9f;
         public void Render() { }
 
         // A perspective projection: viewport x and y run 0..1 across the view, z is the distance along the view.

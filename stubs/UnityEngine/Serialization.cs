@@ -81,7 +81,17 @@ namespace UnityEngine
 
         internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
         {
-            foreach (FieldInfo f in Fields(from.GetType())) f.SetValue(to, Copy(f.GetValue(from), map));
+            foreach (FieldInfo f in Fields(from.GetType()).Concat(NativeFields(from.GetType()))) f.SetValue(to, Copy(f.GetValue(from), map));
+        }
+
+        // What Unity keeps natively for its own components: the stand-in's own fields below the object model.
+        static IEnumerable<FieldInfo> NativeFields(Type type)
+        {
+            Type[] model = { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) };
+            for (Type t = type; t != null && !model.Contains(t); t = t.BaseType)
+                if (t.Assembly == typeof(Object).Assembly)
+                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && !f.IsDefined(typeof(SerializeField), false)) yield return f;
         }
     }
 
