@@ -118,6 +118,9 @@ public static class Host
         UnityEngine.Object o => o ? o.name : "null",
         string s => "\"" + s + "\"",
         System.Collections.IEnumerable e => "[" + string.Join(", ", e.Cast<object>().Select(Format)) + "]",
+        LayerMask m => m.value.ToString(),
+        _ when !v.GetType().IsPrimitive && !v.GetType().IsEnum && Serializer.Fields(v.GetType()).Length > 0 && !(v is Vector3 || v is Color || v is Vector2 || v is Quaternion)
+            => "{" + string.Join(", ", Serializer.Fields(v.GetType()).Select(f => f.Name + "=" + Format(f.GetValue(v)))) + "}",
         _ => v.ToString(),
     };
 }

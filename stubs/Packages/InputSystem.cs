@@ -41,17 +41,20 @@ namespace UnityEngine.InputSystem
         internal InputAction Find(string action) => actions.FirstOrDefault(a => a.name == action);
     }
 
+    // An actions asset: its maps, each with its actions; those listed as values carry a Vector2, the rest are buttons.
     public class InputActionAsset : ScriptableObject
     {
-        internal readonly List<InputActionMap> maps = new List<InputActionMap>();
-        internal InputActionMap FindActionMap(string map) => maps.FirstOrDefault(m => m.name == map);
-
-        // A map's actions; those whose names are listed as values carry a Vector2, the rest are buttons.
-        internal InputActionAsset AddMap(string map, string[] actions, params string[] values)
+        [Serializable]
+        internal class Map
         {
-            maps.Add(new InputActionMap(map, actions.Select(a => new InputAction(a, values.Contains(a)))));
-            return this;
+            public string name = "";
+            public List<string> actions = new List<string>(), values = new List<string>();
         }
+        [SerializeField] internal List<Map> m_ActionMaps = new List<Map>();
+        [NonSerialized] List<InputActionMap> maps;
+
+        internal List<InputActionMap> Maps => maps ?? (maps = m_ActionMaps.Select(m => new InputActionMap(m.name, m.actions.Select(a => new InputAction(a, m.values.Contains(a))))).ToList());
+        internal InputActionMap FindActionMap(string map) => Maps.FirstOrDefault(m => m.name == map);
     }
 
     public class InputValue
@@ -68,7 +71,7 @@ namespace UnityEngine.InputSystem
             public string actionName = "";
         }
 
-        [SerializeField] InputActionAsset m_Actions;
+        [SerializeField] internal InputActionAsset m_Actions;
         [SerializeField] string m_DefaultActionMap = "";
         [SerializeField] internal List<ActionEvent> m_ActionEvents = new List<ActionEvent>();
         internal InputDevice device;
@@ -78,7 +81,7 @@ namespace UnityEngine.InputSystem
         void OnDestroy() { if (manager) manager.Left(this); }
 
         public InputActionAsset actions => m_Actions;
-        internal InputActionMap currentActionMap => current ?? (current = m_Actions?.FindActionMap(m_DefaultActionMap) ?? m_Actions?.maps.FirstOrDefault());
+        internal InputActionMap currentActionMap => current ?? (current = m_Actions?.FindActionMap(m_DefaultActionMap) ?? m_Actions?.Maps.FirstOrDefault());
         public void SwitchCurrentActionMap(string mapNameOrId) => current = m_Actions.FindActionMap(mapNameOrId);
 
         // One change of an action: a press (started, performed), a release (canceled) or a new value.
@@ -110,19 +113,31 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    public class PlayerInputManager : MonoBehaviour
+    public class PlayerInputManager : MonoBehaviour, ITicked
     {
+        [NonSerialized] readonly List<InputDevice> joining = new List<InputDevice>();
         public GameObject playerPrefab;
         public event Action<PlayerInput> onPlayerJoined;
         public event Action<PlayerInput> onPlayerLeft;
 
 
-        // A new device joins: a player from the prefab, paired with it.
-        internal void Join(InputDevice device)
+        // A new device joins at the start of the next frame, as input is read then.
+        internal void Join(InputDevice device) => joining.Add(device);
+
+        void ITicked.Tick(int phase)
+        {
+            if (phase != -1) return;
+            foreach (InputDevice device in joining.ToList()) Add(device);
+            joining.Clear();
+        }
+
+        // A player from the prefab, paired with the device.
+        void Add(InputDevice device)
         {
             PlayerInput player = Instantiate(playerPrefab).GetComponent<PlayerInput>();
             player.device = device;
             player.manager = this;
+            player.m_Actions = Instantiate(player.m_Actions);
             onPlayerJoined?.Invoke(player);
         }
 

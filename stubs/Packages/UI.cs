@@ -25,7 +25,9 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; private set; }
+        static readonly List<EventSystem> enabled = new List<EventSystem>();
+        // The first event system enabled, as in Unity.
+        public static EventSystem current => enabled.FirstOrDefault();
         public GameObject firstSelectedGameObject;
         [NonSerialized] internal GameObject selected;
 
@@ -38,9 +40,11 @@ namespace UnityEngine.EventSystems
 
         void OnEnable()
         {
-            current = this;
+            enabled.Add(this);
             if (firstSelectedGameObject) Select(firstSelectedGameObject);
         }
+
+        void OnDisable() => enabled.Remove(this);
 
         // Navigate moves the selection to the next or previous active button in the hierarchy; Submit clicks it.
         internal void Navigate(Vector2 direction)
@@ -67,7 +71,9 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color { get; set; } = Color.white;
-        public Material material { get; set; }
+        Material m_Material;
+        // Without a material of its own a graphic uses a default one.
+        public Material material { get => m_Material ?? (m_Material = new Material { name = "Default UI Material" }); set => m_Material = value; }
     }
     public class MaskableGraphic : Graphic { }
 

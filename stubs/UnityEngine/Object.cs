@@ -71,6 +71,7 @@ namespace UnityEngine
             isAsset = Engine.BuildingAssets;
             t = types.Contains(typeof(RectTransform)) ? new RectTransform() : new Transform();
             t.Attach(this);
+            components.Add(t);
             if (!isAsset) Engine.Register(this);
             foreach (Type type in types)
                 if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);

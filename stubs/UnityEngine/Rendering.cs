@@ -96,7 +96,7 @@ namespace UnityEngine
     }
 
     [Serializable]
-    public struct Keyframe
+    internal struct Keyframe
     {
         public float time, value, inTangent, outTangent;
         public Keyframe(float time, float value, float inTangent = 0, float outTangent = 0)
@@ -109,8 +109,9 @@ namespace UnityEngine
     [Serializable]
     public class AnimationCurve
     {
-        public Keyframe[] keys = new Keyframe[0];
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
+        [SerializeField] internal Keyframe[] keys = new Keyframe[0];
+        internal AnimationCurve() { }
+        internal AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
         public float Evaluate(float time)
         {
             if (keys.Length == 0) return 0;
