@@ -108,7 +108,7 @@ public static class Host
     {
         foreach (var f in Serializer.Fields(c.GetType())) yield return f.Name + "=" + Format(f.GetValue(c));
         foreach (var p in c.GetType().GetProperties().Where(p => p.DeclaringType.Assembly == typeof(Component).Assembly && p.DeclaringType != typeof(Component)
-            && p.DeclaringType != typeof(UnityEngine.Object) && p.CanWrite && p.GetIndexParameters().Length == 0))
+            && p.DeclaringType != typeof(UnityEngine.Object) && p.CanWrite && p.GetIndexParameters().Length == 0 && !(c is Renderer && p.Name == "material")))
             yield return p.Name + "=" + Format(p.GetValue(c));
     }
 

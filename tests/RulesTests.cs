@@ -95,6 +95,7 @@ public class RulesTests
     public void TheBossAdvancesItsPhaseAsItsHealthFallsPastEachThreshold()
     {
         Play.Scene("SplashScreen");
+        PartyInfo.instance.Reset();
         var boss = new GameObject("Boss", typeof(Animator), typeof(UnityEngine.AI.NavMeshAgent), typeof(BossAnimationSetup));
         var stats = boss.AddComponent<BossStats>();
         Play.Set(stats, "healthMax", 30f);

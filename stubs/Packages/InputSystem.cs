@@ -147,7 +147,15 @@ namespace UnityEngine.InputSystem
     public static class InputSystem
     {
         public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
-        internal static void RaiseDeviceChange(InputDevice device, InputDeviceChange change) => onDeviceChange?.Invoke(device, change);
+        // Each listener is called on its own; what one throws is logged, as the Input System does.
+        internal static void RaiseDeviceChange(InputDevice device, InputDeviceChange change)
+        {
+            foreach (Action<InputDevice, InputDeviceChange> listener in onDeviceChange?.GetInvocationList() ?? new Delegate[0])
+            {
+                try { listener(device, change); }
+                catch (Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message); }
+            }
+        }
     }
 }
 

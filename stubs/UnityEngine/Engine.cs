@@ -85,7 +85,7 @@ namespace UnityEngine
             if (obj.destroyed) return;
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform.children.ToList()) DestroyNow(child.gameObject);
+                foreach (Transform child in go.T.children.ToList()) DestroyNow(child.gameObject);
                 bool active = go.activeInHierarchy;
                 foreach (Component c in go.components.ToList()) DestroyComponent(c, active);
                 go.transform.parent?.children.Remove(go.transform);
@@ -105,7 +105,7 @@ namespace UnityEngine
                 Messages.Call(mb, "OnDestroy");
             }
             c.destroyed = true;
-            c.gameObject.components.Remove(c);
+            c.Owner.components.Remove(c);
             if (c is MonoBehaviour m) behaviours.Remove(m);
             coroutines.RemoveAll(co => co.owner == c);
             invokes.RemoveAll(i => i.target == c);
@@ -114,7 +114,7 @@ namespace UnityEngine
         // A fresh player: every object, queue and coroutine is gone.
         internal static void Reset()
         {
-            foreach (GameObject go in Live.Where(g => g.transform.parent == null)) DestroyNow(go);
+            foreach (GameObject go in Live.Where(g => g.T.parent == null).ToList()) DestroyNow(go);
             destroyQueue.Clear();
             coroutines.Clear();
             invokes.Clear();
@@ -125,7 +125,7 @@ namespace UnityEngine
         // Tears down everything but what survives scene loads.
         internal static void Unload()
         {
-            foreach (GameObject go in Live.Where(g => g.transform.parent == null && !g.dontDestroy)) DestroyNow(go);
+            foreach (GameObject go in Live.Where(g => g.T.parent == null && !g.dontDestroy).ToList()) DestroyNow(go);
             destroyQueue.RemoveAll(d => d.obj.destroyed);
         }
 

@@ -77,7 +77,8 @@ namespace UnityEngine
                 if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
         }
 
-        public Transform transform => t;
+        public Transform transform => destroyed ? throw new MissingReferenceException(this) : t;
+        internal Transform T => t;
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
@@ -167,12 +168,19 @@ namespace UnityEngine
         }
     }
 
+    // What Unity throws when a destroyed object is used.
+    internal sealed class MissingReferenceException : Exception
+    {
+        internal MissingReferenceException(Object o) : base("The object of type '" + o.GetType().Name + "' has been destroyed but you are still trying to access it.") { }
+    }
+
     public class Component : Object
     {
         GameObject owner;
         internal virtual void Attach(GameObject go) { owner = go; }
-        public GameObject gameObject => owner;
-        public Transform transform => owner.transform;
+        internal GameObject Owner => owner;
+        public GameObject gameObject => destroyed ? throw new MissingReferenceException(this) : owner;
+        public Transform transform => gameObject.transform;
         public override string name { get { return owner.name; } set { owner.name = value; } }
         public string tag { get { return owner.tag; } set { owner.tag = value; } }
         public bool CompareTag(string tag) => owner.CompareTag(tag);

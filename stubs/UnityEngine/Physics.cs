@@ -269,6 +269,12 @@ namespace UnityEngine
                         if (other.isTrigger || other.GetComponentInParent<Rigidbody>(true) == body || Ignores(own, other)) continue;
                         if ((own.Centre - other.Centre).magnitude > own.Reach + other.Reach) continue;
                         if (!own.Touch(other, out Vector3 n, out float depth) || depth <= 0) continue;
+                        // Two bodies part sideways, each by half.
+                        if (other.GetComponentInParent<Rigidbody>(true) is Rigidbody pushed && !pushed.isKinematic)
+                        {
+                            n = new Vector3(n.x, 0, n.z).sqrMagnitude > 1e-6f ? new Vector3(n.x, 0, n.z).normalized : Vector3.right;
+                            depth /= 2;
+                        }
                         body.transform.position += n * depth;
                         float into = Vector3.Dot(v, n);
                         if (into < 0) v -= n * into;
