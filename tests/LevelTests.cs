@@ -102,6 +102,9 @@ public class LevelTests
         Assert.Equal(Vector3.zero, Player(1).GetComponent<Rigidbody>().velocity);
         Vector3 before = Player(1).transform.position;
         Assert.InRange(before.y, 38.5f, 38.7f);
+        Play.Lines("1 Look 1 0", "wait 0.1", "1 Look 0 0");
+        Assert.Equal(90, Player(1).transform.eulerAngles.y, 1);
+        Play.Lines("1 Look 0 1", "wait 0.1", "1 Look 0 0");
 
         string dashes = Play.Lines("1 Dash", "wait 0.1", "1 Dash", "wait 0.5");
         Assert.Contains("Play_Dash on Player1", dashes);
