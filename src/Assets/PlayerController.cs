@@ -193,6 +193,7 @@ public class PlayerController : MonoBehaviour
         eStats = GetComponent<EntityStats>();
         aimMarker = GetComponentInChildren<PlayerAimMarker>();
 
+        playerUIManager = PlayerUIManager.identity;
         eStats.SetUIManager(playerUIManager);
 
         aSlot1 = transform.Find("AbilitySlot1").GetComponent<AbilitySlot>();

@@ -1,4 +1,5 @@
 // A stand-in for Cinemachine (a target group and a virtual camera that frames it, posing the main camera) and the Visual Effect Graph.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -58,14 +59,29 @@ namespace Cinemachine
 
 namespace UnityEngine.VFX
 {
+    // A visual effect's exposed properties, by name: vectors and gradients.
     public class VisualEffect : Behaviour
     {
-        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        [Serializable]
+        internal class Property
+        {
+            public string name = "";
+            public Vector4 vector;
+            public Gradient gradient = new Gradient();
+        }
+        [SerializeField] internal List<Property> m_Properties = new List<Property>();
+
+        Property Find(string name)
+        {
+            Property p = m_Properties.FirstOrDefault(x => x.name == name);
+            if (p == null) m_Properties.Add(p = new Property { name = name });
+            return p;
+        }
         public void Play() { }
         public void Stop() { }
-        public Vector4 GetVector4(string name) => values.TryGetValue(name, out object v) ? (Vector4)v : default;
-        public void SetVector4(string name, Vector4 v) => values[name] = v;
-        public Gradient GetGradient(string name) => values.TryGetValue(name, out object v) ? (Gradient)v : new Gradient();
-        public void SetGradient(string name, Gradient g) => values[name] = g;
+        public Vector4 GetVector4(string name) => Find(name).vector;
+        public void SetVector4(string name, Vector4 v) => Find(name).vector = v;
+        public Gradient GetGradient(string name) => Find(name).gradient;
+        public void SetGradient(string name, Gradient g) => Find(name).gradient = g;
     }
 }

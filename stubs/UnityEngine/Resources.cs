@@ -170,7 +170,7 @@ namespace UnityEngine
                 return list;
             }
             // A serializable class or struct: its members by name.
-            object obj = existing ?? Activator.CreateInstance(t, true);
+            object obj = existing ?? Serializer.New(t);
             if (existing == null && !t.IsValueType) Serializer.ApplyDefaults(obj);
             foreach (JsonProperty p in e.EnumerateObject()) SetMember(obj, p.Name, p.Value, prefab);
             return obj;

@@ -31,6 +31,11 @@ namespace UnityEngine
             return t.IsDefined(typeof(SerializableAttribute), false) && (t.IsValueType || !t.IsGenericType || t.Namespace == "UnityEngine.Events");
         }
 
+        // A new object as the serializer makes one: through its parameterless constructor, or without any.
+        internal static object New(Type t) =>
+            t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+
         static bool IsPlainClass(Type t) => t.IsClass && t != typeof(string) && !t.IsArray && !typeof(Object).IsAssignableFrom(t)
             && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
 
@@ -47,8 +52,7 @@ namespace UnityEngine
                     if (t == typeof(string)) v = "";
                     else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
                     else if (!IsPlainClass(t) && !typeof(Object).IsAssignableFrom(t)) v = Activator.CreateInstance(t);
-                    else if (IsPlainClass(t) && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                        v = Activator.CreateInstance(t, true);
+                    else if (IsPlainClass(t)) v = New(t);
                     if (v != null) f.SetValue(obj, v);
                 }
                 if (v != null && IsPlainClass(t) && depth < 7) ApplyDefaults(v, depth + 1);
@@ -74,7 +78,7 @@ namespace UnityEngine
             }
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum) return v;
-            object copy = t.IsValueType ? v : Activator.CreateInstance(t, true);
+            object copy = t.IsValueType ? v : New(t);
             CopyFields(v, copy, map);
             return copy;
         }
