@@ -75,9 +75,13 @@ namespace UnityEngine
 
         static GameObject Build(JsonElement e, Transform parent, List<(object, JsonElement)> pending)
         {
-            GameObject go = e.TryGetProperty("prefab", out JsonElement copy)
-                ? Object.Instantiate((GameObject)Load(copy.GetString()))
-                : new GameObject();
+            GameObject go;
+            if (e.TryGetProperty("prefab", out JsonElement copy))
+            {
+                go = Object.Instantiate((GameObject)Load(copy.GetString()));
+                go.name = Path.GetFileName(copy.GetString());
+            }
+            else go = new GameObject();
             if (e.TryGetProperty("name", out JsonElement name)) go.name = name.GetString();
             if (e.TryGetProperty("tag", out JsonElement tag)) go.tag = tag.GetString();
             if (e.TryGetProperty("layer", out JsonElement layer)) go.layer = layer.GetInt32();
