@@ -24,11 +24,17 @@ namespace UnityEngine
         internal static bool BuildingAssets;
         internal static int phase; // 0 update, 1 end of frame
 
-        internal static IEnumerable<GameObject> Live => objects.Where(g => !g.destroyed).ToList();
+        static GameObject[] live;
+        static Collider[] colliders;
+        // The live objects and their colliders, as snapshots that are taken again after any object or component comes or goes.
+        internal static IEnumerable<GameObject> Live => live ?? (live = objects.Where(g => !g.destroyed).ToArray());
+        internal static Collider[] Colliders => colliders ?? (colliders = Live.SelectMany(g => g.components.OfType<Collider>()).ToArray());
+        internal static void Changed() { live = null; colliders = null; }
 
         internal static void Register(GameObject go)
         {
             objects.Add(go);
+            Changed();
             deferred?.Add(go);
         }
 
@@ -91,6 +97,7 @@ namespace UnityEngine
                 go.transform.parent?.children.Remove(go.transform);
                 go.destroyed = true;
                 objects.Remove(go);
+                Changed();
             }
             else if (obj is Component c && !(c is Transform)) DestroyComponent(c, c.gameObject.activeInHierarchy);
             else if (!(obj is Component)) obj.destroyed = true;
@@ -106,6 +113,7 @@ namespace UnityEngine
             }
             c.destroyed = true;
             c.Owner.components.Remove(c);
+            Changed();
             if (c is MonoBehaviour m) behaviours.Remove(m);
             coroutines.RemoveAll(co => co.owner == c);
             invokes.RemoveAll(i => i.target == c);

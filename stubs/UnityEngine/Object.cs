@@ -100,6 +100,7 @@ namespace UnityEngine
             Serializer.ApplyDefaults(c);
             c.Attach(this);
             components.Add(c);
+            Engine.Changed();
             if (c is MonoBehaviour mb && !isAsset) Engine.behaviours.Add(mb);
             if (!isAsset && activeInHierarchy) Engine.Awaken(c);
             return c;

@@ -43,11 +43,12 @@ namespace UnityEngine
         }
 
         // The distance to the collider is convex along a ray: find its least value, then the first point that touches.
-        internal bool Raycast(Vector3 origin, Vector3 dir, float max, out RaycastHit hit)
+        internal virtual bool Raycast(Vector3 origin, Vector3 dir, float max, out RaycastHit hit)
         {
             hit = default;
             const float eps = 1e-4f;
-            if (Distance(origin) <= eps) return false;
+            Vector3 near = origin + dir * Mathf.Clamp(Vector3.Dot(Centre - origin, dir), 0, max);
+            if ((near - Centre).magnitude > Reach || Distance(origin) <= eps) return false;
             float lo = 0, hi = max;
             for (int i = 0; i < 60; i++)
             {
@@ -86,6 +87,28 @@ namespace UnityEngine
             n[axis] = l[axis] < 0 ? -1 : 1;
             return transform.rotation * n;
         }
+        // The slabs between each pair of faces; a ray that starts inside hits nothing, as in Unity.
+        internal override bool Raycast(Vector3 origin, Vector3 dir, float max, out RaycastHit hit)
+        {
+            hit = default;
+            Quaternion inv = Quaternion.Inverse(transform.rotation);
+            Vector3 o = inv * (origin - Centre), d = inv * dir, h = Half;
+            float near = float.NegativeInfinity, far = float.PositiveInfinity;
+            int axis = 0;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Mathf.Abs(d[i]) < 1e-8f) { if (Mathf.Abs(o[i]) > h[i]) return false; continue; }
+                float t1 = (-h[i] - o[i]) / d[i], t2 = (h[i] - o[i]) / d[i];
+                if (Mathf.Min(t1, t2) > near) { near = Mathf.Min(t1, t2); axis = i; }
+                far = Mathf.Min(far, Mathf.Max(t1, t2));
+            }
+            if (near > far || near < 0 || near > max) return false;
+            Vector3 n = Vector3.zero;
+            n[axis] = d[axis] > 0 ? -1 : 1;
+            hit = new RaycastHit { collider = this, point = origin + dir * near, distance = near, normal = transform.rotation * n };
+            return true;
+        }
+
         public override Vector3 ClosestPoint(Vector3 p)
         {
             Vector3 h = Half, local = Quaternion.Inverse(transform.rotation) * (p - Centre);
@@ -106,6 +129,18 @@ namespace UnityEngine
             return d.magnitude <= WorldRadius ? p : Centre + d.normalized * WorldRadius;
         }
         internal override Vector3 Core(Vector3 towards, out float r) { r = WorldRadius; return Centre; }
+        internal override bool Raycast(Vector3 origin, Vector3 dir, float max, out RaycastHit hit)
+        {
+            hit = default;
+            Vector3 m = origin - Centre;
+            float r = WorldRadius, b = Vector3.Dot(m, dir), c = m.sqrMagnitude - r * r, disc = b * b - c;
+            if (c <= 0 || disc < 0) return false;
+            float t = -b - Mathf.Sqrt(disc);
+            if (t < 0 || t > max) return false;
+            Vector3 point = origin + dir * t;
+            hit = new RaycastHit { collider = this, point = point, distance = t, normal = (point - Centre).normalized };
+            return true;
+        }
         internal override Vector3 Escape(Vector3 inside, out float depth)
         {
             Vector3 d = inside - Centre;
@@ -201,8 +236,7 @@ namespace UnityEngine
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
 
         static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q) =>
-            Engine.Live.Where(g => g.activeInHierarchy && (mask & 1 << g.layer) != 0)
-                .SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled && !(c.isTrigger && q == QueryTriggerInteraction.Ignore));
+            Engine.Colliders.Where(c => !c.destroyed && c.enabled && (mask & 1 << c.Owner.layer) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore) && c.Owner.activeInHierarchy);
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal)
         {
@@ -254,23 +288,23 @@ namespace UnityEngine
         internal static void Step()
         {
             float dt = Time.fixedDeltaTime;
-            List<Collider> all = Engine.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled).ToList();
-            List<Rigidbody> bodies = Engine.Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
-            foreach (Rigidbody body in bodies.Where(b => !b.isKinematic))
+            List<Collider> all = Engine.Colliders.Where(c => !c.destroyed && c.enabled && c.Owner.activeInHierarchy).ToList();
+            var bodyOf = all.ToDictionary(c => c, c => c.GetComponentInParent<Rigidbody>(true));
+            foreach (Rigidbody body in all.Select(c => bodyOf[c]).Where(b => b != null && !b.isKinematic).Distinct().ToList())
             {
                 Vector3 v = body.velocity + (body.useGravity ? gravity * dt : Vector3.zero);
                 if ((body.constraints & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
                 if ((body.constraints & RigidbodyConstraints.FreezePositionY) != 0) v.y = 0;
                 if ((body.constraints & RigidbodyConstraints.FreezePositionZ) != 0) v.z = 0;
                 body.transform.position += v * dt;
-                foreach (Collider own in body.GetComponentsInChildren<Collider>().Where(c => c.enabled && !c.isTrigger))
+                foreach (Collider own in all.Where(c => bodyOf[c] == body && !c.isTrigger))
                     foreach (Collider other in all)
                     {
-                        if (other.isTrigger || other.GetComponentInParent<Rigidbody>(true) == body || Ignores(own, other)) continue;
-                        if ((own.Centre - other.Centre).magnitude > own.Reach + other.Reach) continue;
+                        if (other.isTrigger || bodyOf[other] == body) continue;
+                        if ((own.Centre - other.Centre).magnitude > own.Reach + other.Reach || Ignores(own, other)) continue;
                         if (!own.Touch(other, out Vector3 n, out float depth) || depth <= 0) continue;
                         // Two bodies part sideways, each by half.
-                        if (other.GetComponentInParent<Rigidbody>(true) is Rigidbody pushed && !pushed.isKinematic)
+                        if (bodyOf[other] is Rigidbody pushed && !pushed.isKinematic)
                         {
                             n = new Vector3(n.x, 0, n.z).sqrMagnitude > 1e-6f ? new Vector3(n.x, 0, n.z).normalized : Vector3.right;
                             depth /= 2;
@@ -283,12 +317,12 @@ namespace UnityEngine
             }
 
             var now = new HashSet<(Collider, Collider)>();
-            var moving = all.Where(c => c.GetComponentInParent<Rigidbody>(true) != null).ToList();
-            foreach (Collider a in moving)
+            var centre = all.ToDictionary(c => c, c => (c.Centre, c.Reach));
+            foreach (Collider a in all.Where(c => bodyOf[c] != null))
                 foreach (Collider b in all)
                 {
-                    if (a == b || now.Contains((b, a)) || Ignores(a, b)) continue;
-                    if ((a.Centre - b.Centre).magnitude > a.Reach + b.Reach + 0.02f) continue;
+                    if (a == b || now.Contains((b, a))) continue;
+                    if ((centre[a].Centre - centre[b].Centre).magnitude > centre[a].Reach + centre[b].Reach + 0.02f || Ignores(a, b)) continue;
                     if (a.Touch(b, out _, out _)) now.Add((a, b));
                 }
             foreach (var pair in now) Send(pair.Item1, pair.Item2, touching.Contains(pair) || touching.Contains((pair.Item2, pair.Item1)) ? "Stay" : "Enter");
