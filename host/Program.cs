@@ -44,6 +44,8 @@ public static class Host
     {
         string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (w.Length == 0) return;
+        // Input is read once the scripts of the scene and of what joined have started.
+        Engine.StartPending();
         switch (w[0])
         {
             case "wait":

@@ -113,26 +113,14 @@ namespace UnityEngine.InputSystem
         }
     }
 
-    public class PlayerInputManager : MonoBehaviour, ITicked
+    public class PlayerInputManager : MonoBehaviour
     {
-        [NonSerialized] readonly List<InputDevice> joining = new List<InputDevice>();
         public GameObject playerPrefab;
         public event Action<PlayerInput> onPlayerJoined;
         public event Action<PlayerInput> onPlayerLeft;
 
-
-        // A new device joins at the start of the next frame, as input is read then.
-        internal void Join(InputDevice device) => joining.Add(device);
-
-        void ITicked.Tick(int phase)
-        {
-            if (phase != -1) return;
-            foreach (InputDevice device in joining.ToList()) Add(device);
-            joining.Clear();
-        }
-
-        // A player from the prefab, paired with the device.
-        void Add(InputDevice device)
+        // A new device joins: a player from the prefab, paired with it, with its own copy of the actions.
+        internal void Join(InputDevice device)
         {
             PlayerInput player = Instantiate(playerPrefab).GetComponent<PlayerInput>();
             player.device = device;

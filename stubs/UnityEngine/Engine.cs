@@ -140,7 +140,7 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Running() =>
             behaviours.ToList().Where(b => !b.destroyed && b.enabled && b.awoken && b.gameObject.activeInHierarchy);
 
-        static void StartPending()
+        internal static void StartPending()
         {
             foreach (MonoBehaviour b in Running().Where(b => !b.started))
             {
@@ -150,7 +150,7 @@ namespace UnityEngine
             }
         }
 
-        // The stand-in's own parts that run each frame: input first (-1), animators after Update (0), cameras after LateUpdate (1).
+        // The stand-in's own parts that run each frame: animators after Update (0), cameras after LateUpdate (1).
         static void Tick(int phase)
         {
             foreach (ITicked t in Live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<ITicked>()).ToList()) t.Tick(phase);
@@ -161,7 +161,6 @@ namespace UnityEngine
         {
             Time.Advance(dt);
             StartPending();
-            Tick(-1);
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-6f && Time.timeScale > 0)
             {
                 Time.BeginFixed();
