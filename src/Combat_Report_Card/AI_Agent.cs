@@ -85,6 +85,7 @@ namespace AI
                 agentID = IDcount;
                 ++IDcount;
             }
+            if (debugLogOn && traceLog == null) traceLog = TraceFile.CreateTraceFile("Agents", "AgentTrace.txt");
 
             _goalMap = new Dictionary<GOAL_TYPES, Goal>();
             foreach (Goal goal in _goals)

@@ -30,7 +30,8 @@ namespace UnityEngine.AI
         }
     }
 
-    public class NavMeshAgent : Behaviour
+    // Walks in a straight line toward its destination at its speed, over the walkable area only.
+    public class NavMeshAgent : Behaviour, ITicked
     {
         bool hasDestination;
         public float speed { get; set; } = 3.5f;
@@ -38,7 +39,7 @@ namespace UnityEngine.AI
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
         public Vector3 destination { get; set; }
-        public bool isOnNavMesh => NavMesh.SamplePosition(transform.position, out _, 1, NavMesh.AllAreas);
+        public bool isOnNavMesh => enabled && NavMesh.SamplePosition(transform.position, out _, 1, NavMesh.AllAreas);
         public bool hasPath => hasDestination && isOnNavMesh && NavMesh.SamplePosition(destination, out _, 1, NavMesh.AllAreas);
         public bool SetDestination(Vector3 target)
         {
@@ -46,7 +47,25 @@ namespace UnityEngine.AI
             hasDestination = true;
             return isOnNavMesh;
         }
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; return true; }
+        public bool Warp(Vector3 newPosition)
+        {
+            bool found = NavMesh.SamplePosition(newPosition, out NavMeshHit hit, 1, NavMesh.AllAreas);
+            transform.position = found ? hit.position : newPosition;
+            return found;
+        }
+
+        void ITicked.Tick(int phase)
+        {
+            if (phase != 0 || !isActiveAndEnabled || !updatePosition || isStopped || !hasDestination) return;
+            Vector3 here = transform.position, to = destination - here;
+            to.y = 0;
+            float step = speed * Time.deltaTime;
+            if (to.magnitude < 1e-4f) return;
+            Vector3 next = to.magnitude <= step ? new Vector3(destination.x, here.y, destination.z) : here + to.normalized * step;
+            if (!NavMesh.SamplePosition(next, out NavMeshHit hit, 1, NavMesh.AllAreas)) return;
+            transform.position = hit.position;
+            if (updateRotation) transform.rotation = Quaternion.LookRotation(to);
+        }
     }
 }
 

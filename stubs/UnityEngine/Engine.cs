@@ -138,7 +138,10 @@ namespace UnityEngine
         }
 
         static IEnumerable<MonoBehaviour> Running() =>
-            behaviours.ToList().Where(b => !b.destroyed && b.enabled && b.awoken && b.gameObject.activeInHierarchy);
+            behaviours.ToList().Where(b => !b.destroyed && b.enabled && b.awoken && b.Owner.activeInHierarchy);
+
+        // Only what has started gets the per-frame messages.
+        static IEnumerable<MonoBehaviour> Updating() => Running().Where(b => b.started);
 
         internal static void StartPending()
         {
@@ -164,12 +167,12 @@ namespace UnityEngine
             while (Time.fixedTime + Time.fixedDeltaTime <= Time.time + 1e-6f && Time.timeScale > 0)
             {
                 Time.BeginFixed();
-                foreach (MonoBehaviour b in Running()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "FixedUpdate");
+                foreach (MonoBehaviour b in Updating()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "FixedUpdate");
                 Physics.Step();
                 Time.EndFixed();
             }
             StartPending();
-            foreach (MonoBehaviour b in Running()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "Update");
+            foreach (MonoBehaviour b in Updating()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "Update");
             foreach (Invocation i in invokes.Where(i => i.due <= Time.time).ToList())
             {
                 invokes.Remove(i);
@@ -178,7 +181,7 @@ namespace UnityEngine
             phase = 0;
             foreach (Coroutine co in coroutines.ToList()) if (!co.done && co.Ready()) co.Step();
             Tick(0);
-            foreach (MonoBehaviour b in Running()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "LateUpdate");
+            foreach (MonoBehaviour b in Updating()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "LateUpdate");
             Tick(1);
             phase = 1;
             foreach (Coroutine co in coroutines.ToList()) if (!co.done && co.Ready()) co.Step();

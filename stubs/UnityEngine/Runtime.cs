@@ -50,7 +50,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        internal static event Action quitting;
+        public static event Action quitting;
         public static string dataPath { get; internal set; } = AppContext.BaseDirectory;
         public static void Quit()
         {

@@ -14,12 +14,23 @@ public class TraceFile
 
     public static TraceFile CreateTraceFile(string folderName, string fileName)
     {
-        return null;
+        string folder = Path.Combine("Logs", folderName);
+        Directory.CreateDirectory(folder);
+        TraceFile traceFile = new TraceFile();
+        traceFile.filePath = Path.Combine(folder, fileName);
+        traceFile.stream = new StreamWriter(traceFile.filePath, true) { AutoFlush = true };
+        Application.quitting += traceFile.QuitScript;
+        return traceFile;
     }
 
     public void Log(string message)
     {
-        
+        stringBuilder.AppendLine(message);
+        if (stringBuilder.Length > bufferSize)
+        {
+            stream.Write(stringBuilder.ToString());
+            stringBuilder.Clear();
+        }
     }
 
     private void QuitScript()
