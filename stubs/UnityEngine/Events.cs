@@ -14,6 +14,7 @@ namespace UnityEngine.Events
         public Object target;
         public string methodName;
         public object argument;
+        public Object objectArgument;
         public bool hasArgument;
     }
 
@@ -30,7 +31,7 @@ namespace UnityEngine.Events
         protected void InvokePersistent(object dynamicArg)
         {
             foreach (PersistentCall call in persistentCalls.ToList())
-                if (call.target) Messages.Call(call.target, call.methodName, call.hasArgument ? call.argument : dynamicArg);
+                if (call.target) Messages.Call(call.target, call.methodName, call.hasArgument ? call.objectArgument ?? call.argument : dynamicArg);
         }
     }
 

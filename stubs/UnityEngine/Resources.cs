@@ -28,7 +28,8 @@ namespace UnityEngine
     }
 
     // Reads asset placeholders: a prefab (name, tag, layer, active, transform, components, children) or any
-    // other asset (its type and members). A reference is an asset path, or {"ref": "Child/Path"} inside the prefab.
+    // other asset (its type and members). A reference is an asset path, or {"ref": "Child/Path"} inside the prefab
+    // (with "component" naming the component's type where the field's type does not).
     internal static class Assets
     {
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
@@ -157,6 +158,7 @@ namespace UnityEngine
                 Transform at = prefab.transform.Find(e.GetProperty("ref").GetString());
                 if (e.GetProperty("ref").GetString() == "") at = prefab.transform;
                 if (at == null) throw new InvalidDataException("No object " + e.GetProperty("ref").GetString() + " in " + prefab.name);
+                if (e.TryGetProperty("component", out JsonElement component)) t = FindType(component.GetString());
                 return t == typeof(GameObject) ? at.gameObject : (object)at.gameObject.GetComponent(t);
             }
             if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
