@@ -42,6 +42,9 @@ namespace Cinemachine
 
         public T GetCinemachineComponent<T>() where T : CinemachineComponentBase => GetComponent<T>();
 
+        // It takes its pose when it starts and after each LateUpdate.
+        void Start() => ((ITicked)this).Tick(1);
+
         void ITicked.Tick(int phase)
         {
             if (phase != 1 || !isActiveAndEnabled || Follow == null) return;
