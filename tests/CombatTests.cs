@@ -225,6 +225,7 @@ public class CombatTests
     public void TheCheatMenuSpawnsTheChosenAbilitysCapsuleAtThePlayer()
     {
         Ready();
+        Play.Lines("key Alpha0 down", "key P down", "wait 0.1", "key P up", "key Alpha0 up");
         Play.Lines("1 Pause", "wait 0.1", "1 Navigate 0 -1", "1 Navigate 0 -1", "1 Submit", "wait 0.1");
         Assert.True(Play.Active("UIManager/CheatMenu"));
         Play.Lines("1 Navigate 0 -1", "1 Submit", "wait 0.1");

@@ -52,7 +52,9 @@ namespace Cinemachine
             float fov = main ? main.fieldOfView : 60;
             float spread = Follow.GetComponent<CinemachineTargetGroup>()?.Spread ?? 0;
             float max = GetComponent<CinemachineFramingTransposer>()?.m_MaximumDistance ?? float.MaxValue;
-            float distance = Mathf.Min(Mathf.Max(MinimumDistance, spread / Mathf.Tan(fov * Mathf.Deg2Rad / 2)), max);
+            float needed = Mathf.Max(MinimumDistance, spread / Mathf.Tan(fov * Mathf.Deg2Rad / 2));
+            // At the cap it stays a hair beyond it, so that the distance measured back is not short of it.
+            float distance = needed < max ? needed : max * 1.0001f;
             transform.position = Follow.position - transform.forward * distance;
             PreviousStateIsValid = true;
             if (main) main.transform.SetPositionAndRotation(transform.position, transform.rotation);

@@ -217,6 +217,9 @@ namespace UnityEngine
             MethodInfo m = Find(target.GetType(), name);
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();
+            // A number is passed to a parameter of another numeric type as converted.
+            if (ps.Length == 1 && arg is IConvertible && ps[0].ParameterType.IsPrimitive && !ps[0].ParameterType.IsInstanceOfType(arg))
+                arg = Convert.ChangeType(arg, ps[0].ParameterType);
             if (ps.Length == 1 && arg != null && !ps[0].ParameterType.IsInstanceOfType(arg)) return false;
             Invoke(target, m, ps.Length == 0 ? null : new[] { arg ?? Default(ps[0].ParameterType) });
             return true;

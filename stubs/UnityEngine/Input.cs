@@ -13,16 +13,17 @@ namespace UnityEngine
     public static class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        static readonly Dictionary<KeyCode, int> pressedFrame = new Dictionary<KeyCode, int>();
+        static readonly Dictionary<KeyCode, int> pressedFrame = new Dictionary<KeyCode, int>(), releasedFrame = new Dictionary<KeyCode, int>();
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
+        public static bool GetKey(KeyCode key) => held.Contains(key) || releasedFrame.TryGetValue(key, out int f) && f == Time.frameCount;
         public static bool GetKeyDown(KeyCode key) => pressedFrame.TryGetValue(key, out int f) && f == Time.frameCount;
 
-        // A key goes down or up; a key that goes down counts as pressed in the next frame.
+        // A key that goes down counts as pressed in the next frame; one let go before that frame is still held in it.
         internal static void SetKey(KeyCode key, bool down)
         {
             if (down && held.Add(key)) pressedFrame[key] = Time.frameCount + 1;
-            if (!down) held.Remove(key);
+            if (down || !held.Remove(key)) return;
+            if (pressedFrame.TryGetValue(key, out int f) && f > Time.frameCount) releasedFrame[key] = f;
         }
     }
 

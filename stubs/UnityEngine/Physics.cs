@@ -231,9 +231,7 @@ namespace UnityEngine
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        static readonly HashSet<(int, int)> ignored = new HashSet<(int, int)>();
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignored.Contains((Math.Min(layer1, layer2), Math.Max(layer1, layer2)));
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => Tags.Ignored(layer1, layer2);
 
         static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q) =>
             Engine.Colliders.Where(c => !c.destroyed && c.enabled && (mask & 1 << c.Owner.layer) != 0 && !(c.isTrigger && q == QueryTriggerInteraction.Ignore) && c.Owner.activeInHierarchy);

@@ -51,7 +51,15 @@ namespace UnityEngine
     public static class Application
     {
         public static event Action quitting;
-        public static string dataPath { get; internal set; } = AppContext.BaseDirectory;
+        // The build output stands for the project's Assets folder; where it is, is printed when it is asked for.
+        public static string dataPath
+        {
+            get
+            {
+                Console.WriteLine("Application.dataPath " + AppContext.BaseDirectory);
+                return AppContext.BaseDirectory.TrimEnd('/', '\\');
+            }
+        }
         public static void Quit()
         {
             Console.WriteLine("Application.Quit");

@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         static HashSet<string> tags;
         static Dictionary<int, string> layers;
+        static HashSet<(int, int)> ignored;
 
         static void Read()
         {
@@ -18,12 +19,21 @@ namespace UnityEngine
             using var doc = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ProjectSettings", "TagManager.json")));
             tags = doc.RootElement.GetProperty("tags").EnumerateArray().Select(e => e.GetString()).ToHashSet();
             layers = doc.RootElement.GetProperty("layers").EnumerateObject().ToDictionary(p => int.Parse(p.Name), p => p.Value.GetString());
+            ignored = doc.RootElement.GetProperty("ignoredLayerCollisions").EnumerateArray()
+                .Select(pair => pair.EnumerateArray().Select(n => Layer(n.GetString())).OrderBy(l => l).ToArray()).Select(l => (l[0], l[1])).ToHashSet();
         }
 
         internal static void Check(string tag)
         {
             Read();
             if (!tags.Contains(tag)) throw new InvalidOperationException("Tag: " + tag + " is not defined.");
+        }
+
+        // The pairs of layers whose colliders pass through each other.
+        internal static bool Ignored(int a, int b)
+        {
+            Read();
+            return ignored.Contains((Math.Min(a, b), Math.Max(a, b)));
         }
 
         internal static int Layer(string name)

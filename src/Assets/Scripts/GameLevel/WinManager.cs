@@ -52,6 +52,7 @@ public class WinManager : MenuParent
         pauseManager.contextFix.resumeButton = pauseManager.winResume;
 	    playermanager.GetComponent<PlayerHandler>().SetPlayersMenuInput();
 		pauseManager.SetFirstPlayerControlsUI();
+        PartyInfo.instance.OutputTelemetry();
     }
     public override void OnEnable()
     {
@@ -137,7 +138,7 @@ public class WinManager : MenuParent
 			}
         }
 
-        scoreTickSoundInterval = (int)((float)maxscore * ((1.0f / 10.0f) * scoreTickSoundInterval));
+        scoreTickSoundInterval = (int)((float)maxscore * (1.0f / 10.0f));
 
         for (int i = 0; i < playerScores.Count; i++)
 		{

@@ -24,6 +24,7 @@ public class LoseManager: MenuParent
         audioSource = parentCanvas.GetComponent<AudioSource>();
 		MusicController.Instance.SetGameState(MusicController.GameStates.GameOver);
         parentCanvas.GetComponent<PauseManager>().SetFirstPlayerControlsUI();
+        PartyInfo.instance.OutputTelemetry();
     }
 
     void Start()
