@@ -159,7 +159,7 @@ namespace UnityEngine
                 if (e.GetProperty("ref").GetString() == "") at = prefab.transform;
                 if (at == null) throw new InvalidDataException("No object " + e.GetProperty("ref").GetString() + " in " + prefab.name);
                 if (e.TryGetProperty("component", out JsonElement component)) t = FindType(component.GetString());
-                return t == typeof(GameObject) ? at.gameObject : (object)at.gameObject.GetComponent(t);
+                return t == typeof(GameObject) || t == typeof(Object) ? at.gameObject : (object)at.gameObject.GetComponent(t);
             }
             if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
             {
