@@ -310,6 +310,8 @@ namespace UnityEngine
                         body.transform.position += n * depth;
                         float into = Vector3.Dot(v, n);
                         if (into < 0) v -= n * into;
+                        // A body moving into another one hands it its speed along the contact.
+                        if (into < 0 && bodyOf[other] is Rigidbody moved && !moved.isKinematic) moved.velocity += n * into;
                     }
                 body.velocity = v;
             }
@@ -343,7 +345,8 @@ namespace UnityEngine
                 if (body != null && body.gameObject != self.gameObject) targets.Add(body.gameObject);
                 foreach (GameObject go in targets)
                     foreach (MonoBehaviour m in go.components.OfType<MonoBehaviour>().ToList())
-                        if (!m.destroyed && m.isActiveAndEnabled) Messages.Call(m, (trigger ? "OnTrigger" : "OnCollision") + phase, arg);
+                        // As in Unity, disabled scripts get these messages too.
+                        if (!m.destroyed && m.Owner.activeInHierarchy) Messages.Call(m, (trigger ? "OnTrigger" : "OnCollision") + phase, arg);
             }
         }
     }
