@@ -34,17 +34,17 @@ namespace UnityEngine.AI
     public class NavMeshAgent : Behaviour, ITicked
     {
         bool hasDestination;
+        Vector3 target;
         public float speed { get; set; } = 3.5f;
         public bool isStopped { get; set; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public Vector3 destination { get; set; }
+        public Vector3 destination { get => target; set { target = value; hasDestination = true; } }
         public bool isOnNavMesh => enabled && NavMesh.SamplePosition(transform.position, out _, 1, NavMesh.AllAreas);
         public bool hasPath => hasDestination && isOnNavMesh && NavMesh.SamplePosition(destination, out _, 1, NavMesh.AllAreas);
         public bool SetDestination(Vector3 target)
         {
             destination = target;
-            hasDestination = true;
             return isOnNavMesh;
         }
         public bool Warp(Vector3 newPosition)

@@ -57,10 +57,17 @@ namespace UnityEngine
         void Enter(RuntimeAnimatorController.State state)
         {
             var info = new AnimatorStateInfo { state = state.name };
-            if (current != null) foreach (StateMachineBehaviour b in Behaviours(current)) b.OnStateExit(this, info, 0);
+            if (current != null) foreach (StateMachineBehaviour b in Behaviours(current)) Run(() => b.OnStateExit(this, info, 0));
             current = state;
             timeInState = 0;
-            foreach (StateMachineBehaviour b in Behaviours(state)) b.OnStateEnter(this, info, 0);
+            foreach (StateMachineBehaviour b in Behaviours(state)) Run(() => b.OnStateEnter(this, info, 0));
+        }
+
+        // What a behaviour throws is logged and the animator goes on, as in Unity.
+        static void Run(Action call)
+        {
+            try { call(); }
+            catch (Exception e) { Debug.LogError(e.GetType().Name + ": " + e.Message + " in a StateMachineBehaviour"); }
         }
 
         StateMachineBehaviour[] Behaviours(RuntimeAnimatorController.State state)

@@ -130,9 +130,10 @@ namespace UnityEngine
             AkSoundEngine.Reset();
         }
 
-        // Tears down everything but what survives scene loads.
+        // Tears down everything but what survives scene loads, and the scene's nav mesh.
         internal static void Unload()
         {
+            UnityEngine.AI.NavMesh.areas.Clear();
             foreach (GameObject go in Live.Where(g => g.T.parent == null && !g.dontDestroy).ToList()) DestroyNow(go);
             destroyQueue.RemoveAll(d => d.obj.destroyed);
         }
@@ -187,12 +188,12 @@ namespace UnityEngine
             foreach (Coroutine co in coroutines.ToList()) if (!co.done && co.Ready()) co.Step();
             phase = 0;
             coroutines.RemoveAll(co => co.done);
+            SceneManager.LoadPending();
             foreach (var d in destroyQueue.Where(d => d.due <= Time.time + 1e-6f).ToList())
             {
                 destroyQueue.Remove(d);
                 DestroyNow(d.obj);
             }
-            SceneManager.LoadPending();
         }
     }
 

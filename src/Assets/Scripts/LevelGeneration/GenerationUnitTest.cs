@@ -33,6 +33,7 @@ public class GenerationUnitTest : MonoBehaviour
             return;
         }
 
+        if (finalGeneration) { Destroy(gameObject); return; }
         if (dataStream == null)
         {
             dataStream = new StreamWriter("Logs/Levels/LevelGenUnitTest" + System.DateTime.Now.ToString("_yyyy-MM-dd_HH-mm-ss-fff") + ".csv", true);

@@ -1,0 +1,110 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class SandboxTests
+{
+    static GameObject Area(string path) => GameObject.Find("SandboxArea/" + path);
+
+    [Fact]
+    public void TheOldControllerMovesFacesItsMoveDashesAndLosesWithItsJingle()
+    {
+        Play.Scene("Sandbox", "wait 0.5", "1 Move 1 0", "wait 1", "1 Move 0 0", "wait 0.5");
+        Transform old = Area("OldPlayer").transform;
+        Assert.True(old.position.x > -8);
+        Assert.Equal(90, old.eulerAngles.y, 1);
+        float x = old.position.x;
+        Play.Lines("wait 1", "1 Dash", "wait 0.5");
+        Assert.True(old.position.x - x > 2);
+        Assert.Contains("Play_Fireball on AbilitySlot1", Play.Lines("1 UseAbility_Basic", "wait 0.1", "1 UseAbility_Basic up", "wait 0.1"));
+        string lost = Play.Output(() => old.GetComponent<EntityStats>().TakeDamage(500, true, Vector3.zero, 0, Element.none, null)) + Play.Lines("wait 1.5");
+        Assert.Contains("AudioSource.Play LoseJingle on BackgroundMusic", lost);
+        Assert.True(Play.Active("SandboxArea/OldLose"));
+        Assert.Equal(0, Time.timeScale);
+    }
+
+    [Theory]
+    [InlineData("TwinTick", 0)]
+    [InlineData("Move", 90)]
+    public void TheOldControllerFacesTheWayItsAimModeSays(string mode, float facing)
+    {
+        Play.Scene("Sandbox");
+        Play.Set(Area("OldPlayer").GetComponent<OldPlayerController>(), "aimMode", System.Enum.Parse(typeof(OldPlayerController).GetNestedType("AimModes", System.Reflection.BindingFlags.NonPublic), mode));
+        Play.Lines("wait 0.2", "1 Look 0 1", "1 Move 1 0", "wait 0.3");
+        Assert.Equal(facing, Area("OldPlayer").transform.eulerAngles.y, 1);
+    }
+
+    [Fact]
+    public void HoldingToAimSlowsTheOldController()
+    {
+        Play.Scene("Sandbox");
+        Play.Set(Area("OldPlayer").GetComponent<OldPlayerController>(), "aimMode", System.Enum.Parse(typeof(OldPlayerController).GetNestedType("AimModes", System.Reflection.BindingFlags.NonPublic), "HoldToAim"));
+        Play.Lines("wait 0.2", "1 UseAbility_Basic", "1 Move 1 0", "wait 0.5");
+        Assert.Equal(5, Area("OldPlayer").GetComponent<Rigidbody>().velocity.magnitude, 1);
+    }
+
+    [Fact]
+    public void TheTestControllerMovesByMessagesUsesItsSlotsInteractsAndPauses()
+    {
+        Play.Scene("Sandbox", "wait 0.5");
+        Transform test = Area("TestPlayer").transform;
+        Play.Lines("1 Move 0 1", "wait 0.5", "1 Move 0 0");
+        Assert.True(test.position.z > 1);
+        string used = Play.Lines("place SandboxArea/TestPlayer 11 39 0", "1 UseAbility_Basic", "1 UseInteract");
+        Assert.Contains("Hit : Interactable", used);
+        Assert.Contains("Play_Interact on Interactable", used);
+        Assert.Contains("Play_Test_Bullet", Play.Lines("1 UseAbility_Special1", "wait 0.1"));
+        Play.Lines("1 Pause", "wait 0.1");
+        Assert.True(Play.Active("SandboxArea/TestPause"));
+        Assert.Equal(0, Time.timeScale);
+        Time.timeScale = 1;
+        Assert.Contains("Loading scene Sandbox", Play.Lines("1 Reset", "wait 0.1"));
+    }
+
+    [Fact]
+    public void TheTestEnemyWalksToItsGoalAndTheObstaclesComeAfterThreeSeconds()
+    {
+        Play.Scene("Sandbox", "wait 2.5");
+        Assert.Null(GameObject.Find("Obstacle(Clone)"));
+        Play.Lines("wait 0.6");
+        Assert.NotNull(GameObject.Find("Obstacle(Clone)"));
+        Play.Lines("wait 2");
+        Assert.Equal(Area("Goal").transform.position, Area("TestEnemy").transform.position);
+    }
+
+    [Fact]
+    public void KeysCycleTheCatsEyesAndHatsAndTheSignsPulse()
+    {
+        Play.Scene("Sandbox", "wait 0.1", "key RightArrow down", "key RightArrow up", "key UpArrow down", "key UpArrow up", "wait 0.1");
+        Assert.Equal("cat_02_eyes", Area("Cat/Head").GetComponent<Renderer>().sharedMaterials[0].name);
+        Assert.False(Play.Active("SandboxArea/Cat/Hat1"));
+        Assert.True(Play.Active("SandboxArea/Cat/Hat2"));
+        float scale = Area("Pulse").transform.localScale.x, alpha = Area("Sign/Fading").GetComponent<UnityEngine.UI.Image>().color.a;
+        Play.Lines("wait 0.5");
+        Assert.NotEqual(scale, Area("Pulse").transform.localScale.x);
+        Assert.NotEqual(alpha, Area("Sign/Fading").GetComponent<UnityEngine.UI.Image>().color.a);
+    }
+
+    [Fact]
+    public void StandingOnTheSpikesHurtsOncePerInvulnerability()
+    {
+        Play.Scene("Sandbox", "wait 0.1", "place SandboxArea/OldPlayer -4 39 -3", "wait 0.3");
+        var stats = Area("OldPlayer").GetComponent<EntityStats>();
+        Assert.Equal(90, stats.GetHealth());
+        Play.Lines("wait 1.1");
+        Assert.Equal(80, stats.GetHealth());
+    }
+
+    [Fact]
+    public void TheGenerationTestWritesARowPerMapSizeAndCloses()
+    {
+        var before = Directory.Exists("Logs/Levels") ? Directory.GetFiles("Logs/Levels").Length : 0;
+        string run = Play.Scene("LevelGenTest", "wait 8");
+        Assert.Contains("GENERATION UNIT TESTS COMPLETED", run);
+        Assert.Equal(before + 1, Directory.GetFiles("Logs/Levels").Length);
+        string[] rows = File.ReadAllLines(Directory.GetFiles("Logs/Levels").OrderBy(File.GetLastWriteTime).Last());
+        Assert.StartsWith("Map X Size", rows[0]);
+        Assert.Equal(7 * 10, rows.Skip(1).Select(r => string.Join(",", r.Split(',').Take(2))).Distinct().Count());
+    }
+}
