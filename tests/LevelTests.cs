@@ -42,7 +42,7 @@ public class LevelTests
         Play.Lines("wait 0.05");
         TileData[] tiles = Tiles();
         TileData At(int x, int z) => tiles.FirstOrDefault(t => t.tilePos == new Vector2Int(x, z));
-        var offsets = new Dictionary<Dir, Vector2Int> { [Dir.DIR_NORTH] = Vector2Int.up, [Dir.DIR_EAST] = Vector2Int.right, [Dir.DIR_SOUTH] = Vector2Int.down, [Dir.DIR_WEST] = Vector2Int.left };
+        var offsets = new Dictionary<Dir, Vector2Int> { [Dir.DIR_NORTH] = new Vector2Int(0, 1), [Dir.DIR_EAST] = new Vector2Int(1, 0), [Dir.DIR_SOUTH] = new Vector2Int(0, -1), [Dir.DIR_WEST] = new Vector2Int(-1, 0) };
         var reached = new HashSet<TileData> { At(3, 0) };
         var queue = new Queue<TileData>(reached);
         while (queue.Count > 0)

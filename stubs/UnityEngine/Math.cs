@@ -18,16 +18,16 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1, 1, 1);
         public static Vector3 up => new Vector3(0, 1, 0);
         public static Vector3 left => new Vector3(-1, 0, 0);
-        public static Vector3 back => new Vector3(0, 0, -1);
+        internal static Vector3 back => new Vector3(0, 0, -1);
         public static Vector3 right => new Vector3(1, 0, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
-        public float sqrMagnitude => x * x + y * y + z * z;
+        internal float sqrMagnitude => x * x + y * y + z * z;
         public float magnitude => MathF.Sqrt(sqrMagnitude);
         public Vector3 normalized => Normalize(this);
         public void Normalize() { this = Normalize(this); }
         public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > 1e-5f ? v / m : zero; }
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
-        public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+        internal static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+        internal static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static float Angle(Vector3 a, Vector3 b)
         {
@@ -40,7 +40,7 @@ namespace UnityEngine
             Vector3 d = to - from; float m = d.magnitude;
             return m <= maxDelta || m == 0 ? to : from + d / m * maxDelta;
         }
-        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -63,7 +63,7 @@ namespace UnityEngine
         public float x, y;
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
-        public float sqrMagnitude => x * x + y * y;
+        internal float sqrMagnitude => x * x + y * y;
         public float magnitude => MathF.Sqrt(sqrMagnitude);
         public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
@@ -86,10 +86,6 @@ namespace UnityEngine
         public int x, y;
         public Vector2Int(int x, int y) { this.x = x; this.y = y; }
         public static Vector2Int zero => new Vector2Int(0, 0);
-        public static Vector2Int up => new Vector2Int(0, 1);
-        public static Vector2Int down => new Vector2Int(0, -1);
-        public static Vector2Int left => new Vector2Int(-1, 0);
-        public static Vector2Int right => new Vector2Int(1, 0);
         public static Vector2Int operator +(Vector2Int a, Vector2Int b) => new Vector2Int(a.x + b.x, a.y + b.y);
         public static Vector2Int operator -(Vector2Int a, Vector2Int b) => new Vector2Int(a.x - b.x, a.y - b.y);
         public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
@@ -148,7 +144,7 @@ namespace UnityEngine
             else { float s = MathF.Sqrt(1 + m22 - m00 - m11) * 2; q = new Quaternion((m02 + m20) / s, (m12 + m21) / s, 0.25f * s, (m10 - m01) / s); }
             return q;
         }
-        public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+        internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
         public static float Angle(Quaternion a, Quaternion b)
         {
             float d = MathF.Abs(a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w);
@@ -222,15 +218,15 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = MathF.PI;
-        public const float Deg2Rad = MathF.PI / 180f;
-        public const float Rad2Deg = 180f / MathF.PI;
-        public const float Infinity = float.PositiveInfinity;
+        internal const float PI = MathF.PI;
+        internal const float Deg2Rad = MathF.PI / 180f;
+        internal const float Rad2Deg = 180f / MathF.PI;
+        internal const float Infinity = float.PositiveInfinity;
         public static float Abs(float f) => MathF.Abs(f);
         public static float Sqrt(float f) => MathF.Sqrt(f);
-        public static float Sin(float f) => MathF.Sin(f);
-        public static float Cos(float f) => MathF.Cos(f);
-        public static float Tan(float f) => MathF.Tan(f);
+        internal static float Sin(float f) => MathF.Sin(f);
+        internal static float Cos(float f) => MathF.Cos(f);
+        internal static float Tan(float f) => MathF.Tan(f);
         public static float Log(float f) => MathF.Log(f);
         public static float Log(float f, float p) => MathF.Log(f, p);
         public static float Min(float a, float b) => a < b ? a : b;
@@ -239,10 +235,10 @@ namespace UnityEngine
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
-        public static float Clamp01(float v) => Clamp(v, 0, 1);
+        internal static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float SmoothStep(float from, float to, float t) { t = Clamp01(t); t = -2f * t * t * t + 3f * t * t; return to * t + from * (1f - t); }
-        public static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0, length);
+        internal static float Repeat(float t, float length) => Clamp(t - MathF.Floor(t / length) * length, 0, length);
         public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - MathF.Abs(t - length); }
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
     }

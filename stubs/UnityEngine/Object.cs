@@ -210,7 +210,7 @@ namespace UnityEngine
                     Messages.Call(mb, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => enabledFlag && gameObject.activeInHierarchy;
+        internal bool isActiveAndEnabled => enabledFlag && gameObject.activeInHierarchy;
         internal void SetEnabledQuiet(bool value) { enabledFlag = value; }
     }
 
@@ -233,8 +233,8 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
+        internal static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+        internal static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
             Serializer.ApplyDefaults(so);

@@ -229,8 +229,8 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~(1 << 2);
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        internal const int DefaultRaycastLayers = ~(1 << 2);
+        internal static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool GetIgnoreLayerCollision(int layer1, int layer2) => Tags.Ignored(layer1, layer2);
 
         static IEnumerable<Collider> Colliders(int mask, QueryTriggerInteraction q) =>

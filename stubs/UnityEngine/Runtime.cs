@@ -8,13 +8,13 @@ namespace UnityEngine
         static float frameDelta;
         static bool inFixed;
         public static float time { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float fixedTime { get; private set; }
+        internal static float unscaledTime { get; private set; }
+        internal static float fixedTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float deltaTime => inFixed ? fixedDeltaTime : frameDelta;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {

@@ -17,7 +17,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-        public Transform root => parentT == null ? this : parentT.root;
+        internal Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
@@ -72,13 +72,13 @@ namespace UnityEngine
         public Vector3 up => rotation * Vector3.up;
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 local = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        internal Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
         {
