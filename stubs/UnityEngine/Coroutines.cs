@@ -33,10 +33,7 @@ namespace UnityEngine
         {
             this.owner = owner;
             stack.Push(routine);
-            Root = routine;
         }
-
-        internal IEnumerator Root { get; }
 
         internal bool Ready()
         {

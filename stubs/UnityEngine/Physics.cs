@@ -221,9 +221,8 @@ namespace UnityEngine
 
     public class Collision
     {
-        public Collider collider { get; internal set; }
+        internal Collider collider { get; set; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
         public ContactPoint[] contacts { get; internal set; }
     }
 

@@ -78,7 +78,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
         }
-        internal Vector3 TransformDirection(Vector3 d) => rotation * d;
 
         public void Rotate(Vector3 euler, Space relativeTo = Space.Self)
         {
