@@ -40,6 +40,7 @@ public class AiRulesTests
 
         SmartObject seen = Smart(ActionPoolTypes.AP_WHILE_SEEN);
         Assert.True(ActionManager.instance.SubscribeSmartObjectPool(early, seen, ActionPoolTypes.AP_WHILE_SEEN));
+        ActionManager.instance.SubscribeSmartObjectPool(early, seen, ActionPoolTypes.AP_WHILE_SEEN);
         Assert.False(ActionManager.instance.SubscribeSmartObjectPool(early, seen, ActionPoolTypes.AP_WHILE_WITHIN_3_UNITS));
         Assert.Equal(2, Investigations(early));
         Assert.True(ActionManager.instance.UnsubscribeSmartObjectPool(early, seen, ActionPoolTypes.AP_WHILE_SEEN));

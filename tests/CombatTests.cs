@@ -17,7 +17,7 @@ public class CombatTests
     static GameObject Spawn(string prefab, Vector3 at) => Object.Instantiate(Resources.Load<GameObject>(prefab), at, Quaternion.identity);
 
     [Fact]
-    public void HoldingAimsAndReleasingFiresThenTheSlotCoolsDownOnTheHud()
+    public void HoldingAimsAndReleasingFiresThenTheSlotCoolsDownOnTheHudAndTheBoltHurtsAnEnemyThatSpitsBack()
     {
         Ready();
         Play.Lines("1 UseAbility_Basic", "wait 0.3");
@@ -27,13 +27,18 @@ public class CombatTests
         Assert.Single(Bullets);
         Assert.True(Bullets[0].transform.position.z > Player.transform.position.z);
         Assert.False(Slot(1).IsReady());
+        var enemy = Spawn("Prefabs/Enemies/Ranged", Player.transform.position + new Vector3(0, 0, 9)).GetComponent<NPC.EnemyStats>();
         Image icon = GameObject.Find("UIManager/HUD/PlayerPanel1/HUD/Ability1").GetComponent<Image>();
-        Play.Lines("wait 0.3");
+        string hit = Play.Lines("wait 0.3");
         float early = icon.fillAmount;
-        Play.Lines("wait 0.3");
+        hit += Play.Lines("wait 0.3");
         Assert.True(icon.fillAmount > early);
-        Play.Lines("wait 0.5");
+        hit += Play.Lines("wait 0.5");
         Assert.True(Slot(1).IsReady());
+        Assert.Contains("Play_Enemy_Damage on Ranged(Clone)", hit);
+        Assert.True(enemy.GetHealth() < 20);
+        Assert.Contains("Play_Spit_Bullet", hit + Play.Lines("wait 3"));
+        Assert.True(Player.GetComponent<PlayerStats>().GetHealth() < 100);
     }
 
     [Fact]

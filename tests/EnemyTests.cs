@@ -46,14 +46,17 @@ public class EnemyTests
         stats.TakeDamage(10, true, Vector3.zero, 0, Element.none, Player);
         Assert.Equal(2f / 3, enemy.transform.Find("Canvas/HealthBar").GetComponent<Image>().fillAmount, 3);
         Play.Lines("wait 0.5");
+        Assert.Contains(enemy, EnemyInfo.GetAggroedEnemiesObjs());
         Assert.True(enemy.transform.Find("Canvas/HealthBarSlow").GetComponent<Image>().fillAmount < 1);
         stats.TakeDamage(20, true, Vector3.zero, 0, Element.fire, Player);
         Assert.True(stats.GetIsDead());
         Assert.Equal(1, PartyInfo.instance.GetPlayerInfoByObject(Player).infoDict["Enemies Killed"]);
         Assert.Equal("Death", enemy.transform.Find("Expression/Telegraph").GetComponent<Image>().sprite.name);
         Assert.NotNull(Object.FindObjectOfType<Sparkles>());
-        Play.Lines("wait 1");
+        string gone = Play.Lines("wait 1");
         Assert.False(enemy);
+        Assert.Contains("CombatState Nombat", gone);
+        Assert.DoesNotContain("Error:", gone + Play.Lines("wait 0.5"));
     }
 
     [Fact]
@@ -115,11 +118,13 @@ public class EnemyTests
         string phases = Play.Output(() => boss.TakeDamage(60, true, Vector3.zero, 0, Element.none, Player)) + Play.Lines("wait 1.5");
         Assert.Contains("Wwise SetState BossPhase Phase2", phases);
         Assert.Equal(2, BossStats.GetBossPhase());
+        Assert.Equal(0.6f, room.Find("BossHealthbar/Fill").GetComponent<Image>().fillAmount, 3);
         Assert.True(Vector3.Distance(boss.transform.position, before) > 4);
         phases = Play.Output(() => boss.TakeDamage(50, true, Vector3.zero, 0, Element.none, Player)) + Play.Lines("wait 1.5");
         Assert.Contains("Wwise SetState BossPhase Phase3", phases);
         Play.Output(() => boss.TakeDamage(50, true, Vector3.zero, 0, Element.none, Player));
         Play.Lines("wait 1.5");
+        Assert.Equal(0, room.Find("BossHealthbar/Fill").GetComponent<Image>().fillAmount);
         Assert.Contains(PartyInfo.instance.outputEvents, e => e.StartsWith("Boss Defeated!"));
         Assert.True(room.Find("Bridge").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Open"));
         Assert.False(boss);

@@ -80,7 +80,13 @@ public class MenuTests
     [Fact]
     public void MusicTurnsToCombatPastTheAggroThresholdAndBackWhenNoneAreLeft()
     {
-        Play.Scene("MainMenu", "wait 0.1");
+        Play.Scene("Level", "join", "wait 1");
+        Object.Instantiate(Resources.Load<GameObject>("Prefabs/Enemies/Melee"), GameObject.Find("Player1").transform.position + new Vector3(0, 0, 10), Quaternion.Euler(0, 180, 0));
+        Assert.Contains("CombatState Combat", Play.Lines("wait 2"));
+        string menu = Play.Lines("1 Pause", "wait 0.1", "1 Pause up", "1 Navigate 0 -1", "1 Submit", "wait 0.1", "1 Submit", "wait 0.1");
+        Assert.Contains("Loading scene MainMenu", menu);
+        Assert.EndsWith("Nombat", menu.Split('\n').Last(l => l.Contains("CombatState")).Trim());
+        Assert.Equal(0, EnemyInfo.GetAggroedEnemies());
         MusicController.Instance.SetCombatThreshold(1);
         EnemyInfo.ChangeAggroedEnemies(1);
         Assert.DoesNotContain("CombatState Combat", Play.Lines("wait 0.1"));

@@ -158,8 +158,10 @@ public class RunTests
         Play.Lines("key Alpha9 down", "wait 0.1", "key Alpha9 up");
         Assert.NotEqual(900, Player(1).transform.position.z);
         Play.Lines("key Alpha0 down", "key P down", "key P up", "key Alpha0 up", "key Alpha9 down", "wait 0.2", "key Alpha9 up");
-        Assert.Equal(new Vector3(150, 38.6f, 900), Player(1).transform.position - new Vector3(0, Player(1).transform.position.y - 38.6f, 0));
-        Assert.Equal(910, Player(2).transform.position.z, 1);
+        Vector3 boss = Object.FindObjectsOfType<RoomData>().Single(r => r.isBossRoom).transform.position;
+        Assert.Equal(new Vector3(boss.x, 38.6f, boss.z - 15), Player(1).transform.position - new Vector3(0, Player(1).transform.position.y - 38.6f, 0));
+        Assert.Equal(boss.z - 5, Player(2).transform.position.z, 1);
+        Assert.DoesNotContain("Play_Water_Splash", Play.Lines("wait 1"));
         Assert.True(Play.Active("UIManager/PauseMenu/Cheats") || !Play.Active("UIManager/PauseMenu"));
 
         Transform first = Object.FindObjectsOfType<IslandAttributor>().OrderBy(i => i.transform.position.z).ElementAt(1).transform;

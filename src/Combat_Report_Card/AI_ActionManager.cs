@@ -151,7 +151,7 @@ namespace AI
                 return false;
             }
 
-            if(smartObjects[obj].ContainsKey(type))
+            if(smartObjects[obj].ContainsKey(type) && !agentActions[agent].Contains(smartObjects[obj][type]))
             {
                 agentActions[agent].Add(smartObjects[obj][type]);
                 return true;

@@ -19,6 +19,14 @@ namespace NPC
         {
             base.Start();
             currentBoss = this;
+
+            // The boss room's bar stands for the boss's own.
+            BossHealthbarData roomBar = FindObjectOfType<BossHealthbarData>();
+            if (roomBar != null)
+            {
+                healthbar = roomBar.healthbarFill;
+                healthbarSlow = roomBar.healthbarFillSlow;
+            }
         }
 
         public override float TakeDamage(float damageAmount, bool ignoreInvulnerabilty, Vector3 knockback, float hitStun, Element elementType, GameObject damageSource)

@@ -36,6 +36,16 @@ namespace NPC
             Destroy(gameObject);
         }
 
+        // An enemy that goes with its scene drops its aggro too.
+        private void OnDestroy()
+        {
+            if (_isAggroed)
+            {
+                EnemyInfo.ChangeAggroedEnemies(-1);
+                EnemyInfo.RemoveAggroedEnemy(gameObject);
+            }
+        }
+
         public void StartSpawnAnimation() {
 
             if (status != null)

@@ -10,7 +10,9 @@ public class EnemyCubeDeathEvent : StateMachineBehaviour
         GameObject parent = animator.gameObject;
         if (parent != null)
         {
-            Destroy(parent);
+            // An enemy goes through NPCBase.Destroy so that its aggro is removed.
+            NPC.NPCBase npc = parent.GetComponent<NPC.NPCBase>();
+            if (npc != null) npc.Destroy(); else Destroy(parent);
         }
     }
 }

@@ -60,7 +60,14 @@ public class CheatsScript : MonoBehaviour
 
     void TeleportToBoss()
     {
-        Vector3 pos = new Vector3(150, 38.6f, 900f);
+        // The generated level's boss room; the party lines up on its floor from the south.
+        RoomData bossRoom = FindObjectsOfType<RoomData>().FirstOrDefault(room => room.isBossRoom);
+        if (bossRoom == null)
+        {
+            return;
+        }
+        Vector3 pos = bossRoom.transform.position - Vector3.forward * 15;
+        pos.y = 38.6f;
 
         List<PlayerInput> players = playerHandler.GetPlayers();
 
