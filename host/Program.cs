@@ -20,7 +20,14 @@ public static class Host
         string scene = args.Where((a, i) => !a.StartsWith("--") && (seedAt < 0 || i != seedAt + 1)).FirstOrDefault() ?? "SplashScreen";
         Start(scene, seed);
         string line;
-        while (!quit && (line = Console.ReadLine()) != null && line.Trim() != "quit") Run(line);
+        while (!quit && (line = Console.ReadLine()) != null)
+        {
+            // A line that cannot be carried out is reported, and the next one read.
+            try { Run(line); }
+            catch (Exception e) { Console.WriteLine("Cannot run '" + line + "': " + e.Message); }
+        }
+        // The end of input closes the game as `quit` does.
+        if (!quit) Application.Close();
         return 0;
     }
 
@@ -56,7 +63,13 @@ public static class Host
                 UnityEngine.Object.FindObjectOfType<PlayerInputManager>()?.Join(pads[^1]);
                 break;
             case "unplug":
-                InputSystem.RaiseDeviceChange(pads.First(p => p.number == int.Parse(w[1])), InputDeviceChange.Removed);
+                InputSystem.RaiseDeviceChange(pads.FirstOrDefault(p => p.number == int.Parse(w[1])) ?? throw new InvalidDataException("No gamepad " + w[1]), InputDeviceChange.Removed);
+                break;
+            case "quit":
+                Application.Close();
+                break;
+            case "focus":
+                Engine.Focus(w[1] == "on");
                 break;
             case "key":
                 Input.SetKey(Enum.Parse<KeyCode>(w[1]), w[2] == "down");

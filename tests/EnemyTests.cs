@@ -153,7 +153,7 @@ public class EnemyTests
         System.GC.Collect();
         System.GC.WaitForPendingFinalizers();
         Assert.Contains("MeleeAttack:", GameObject.Find("Melee(Clone)").GetComponentInChildren<TMPro.TMP_Text>().text);
-        Play.Output(Application.Quit);
+        Play.Lines("quit");
         string log = File.ReadAllText("Logs/Agents/AgentTrace.txt");
         Assert.Contains("Agent #", log);
         Assert.Contains("digraph G {", log);

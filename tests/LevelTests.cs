@@ -87,7 +87,8 @@ public class LevelTests
     {
         Play.Scene("Level");
         new GameObject("Customizer").AddComponent<Customizer>();
-        Play.Lines("join", "join", "join", "join", "wait 0.2");
+        Assert.Contains("No player joins", Play.Lines("join", "join", "join", "join", "join", "wait 0.2"));
+        Assert.Null(Player(5));
         var stats = Enumerable.Range(1, 4).Select(n => Player(n).GetComponent<PlayerStats>()).ToList();
         Assert.Equal(4, stats.Select(s => s.acc1.mesh).Distinct().Count());
         Assert.Equal(4, stats.Select(s => s.acc2.mesh).Distinct().Count());
@@ -97,7 +98,9 @@ public class LevelTests
     public void APlayerMovesDashesOnceUntilItsCooldownAndIsPutBackFromTheWater()
     {
         Play.Scene("Level", "join", "wait 1", "1 Move 0 1", "wait 1");
-        Assert.InRange(Player(1).GetComponent<Rigidbody>().velocity.magnitude, 9.9f, 10.01f);
+        Assert.InRange(Player(1).GetComponent<Rigidbody>().velocity.magnitude, 9.8f, 10.01f);
+        Play.Lines("1 Move 0 -1", "wait 1");
+        Assert.True(Player(1).GetComponent<Rigidbody>().velocity.z < -9.8f);
         Play.Lines("1 Move 0 0", "wait 0.3");
         Assert.Equal(Vector3.zero, Player(1).GetComponent<Rigidbody>().velocity);
         Vector3 before = Player(1).transform.position;
@@ -155,8 +158,9 @@ public class LevelTests
         Assert.Contains("Application.Quit", Play.Lines("1 Submit"));
 
         Play.Scene("Level", "join", "wait 1");
-        GameObject.Find("UIManager").SendMessage("OnApplicationFocus", false);
+        Play.Lines("focus off", "wait 0.1");
         Assert.True(PauseManager.isPaused);
+        Assert.True(Play.Active("UIManager/PauseMenu"));
         string menu = Play.Lines("1 Navigate 0 -1", "1 Submit", "wait 0.1", "1 Submit", "wait 0.1");
         Assert.Contains("Wwise SetSwitch GameState Menu", menu);
         Assert.Contains("Loading scene MainMenu", menu);

@@ -136,7 +136,8 @@ public class RunTests
         Player(1).GetComponent<PlayerScore>().updateScore(300);
         Player(2).GetComponent<PlayerScore>().updateScore(100);
         Transform end = GameObject.Find("BossRoom(Clone)/EndLevel").transform;
-        string won = Play.Lines($"place Player1 {end.position.x} 39 {end.position.z}", "wait 0.1");
+        // The second player is about to walk in too when the first one wins.
+        string won = Play.Lines($"place Player2 {end.position.x + 2} 39 {end.position.z - 2.2f}", "2 Move 0 1", $"place Player1 {end.position.x} 39 {end.position.z}", "wait 0.1");
         Assert.Equal(0, Time.timeScale);
         Assert.True(Play.Active("UIManager/WinScreen"));
         Assert.Contains("Wwise SetSwitch GameState Win", won);

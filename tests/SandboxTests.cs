@@ -41,7 +41,7 @@ public class SandboxTests
         Play.Scene("Sandbox");
         Play.Set(Area("OldPlayer").GetComponent<OldPlayerController>(), "aimMode", System.Enum.Parse(typeof(OldPlayerController).GetNestedType("AimModes", System.Reflection.BindingFlags.NonPublic), "HoldToAim"));
         Play.Lines("wait 0.2", "1 UseAbility_Basic", "1 Move 1 0", "wait 0.5");
-        Assert.Equal(5, Area("OldPlayer").GetComponent<Rigidbody>().velocity.magnitude, 1);
+        Assert.InRange(Area("OldPlayer").GetComponent<Rigidbody>().velocity.magnitude, 4.8f, 5.01f);
     }
 
     [Fact]

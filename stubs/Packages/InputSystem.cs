@@ -77,12 +77,19 @@ namespace UnityEngine.InputSystem
         internal InputDevice device;
         internal PlayerInputManager manager;
         InputActionMap current;
+        readonly HashSet<string> held = new HashSet<string>();
 
         void OnDestroy() { if (manager) manager.Left(this); }
 
         public InputActionAsset actions => m_Actions;
         internal InputActionMap currentActionMap => current ?? (current = m_Actions?.FindActionMap(m_DefaultActionMap) ?? m_Actions?.Maps.FirstOrDefault());
-        public void SwitchCurrentActionMap(string mapNameOrId) => current = m_Actions.FindActionMap(mapNameOrId);
+        public void SwitchCurrentActionMap(string mapNameOrId)
+        {
+            // The old map's held actions are canceled as it is left.
+            InputActionMap next = m_Actions.FindActionMap(mapNameOrId);
+            if (next != currentActionMap) foreach (string action in held.ToList()) Deliver(action, true, null);
+            current = next;
+        }
 
         // One change of an action: a press (started, performed), a release (canceled) or a new value.
         internal void Deliver(string actionName, bool release, Vector2? axis)
@@ -91,6 +98,7 @@ namespace UnityEngine.InputSystem
             if (action == null || !isActiveAndEnabled) return;
             object value = action.isValue ? axis ?? Vector2.zero : (object)(release ? 0f : 1f);
             bool cancel = release || action.isValue && (Vector2)value == Vector2.zero;
+            if (cancel) held.Remove(actionName); else held.Add(actionName);
             var phases = cancel ? new[] { InputActionPhase.Canceled } : new[] { InputActionPhase.Started, InputActionPhase.Performed };
             List<ActionEvent> wired = m_ActionEvents.Where(e => e.actionName == actionName || e.actionName.EndsWith("/" + actionName)).ToList();
             if (m_ActionEvents.Count > 0)
@@ -118,10 +126,18 @@ namespace UnityEngine.InputSystem
         public GameObject playerPrefab;
         public event Action<PlayerInput> onPlayerJoined;
         public event Action<PlayerInput> onPlayerLeft;
+        [SerializeField] int m_MaxPlayerCount = -1;
+        int playerCount;
 
-        // A new device joins: a player from the prefab, paired with it, with its own copy of the actions.
+        // A new device joins: a player from the prefab, paired with it, with its own copy of the actions; none past the scene's limit.
         internal void Join(InputDevice device)
         {
+            if (m_MaxPlayerCount >= 0 && playerCount >= m_MaxPlayerCount)
+            {
+                Debug.Log("No player joins: " + m_MaxPlayerCount + " players at most");
+                return;
+            }
+            playerCount++;
             PlayerInput player = Instantiate(playerPrefab).GetComponent<PlayerInput>();
             player.device = device;
             player.manager = this;
@@ -129,7 +145,11 @@ namespace UnityEngine.InputSystem
             onPlayerJoined?.Invoke(player);
         }
 
-        internal void Left(PlayerInput player) => onPlayerLeft?.Invoke(player);
+        internal void Left(PlayerInput player)
+        {
+            playerCount--;
+            onPlayerLeft?.Invoke(player);
+        }
     }
 
     public static class InputSystem

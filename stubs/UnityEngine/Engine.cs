@@ -154,6 +154,12 @@ namespace UnityEngine
             }
         }
 
+        // The player's window gains or loses focus: the active scripts hear of it.
+        internal static void Focus(bool hasFocus)
+        {
+            foreach (MonoBehaviour b in Running()) if (!b.destroyed && b.isActiveAndEnabled) Messages.Call(b, "OnApplicationFocus", hasFocus);
+        }
+
         // The stand-in's own parts that run each frame: animators after Update (0), cameras after LateUpdate (1).
         static void Tick(int phase)
         {

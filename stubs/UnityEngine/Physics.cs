@@ -309,6 +309,8 @@ namespace UnityEngine
                         body.transform.position += n * depth;
                         float into = Vector3.Dot(v, n);
                         if (into < 0) v -= n * into;
+                        // Sliding along the contact loses speed to friction: Unity's default material, 0.6 on both sides, averaged.
+                        if (into < 0) v -= Vector3.ClampMagnitude(v - n * Vector3.Dot(v, n), 0.6f * -into);
                         // A body moving into another one hands it its speed along the contact.
                         if (into < 0 && bodyOf[other] is Rigidbody moved && !moved.isKinematic) moved.velocity += n * into;
                     }

@@ -63,8 +63,11 @@ namespace UnityEngine
         public static void Quit()
         {
             Console.WriteLine("Application.Quit");
-            quitting?.Invoke();
+            Close();
         }
+
+        // The player is closed: what listens for quitting hears of it.
+        internal static void Close() => quitting?.Invoke();
     }
 
     public static class Cursor
