@@ -142,6 +142,12 @@ public class CombatTests
         Assert.Equal(2, Slot(2).Durability);
         Assert.Equal("FrostFan", held._heldAbility.name);
         Assert.Equal(3, held.Durability);
+
+        // The chest's first spawner draws from its weighted list.
+        var weighted = GameObject.Find("StartRoom(Clone)/Chest/Spawner1").GetComponent<AbilityCapsuleSpawner>();
+        var drawn = Enumerable.Range(0, 60).Select(_ => weighted.SpawnRandomObject().GetComponent<AbilitySlot>()._heldAbility.name).ToList();
+        Assert.All(drawn, n => Assert.Contains(n, new[] { "Boulder", "FrostFan", "ClusterBomb" }));
+        Assert.True(drawn.Count(n => n == "Boulder") > drawn.Count(n => n == "ClusterBomb"));
     }
 
     [Fact]

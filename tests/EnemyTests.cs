@@ -73,13 +73,13 @@ public class EnemyTests
     }
 
     [Fact]
-    public void AMinibossEncounterRaisesItsGatesSpawnsEnemiesAndEndsWhenTheyDie()
+    public void AMinibossEncounterRaisesItsGatesSpawnsEnemiesInWavesAndEndsWhenTheyDie()
     {
         Play.Scene("Level", "join", "wait 1");
-        var encounter = Object.FindObjectsOfType<EncounterSpawner>().First(e => e.transform.parent.name.StartsWith("MiniBoss"));
+        var encounter = Object.FindObjectsOfType<EncounterSpawner>().First(e => e.transform.parent.name.StartsWith("MiniBoss") && e.encounterPhases.Count > 0);
         Transform room = encounter.transform.parent;
         Vector3 centre = room.position + new Vector3(0, 39, 0);
-        Play.Lines($"place Player1 {centre.x} 39 {centre.z}", "wait 1.5");
+        Play.Lines($"place Player1 {centre.x} 39 {centre.z}", "wait 2.5");
         var gates = room.GetComponentsInChildren<AreaGate>();
         Assert.All(gates, g => Assert.True(g.transform.position.y > 39));
         List<EnemyStats> enemies = Object.FindObjectsOfType<EnemyStats>().Where(e => Vector3.Distance(e.transform.position, centre) < 15).ToList();
@@ -89,6 +89,12 @@ public class EnemyTests
         Play.Lines("wait 0.1");
         Assert.All(gates, g => Assert.True(g.transform.position.y > 39));
         enemies[1].Kill();
+        Play.Lines("wait 1.5");
+        // The second wave, behind the same gates.
+        Assert.All(gates, g => Assert.True(g.transform.position.y > 39));
+        enemies = Object.FindObjectsOfType<EnemyStats>().Where(e => Vector3.Distance(e.transform.position, centre) < 15).ToList();
+        Assert.Equal(2, enemies.Count);
+        enemies.ForEach(e => e.Kill());
         Play.Lines("wait 1.5");
         Assert.All(gates, g => Assert.True(g.transform.position.y < 38.6f));
         Assert.Contains(Object.FindObjectsOfType<Sparkles>(), s => Vector3.Distance(s.transform.position, centre) < 10);

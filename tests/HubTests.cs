@@ -40,13 +40,13 @@ public class HubTests
     [Fact]
     public void TheCustomizerPicksOnlyAccessoriesNoOneWears()
     {
-        Play.Scene("Hub", "join", "join", "join", "wait 1");
+        Play.Scene("Hub", "join", "join", "join", "join", "wait 1");
         var customizer = Object.FindObjectOfType<Customizer>();
         for (int i = 0; i < 10; i++)
         {
             customizer.OnObjectInteracted(Player(1));
-            var worn = Enumerable.Range(1, 3).Select(n => Player(n).GetComponent<PlayerStats>().acc1.mesh).ToList();
-            Assert.Equal(3, worn.Distinct().Count());
+            var worn = Enumerable.Range(1, 4).Select(n => Player(n).GetComponent<PlayerStats>().acc1.mesh).ToList();
+            Assert.Equal(4, worn.Distinct().Count());
         }
     }
 

@@ -64,7 +64,7 @@ public class LevelTests
     [Fact]
     public void JoiningPlayersGetColoursMarkersPanelsAndThePartyAndUnpluggingPauses()
     {
-        Play.Scene("Level", "join", "wait 0.5", "join", "wait 0.5");
+        Assert.DoesNotContain("Error:", Play.Scene("Level", "join", "wait 0.2", "join", "wait 0.5"));
         Color one = Player(1).transform.Find("PlayerBody/CatBase").GetComponent<Renderer>().material.color;
         Color two = Player(2).transform.Find("PlayerBody/CatBase").GetComponent<Renderer>().material.color;
         Assert.NotEqual(one, two);
@@ -152,6 +152,9 @@ public class LevelTests
         Play.Lines("1 Submit", "wait 0.1");
         Assert.Equal(1, Time.timeScale);
         Assert.Equal("Player", Player(1).GetComponent<PlayerInput>().currentActionMap.name);
+        Play.Lines("1 Pause", "wait 0.1", "1 Pause up", "1 Pause", "wait 0.1");
+        Assert.Equal(1, Time.timeScale);
+        Assert.False(Play.Active("UIManager/PauseMenu"));
 
         Play.Lines("1 Pause", "wait 0.1", "1 Navigate 0 -1", "1 Navigate 0 -1", "1 Navigate 0 -1", "1 Submit", "wait 0.1");
         Assert.True(Play.Active("UIManager/CODA"));

@@ -136,6 +136,11 @@ public class RunTests
         Player(1).GetComponent<PlayerScore>().updateScore(300);
         Player(2).GetComponent<PlayerScore>().updateScore(100);
         Transform end = GameObject.Find("BossRoom(Clone)/EndLevel").transform;
+        // Past the boss room's floor there is only water until the boss's defeat opens the bridge.
+        Play.Lines($"place Player1 {end.position.x} 39 {end.position.z - 10}", $"place Player2 {end.position.x + 2} 39 {end.position.z - 10}", "1 Move 0 1", "2 Move 0 1", "wait 1.5", "1 Move 0 0", "2 Move 0 0");
+        Assert.False(Play.Active("UIManager/WinScreen"));
+        GameObject.Find("BossRoom(Clone)/Encounter").GetComponent<EncounterSpawner>().AdvanceEncounterPhase();
+        Assert.True(Play.Active("BossRoom(Clone)/Bridge/Walkway"));
         // The second player is about to walk in too when the first one wins.
         string won = Play.Lines($"place Player2 {end.position.x + 2} 39 {end.position.z - 2.2f}", "2 Move 0 1", $"place Player1 {end.position.x} 39 {end.position.z}", "wait 0.1");
         Assert.Equal(0, Time.timeScale);

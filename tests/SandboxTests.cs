@@ -24,24 +24,17 @@ public class SandboxTests
         Assert.Equal(0, Time.timeScale);
     }
 
+    // Each of the sandbox's old controllers: TwinTick faces its Look, HoldToAim slows while an ability is held, AimKey while AimKey is.
     [Theory]
-    [InlineData("TwinTick", 0)]
-    [InlineData("Move", 90)]
-    public void TheOldControllerFacesTheWayItsAimModeSays(string mode, float facing)
+    [InlineData("OldPlayer", "wait 0", 90, 10)]
+    [InlineData("OldPlayerTwinTick", "1 Look 0 1", 0, 10)]
+    [InlineData("OldPlayerHoldToAim", "1 UseAbility_Basic", 90, 5)]
+    [InlineData("OldPlayerAimKey", "1 AimKey", 90, 5)]
+    public void EachOldControllerFacesAndMovesAsItsAimModeSays(string controller, string aim, float facing, float speed)
     {
-        Play.Scene("Sandbox");
-        Play.Set(Area("OldPlayer").GetComponent<OldPlayerController>(), "aimMode", System.Enum.Parse(typeof(OldPlayerController).GetNestedType("AimModes", System.Reflection.BindingFlags.NonPublic), mode));
-        Play.Lines("wait 0.2", "1 Look 0 1", "1 Move 1 0", "wait 0.3");
-        Assert.Equal(facing, Area("OldPlayer").transform.eulerAngles.y, 1);
-    }
-
-    [Fact]
-    public void HoldingToAimSlowsTheOldController()
-    {
-        Play.Scene("Sandbox");
-        Play.Set(Area("OldPlayer").GetComponent<OldPlayerController>(), "aimMode", System.Enum.Parse(typeof(OldPlayerController).GetNestedType("AimModes", System.Reflection.BindingFlags.NonPublic), "HoldToAim"));
-        Play.Lines("wait 0.2", "1 UseAbility_Basic", "1 Move 1 0", "wait 0.5");
-        Assert.InRange(Area("OldPlayer").GetComponent<Rigidbody>().velocity.magnitude, 4.8f, 5.01f);
+        Play.Scene("Sandbox", "wait 0.2", aim, "1 Move 1 0", "wait 0.5");
+        Assert.Equal(facing, Area(controller).transform.eulerAngles.y, 1);
+        Assert.InRange(Area(controller).GetComponent<Rigidbody>().velocity.magnitude, speed - 0.2f, speed + 0.01f);
     }
 
     [Fact]
@@ -54,6 +47,8 @@ public class SandboxTests
         string used = Play.Lines("place SandboxArea/TestPlayer 11 39 0", "1 UseAbility_Basic", "1 UseInteract");
         Assert.Contains("Hit : Interactable", used);
         Assert.Contains("Play_Interact on Interactable", used);
+        Assert.DoesNotContain("Error:", used);
+        Assert.Equal(5, Area("TestPlayer").GetComponent<PlayerScore>().playerScore);
         Assert.Contains("Play_Test_Bullet", Play.Lines("1 UseAbility_Special1", "wait 0.1"));
         Play.Lines("1 Pause", "wait 0.1");
         Assert.True(Play.Active("SandboxArea/TestPause"));
@@ -102,9 +97,11 @@ public class SandboxTests
         var before = Directory.Exists("Logs/Levels") ? Directory.GetFiles("Logs/Levels").Length : 0;
         string run = Play.Scene("LevelGenTest", "wait 8");
         Assert.Contains("GENERATION UNIT TESTS COMPLETED", run);
+        Assert.DoesNotContain("Error:", run);
         Assert.Equal(before + 1, Directory.GetFiles("Logs/Levels").Length);
         string[] rows = File.ReadAllLines(Directory.GetFiles("Logs/Levels").OrderBy(File.GetLastWriteTime).Last());
         Assert.StartsWith("Map X Size", rows[0]);
         Assert.Equal(7 * 10, rows.Skip(1).Select(r => string.Join(",", r.Split(',').Take(2))).Distinct().Count());
+        Assert.Equal(7 * 10, rows.Length - 1);
     }
 }

@@ -24,6 +24,9 @@ public class GenerationUnitTest : MonoBehaviour
     static StreamWriter dataStream;
     static List<string> generationData = new List<string>();
 
+    // A round that fails on its bridges logs and reloads, but its generation runs on and would log again.
+    bool logged = false;
+
 
     private void Awake()
     {
@@ -73,6 +76,9 @@ public class GenerationUnitTest : MonoBehaviour
 
     public void LogStats(List<TileData> tData, bool isBridgeErr, bool isPathErr)
     {
+        if (logged) return;
+        logged = true;
+
         // gather stats
         if (isBridgeErr)
         {
