@@ -88,10 +88,12 @@ public static class Host
                 int pad = int.Parse(w[0]);
                 bool up = w.Length == 3 && w[2] == "up";
                 Vector2? axis = w.Length == 4 ? new Vector2(F(w[2]), F(w[3])) : (Vector2?)null;
-                // A pad's own player, or the scene's PlayerInputs that no pad was paired with.
+                // A pad's own player; else, as each of a scene's PlayerInputs pairs with a pad of its own,
+                // the pad's turn among those that no joined pad holds (a lone one takes every pad).
                 var inputs = UnityEngine.Object.FindObjectsOfType<PlayerInput>();
                 var own = inputs.Where(p => p.device?.number == pad).ToList();
-                foreach (PlayerInput p in own.Count > 0 ? own : inputs.Where(p => p.device == null).ToList()) p.Deliver(w[1], up, axis);
+                var free = inputs.Where(p => p.device == null).ToList();
+                foreach (PlayerInput p in own.Count > 0 ? own : free.Count == 1 ? free : free.Skip(pad - 1).Take(1)) p.Deliver(w[1], up, axis);
                 // The UI modules that read this pad: those with no asset of their own, or with its player's.
                 foreach (var ui in UnityEngine.Object.FindObjectsOfType<UnityEngine.InputSystem.UI.InputSystemUIInputModule>())
                     if (ui.actionsAsset == null || own.Any(p => p.actions == ui.actionsAsset)) ui.Process(w[1], up, axis);

@@ -20,6 +20,9 @@ public class CombatTests
     public void HoldingAimsAndReleasingFiresThenTheSlotCoolsDownOnTheHudAndTheBoltHurtsAnEnemyThatSpitsBack()
     {
         Ready();
+        // A capsule and a sparkle in the bolt's way let it pass.
+        Spawn("Prefabs/AbilityCapsule", Player.transform.position + new Vector3(0, 0, 3)).GetComponent<AbilitySlot>()._heldAbility = Load("SpecialAbilities/FrostFan");
+        Spawn("SparkleBase", Player.transform.position + new Vector3(0, 0, 6));
         Play.Lines("1 UseAbility_Basic", "wait 0.3");
         Assert.True(Play.Active("Player1/AimMarker/Line"));
         string fired = Play.Lines("1 UseAbility_Basic up", "wait 0.1");
@@ -37,7 +40,7 @@ public class CombatTests
         Assert.True(Slot(1).IsReady());
         Assert.Contains("Play_Enemy_Damage on Ranged(Clone)", hit);
         Assert.True(enemy.GetHealth() < 20);
-        Assert.Contains("Play_Spit_Bullet", hit + Play.Lines("wait 3"));
+        Assert.Contains("Play_Spit_Bullet", hit + Play.Lines("wait 5"));
         Assert.True(Player.GetComponent<PlayerStats>().GetHealth() < 100);
     }
 

@@ -37,6 +37,25 @@ public class EnemyTests
         Assert.DoesNotContain(enemy, EnemyInfo.GetAggroedEnemiesObjs());
     }
 
+    // A hit stuns an enemy off its agent and pushes it for the stun's length; the next hit pushes it as far again.
+    [Fact]
+    public void EachHitKnocksAnEnemyBackAlikeAndItWalksAgainAfterItsStun()
+    {
+        GameObject enemy = EnemyAhead(12);
+        var agent = enemy.GetComponent<UnityEngine.AI.NavMeshAgent>();
+        Play.Lines("wait 0.05");
+        for (int hit = 0; hit < 2; hit++)
+        {
+            float x = enemy.transform.position.x;
+            enemy.GetComponent<EnemyStats>().TakeDamage(1, true, Vector3.left * 2, 1, Element.none, Player);
+            Play.Lines("wait 0.5");
+            Assert.False(agent.enabled);
+            Play.Lines("wait 0.6");
+            Assert.True(agent.enabled);
+            Assert.InRange(x - enemy.transform.position.x, 1.5f, 4.5f);
+        }
+    }
+
     [Fact]
     public void AnEnemyKilledByAPlayerIsCreditedShowsDeathDropsSparklesAndGoes()
     {
@@ -120,13 +139,18 @@ public class EnemyTests
         Assert.Contains("Wwise SetSwitch GameState Boss", music);
         Assert.Contains("Wwise SetState BossPhase Phase1", music);
         var boss = Object.FindObjectOfType<BossStats>();
-        Vector3 before = boss.transform.position;
-        string phases = Play.Output(() => boss.TakeDamage(60, true, Vector3.zero, 0, Element.none, Player)) + Play.Lines("wait 1.5");
+        // Each phase's warp lands on the room's floor at that phase's point, wherever the boss has gone, even while knocked back.
+        boss.TakeDamage(10, true, Vector3.back * 5, 1, Element.none, Player);
+        Play.Lines("wait 0.8");
+        string phases = Play.Output(() => boss.TakeDamage(50, true, Vector3.zero, 0, Element.none, Player)) + Play.Lines("wait 0.1");
+        Assert.True(Vector3.Distance(boss.transform.position, room.position + new Vector3(-7, 38.6f, 0)) < 0.5f);
+        phases += Play.Lines("wait 1.4");
         Assert.Contains("Wwise SetState BossPhase Phase2", phases);
         Assert.Equal(2, BossStats.GetBossPhase());
         Assert.Equal(0.6f, room.Find("BossHealthbar/Fill").GetComponent<Image>().fillAmount, 3);
-        Assert.True(Vector3.Distance(boss.transform.position, before) > 4);
-        phases = Play.Output(() => boss.TakeDamage(50, true, Vector3.zero, 0, Element.none, Player)) + Play.Lines("wait 1.5");
+        phases = Play.Output(() => boss.TakeDamage(50, true, Vector3.zero, 0, Element.none, Player)) + Play.Lines("wait 0.1");
+        Assert.True(Vector3.Distance(boss.transform.position, room.position + new Vector3(7, 38.6f, 0)) < 0.5f);
+        phases += Play.Lines("wait 1.4");
         Assert.Contains("Wwise SetState BossPhase Phase3", phases);
         Play.Output(() => boss.TakeDamage(50, true, Vector3.zero, 0, Element.none, Player));
         Play.Lines("wait 1.5");

@@ -100,7 +100,8 @@ public class RulesTests
         var stats = boss.AddComponent<BossStats>();
         Play.Set(stats, "healthMax", 30f);
         Play.Set(stats, "healthCurrent", 30f);
-        Play.Lines("wait 0.05");
+        foreach (string point in new[] { "secondPhasePoint", "thirdPhasePoint" }) Play.Set(stats, point, new GameObject(point).transform);
+        Assert.DoesNotContain("Error:", Play.Lines("wait 0.05"));
         Assert.Equal(1, BossStats.GetBossPhase());
 
         stats.TakeDamage(9, true, Vector3.zero, 0, Element.none, null);

@@ -18,21 +18,26 @@ public class SandboxTests
         Play.Lines("wait 1", "1 Dash", "wait 0.5");
         Assert.True(old.position.x - x > 2);
         Assert.Contains("Play_Fireball on AbilitySlot1", Play.Lines("1 UseAbility_Basic", "wait 0.1", "1 UseAbility_Basic up", "wait 0.1"));
+        // One pad drives one controller: a press opens the pause menu, a second closes it.
+        Play.Lines("1 Pause", "wait 0.1", "1 Pause up");
+        Assert.True(Play.Active("UIManager/PauseMenu"));
+        Play.Lines("1 Pause", "wait 0.1", "1 Pause up");
+        Assert.False(Play.Active("UIManager/PauseMenu"));
         string lost = Play.Output(() => old.GetComponent<EntityStats>().TakeDamage(500, true, Vector3.zero, 0, Element.none, null)) + Play.Lines("wait 1.5");
         Assert.Contains("AudioSource.Play LoseJingle on BackgroundMusic", lost);
         Assert.True(Play.Active("SandboxArea/OldLose"));
         Assert.Equal(0, Time.timeScale);
     }
 
-    // Each of the sandbox's old controllers: TwinTick faces its Look, HoldToAim slows while an ability is held, AimKey while AimKey is.
+    // Each of the sandbox's old controllers, on its own pad: TwinTick faces its Look, HoldToAim slows while an ability is held, AimKey while AimKey is.
     [Theory]
-    [InlineData("OldPlayer", "wait 0", 90, 10)]
-    [InlineData("OldPlayerTwinTick", "1 Look 0 1", 0, 10)]
-    [InlineData("OldPlayerHoldToAim", "1 UseAbility_Basic", 90, 5)]
-    [InlineData("OldPlayerAimKey", "1 AimKey", 90, 5)]
-    public void EachOldControllerFacesAndMovesAsItsAimModeSays(string controller, string aim, float facing, float speed)
+    [InlineData("OldPlayer", "1", "Move 1 0", 90, 10)]
+    [InlineData("OldPlayerTwinTick", "2", "Look 0 1", 0, 10)]
+    [InlineData("OldPlayerHoldToAim", "3", "UseAbility_Basic", 90, 5)]
+    [InlineData("OldPlayerAimKey", "4", "AimKey", 90, 5)]
+    public void EachOldControllerFacesAndMovesAsItsAimModeSays(string controller, string pad, string aim, float facing, float speed)
     {
-        Play.Scene("Sandbox", "wait 0.2", aim, "1 Move 1 0", "wait 0.5");
+        Play.Scene("Sandbox", "wait 0.2", pad + " " + aim, pad + " Move 1 0", "wait 0.5");
         Assert.Equal(facing, Area(controller).transform.eulerAngles.y, 1);
         Assert.InRange(Area(controller).GetComponent<Rigidbody>().velocity.magnitude, speed - 0.2f, speed + 0.01f);
     }
@@ -42,19 +47,19 @@ public class SandboxTests
     {
         Play.Scene("Sandbox", "wait 0.5");
         Transform test = Area("TestPlayer").transform;
-        Play.Lines("1 Move 0 1", "wait 0.5", "1 Move 0 0");
+        Play.Lines("5 Move 0 1", "wait 0.5", "5 Move 0 0");
         Assert.True(test.position.z > 1);
-        string used = Play.Lines("place SandboxArea/TestPlayer 11 39 0", "1 UseAbility_Basic", "1 UseInteract");
+        string used = Play.Lines("place SandboxArea/TestPlayer 11 39 0", "5 UseAbility_Basic", "5 UseInteract");
         Assert.Contains("Hit : Interactable", used);
         Assert.Contains("Play_Interact on Interactable", used);
         Assert.DoesNotContain("Error:", used);
         Assert.Equal(5, Area("TestPlayer").GetComponent<PlayerScore>().playerScore);
-        Assert.Contains("Play_Test_Bullet", Play.Lines("1 UseAbility_Special1", "wait 0.1"));
-        Play.Lines("1 Pause", "wait 0.1");
+        Assert.Contains("Play_Test_Bullet", Play.Lines("5 UseAbility_Special1", "wait 0.1"));
+        Play.Lines("5 Pause", "wait 0.1");
         Assert.True(Play.Active("SandboxArea/TestPause"));
         Assert.Equal(0, Time.timeScale);
         Time.timeScale = 1;
-        Assert.Contains("Loading scene Sandbox", Play.Lines("1 Reset", "wait 0.1"));
+        Assert.Contains("Loading scene Sandbox", Play.Lines("5 Reset", "wait 0.1"));
     }
 
     [Fact]

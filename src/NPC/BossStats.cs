@@ -19,6 +19,9 @@ namespace NPC
         {
             base.Start();
             currentBoss = this;
+            // The phase points are places in the arena, where the boss was spawned: they do not follow it.
+            secondPhasePoint.SetParent(null);
+            thirdPhasePoint.SetParent(null);
 
             // The boss room's bar stands for the boss's own.
             BossHealthbarData roomBar = FindObjectOfType<BossHealthbarData>();
@@ -52,14 +55,17 @@ namespace NPC
             return currentBoss ? currentBoss.phase : 1;
         }
 
+        // A warp lands the boss at rest on its phase point.
         public void WarpSecond()
         {
             GetComponent<NavMeshAgent>().Warp(secondPhasePoint.position);
+            GetComponent<Rigidbody>().velocity = Vector3.zero;
         }
 
         public void WarpThird()
         {
             GetComponent<NavMeshAgent>().Warp(thirdPhasePoint.position);
+            GetComponent<Rigidbody>().velocity = Vector3.zero;
         }
     }
 }

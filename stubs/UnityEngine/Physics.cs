@@ -185,7 +185,9 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
-        public bool isKinematic { get; set; }
+        bool kinematic;
+        // A kinematic body is moved, not simulated: it keeps no velocity of its own.
+        public bool isKinematic { get => kinematic; set { kinematic = value; if (value) velocity = Vector3.zero; } }
         public bool useGravity { get; set; } = true;
         public RigidbodyConstraints constraints { get; set; }
         public LayerMask excludeLayers { get; set; }
