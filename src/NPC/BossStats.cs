@@ -55,16 +55,20 @@ namespace NPC
             return currentBoss ? currentBoss.phase : 1;
         }
 
-        // A warp lands the boss at rest on its phase point.
         public void WarpSecond()
         {
-            GetComponent<NavMeshAgent>().Warp(secondPhasePoint.position);
-            GetComponent<Rigidbody>().velocity = Vector3.zero;
+            WarpTo(secondPhasePoint);
         }
 
         public void WarpThird()
         {
-            GetComponent<NavMeshAgent>().Warp(thirdPhasePoint.position);
+            WarpTo(thirdPhasePoint);
+        }
+
+        // A warp lands the boss at rest on its phase point.
+        private void WarpTo(Transform point)
+        {
+            GetComponent<NavMeshAgent>().Warp(point.position);
             GetComponent<Rigidbody>().velocity = Vector3.zero;
         }
     }
