@@ -93,10 +93,11 @@ public static class Host
                 var inputs = UnityEngine.Object.FindObjectsOfType<PlayerInput>();
                 var own = inputs.Where(p => p.device?.number == pad).ToList();
                 var free = inputs.Where(p => p.device == null).ToList();
-                foreach (PlayerInput p in own.Count > 0 ? own : free.Count == 1 ? free : free.Skip(pad - 1).Take(1)) p.Deliver(w[1], up, axis);
+                var to = own.Count > 0 ? own : free.Count == 1 ? free : free.Skip(pad - 1).Take(1).ToList();
+                foreach (PlayerInput p in to) p.Deliver(w[1], up, axis);
                 // The UI modules that read this pad: those with no asset of their own, or with its player's.
                 foreach (var ui in UnityEngine.Object.FindObjectsOfType<UnityEngine.InputSystem.UI.InputSystemUIInputModule>())
-                    if (ui.actionsAsset == null || own.Any(p => p.actions == ui.actionsAsset)) ui.Process(w[1], up, axis);
+                    if (ui.actionsAsset == null || to.Any(p => p.actions == ui.actionsAsset)) ui.Process(w[1], up, axis);
                 break;
         }
     }

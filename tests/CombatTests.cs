@@ -92,6 +92,15 @@ public class CombatTests
         Assert.DoesNotContain(Bullets, b => b.name.StartsWith("FrostShard"));
         Assert.Contains("Play_ClusterBomb_Despawn", Play.Lines("wait 0.9"));
         Assert.Single(Bullets, b => b.name.StartsWith("FrostShard"));
+
+        // Five at once spread over five directions, each pair further out than the last.
+        Ready();
+        Slot(2)._heldAbility = fan;
+        var spawner = Resources.Load<GameObject>("Bullets/FrostFanSpawner").GetComponent<MultishotScript>();
+        spawner.numberToSpawnAtOnce = 5;
+        try { Play.Lines("1 UseAbility_Special1", "wait 0.1", "1 UseAbility_Special1 up", "wait 0.15"); }
+        finally { spawner.numberToSpawnAtOnce = 3; }
+        Assert.Equal(5, Bullets.Where(b => b.name.StartsWith("FrostShard")).Select(b => System.Math.Round(b.GetComponent<BulletScript>()._direction.x, 3)).Distinct().Count());
     }
 
     [Fact]
@@ -262,10 +271,15 @@ public class CombatTests
         Assert.False(shot);
 
         Vector3 at = Player.transform.position;
-        Spawn("Props/Crate", at + new Vector3(0, 0, 8));
-        Spawn("Props/Crate", at + new Vector3(6, 0, 8));
+        // A chain starts only at a target in front of the caster.
+        var behind = Spawn("Props/Crate", at + new Vector3(0, 0, -4));
         Slot(2)._heldAbility = Load("SpecialAbilities/ChainLightning");
         Play.Lines("wait 0.1", "1 UseAbility_Special1", "wait 0.1", "1 UseAbility_Special1 up", "wait 0.1");
+        Assert.Empty(Object.FindObjectsOfType<BulletChainScript>());
+        Object.Destroy(behind);
+        Spawn("Props/Crate", at + new Vector3(0, 0, 8));
+        Spawn("Props/Crate", at + new Vector3(6, 0, 8));
+        Play.Lines("wait 1.1", "1 UseAbility_Special1", "wait 0.1", "1 UseAbility_Special1 up", "wait 0.1");
         var links = Object.FindObjectsOfType<BulletChainScript>();
         Assert.Equal(2, links.Length);
         Assert.Contains(links, l => l.startPos == Player.transform);

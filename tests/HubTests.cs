@@ -28,6 +28,13 @@ public class HubTests
         Play.Lines("1 UseInteract", "wait 1.5");
         Assert.Equal(40.6f, Hub("Door").transform.position.y, 2);
 
+        // A player that goes down in range and is carried off takes the popup with it.
+        Assert.True(Play.Active("HubArea/Lever/Popup"));
+        Player(1).GetComponent<PlayerController>().State = PlayerController.PlayerState.dead;
+        Play.Lines("place Player1 0 39 -10", "wait 0.3");
+        Assert.False(Play.Active("HubArea/Lever/Popup"));
+        Player(1).GetComponent<PlayerController>().State = PlayerController.PlayerState.canInput;
+
         var before = Player(1).GetComponent<PlayerStats>().acc1;
         Interact(-10, -1);
         Assert.NotEqual(before.mesh, Player(1).GetComponent<PlayerStats>().acc1.mesh);
@@ -54,11 +61,12 @@ public class HubTests
     public void TheLeverMovesItsDoorByItsOffsetWhenOneIsSet()
     {
         Play.Scene("Hub");
-        Play.Set(Hub("Lever").GetComponent<LeverDoor>(), "toggledPosition", new Vector3(3, 0, 0));
+        Play.Set(Hub("Lever").GetComponent<LeverDoor>(), "toggledPosition", new Vector3(3.05f, 0, 0));
         Play.Lines("join", "wait 1");
         Interact(10, 19);
         Play.Lines("wait 1.5");
-        Assert.Equal(13, Hub("Door").transform.position.x, 2);
+        Assert.Equal(13.05f, Hub("Door").transform.position.x, 2);
+        Assert.False(Hub("Door").GetComponentInChildren<ParticleSystem>(true).isPlaying);
     }
 
     [Fact]

@@ -80,6 +80,12 @@ public class LevelTests
         Assert.True(Play.Active("UIManager/PauseMenu"));
         Play.Lines("1 Submit", "wait 0.1");
         Assert.False(PauseManager.isPaused);
+
+        // A scene loaded anew leaves no handler of the old one to pause with its gone players.
+        Play.Lines("unplug 1", "1 Submit", "wait 0.1");
+        string again = Play.Output(() => UnityEngine.SceneManagement.SceneManager.LoadScene("Level")) + Play.Lines("wait 0.2", "join", "wait 0.5", "unplug 3", "wait 0.1", "3 Submit", "wait 0.1");
+        Assert.DoesNotContain("Error:", again);
+        Assert.False(PauseManager.isPaused);
     }
 
     [Fact]
@@ -161,7 +167,7 @@ public class LevelTests
         Assert.Contains("Application.Quit", Play.Lines("1 Submit"));
 
         Play.Scene("Level", "join", "wait 1");
-        Play.Lines("focus off", "wait 0.1");
+        Play.Lines("focus off", "wait 0.1", "focus on", "focus off", "wait 0.1");
         Assert.True(PauseManager.isPaused);
         Assert.True(Play.Active("UIManager/PauseMenu"));
         string menu = Play.Lines("1 Navigate 0 -1", "1 Submit", "wait 0.1", "1 Submit", "wait 0.1");

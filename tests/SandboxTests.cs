@@ -23,6 +23,9 @@ public class SandboxTests
         Assert.True(Play.Active("UIManager/PauseMenu"));
         Play.Lines("1 Pause", "wait 0.1", "1 Pause up");
         Assert.False(Play.Active("UIManager/PauseMenu"));
+        // The pad that paused drives the pause menu: Submit resumes.
+        Play.Lines("1 Pause", "wait 0.1", "1 Pause up", "1 Submit", "wait 0.1", "1 Submit up");
+        Assert.False(Play.Active("UIManager/PauseMenu"));
         string lost = Play.Output(() => old.GetComponent<EntityStats>().TakeDamage(500, true, Vector3.zero, 0, Element.none, null)) + Play.Lines("wait 1.5");
         Assert.Contains("AudioSource.Play LoseJingle on BackgroundMusic", lost);
         Assert.True(Play.Active("SandboxArea/OldLose"));
@@ -49,6 +52,10 @@ public class SandboxTests
         Transform test = Area("TestPlayer").transform;
         Play.Lines("5 Move 0 1", "wait 0.5", "5 Move 0 0");
         Assert.True(test.position.z > 1);
+        // Twin-stick, it faces its Look while it moves.
+        test.GetComponent<TEST_PlayerControler>().TwinStick = true;
+        Play.Lines("5 Look 1 0", "5 Move 0 1", "wait 0.1", "5 Move 0 0", "5 Look 0 0");
+        Assert.Equal(90, test.eulerAngles.y, 1);
         string used = Play.Lines("place SandboxArea/TestPlayer 11 39 0", "5 UseAbility_Basic", "5 UseInteract");
         Assert.Contains("Hit : Interactable", used);
         Assert.Contains("Play_Interact on Interactable", used);

@@ -604,11 +604,11 @@ public class PlayerController : MonoBehaviour
             Vector2.Distance(startPositionVect2, new Vector2(gameObject.transform.position.x, gameObject.transform.position.z)) <= DashLength.magnitude-0.1
             )
         {
-            if (Time.fixedDeltaTime > 0f)
+            if (Time.deltaTime > 0f)
             {
-                elapsedTime += Time.fixedDeltaTime;
-                dashX = (DashLength.x) * (DashTime / (elapsedTime - lastTime));
-                dashY = (DashLength.z) * (DashTime / (elapsedTime - lastTime));
+                elapsedTime += Time.deltaTime;
+                dashX = (DashLength.x) * (DashTime / Time.fixedDeltaTime);
+                dashY = (DashLength.z) * (DashTime / Time.fixedDeltaTime);
                 lastTime = elapsedTime;
 
                 // Clamp dash if approaching dash distance
@@ -656,6 +656,7 @@ public class PlayerController : MonoBehaviour
             StartCoroutine(_AnimateDashMaterial(mr.material, 0, dashShaderAlphaVarRate, dashShaderAlphaVarRefreshRate));
 
             Destroy(gObj, meshDestroyDelay);
+            Destroy(mr.material, meshDestroyDelay);
 
             yield return new WaitForSeconds(dashMeshRefreshRate);
 
@@ -719,9 +720,9 @@ public class PlayerController : MonoBehaviour
         interactableObjectsInRange.Add(interactableObj);
     }
 
-    public void RemoveInteractableInRange(GameObject interactableObj)
+    public bool RemoveInteractableInRange(GameObject interactableObj)
     {
-        interactableObjectsInRange.Remove(interactableObj);
+        return interactableObjectsInRange.Remove(interactableObj);
     }
 
     // Good method to go through all interactables in range

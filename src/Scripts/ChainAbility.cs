@@ -39,7 +39,8 @@ public class ChainAbility : Ability
         List<GameObject> sortedObjs = new List<GameObject>();
         foreach (GameObject go in gameObjectsWeCanJumpTo)
         {
-            if (Vector3.Distance(baseTransf.position, go.transform.position) <= searchRadius * 2.0f)
+            if (Vector3.Distance(baseTransf.position, go.transform.position) <= searchRadius * 2.0f
+                && Vector3.Angle(baseTransf.forward, go.transform.position - baseTransf.position) <= halfFov)
             {
                 sortedObjs.Add(go);
             }

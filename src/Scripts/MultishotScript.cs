@@ -58,8 +58,8 @@ public class MultishotScript : BulletScript
 
         for (int i = (numberToSpawnAtOnce-numberForBulletFiring); i < numberToSpawnAtOnce; i = i+2)
         {
-            SpawnBullet(parentAbility.spawnAngle * (numberForBulletFiring/2) - parentAbility.spawnAngle * angleForEvenIteration);
-            SpawnBullet(-parentAbility.spawnAngle * (numberForBulletFiring/2) - parentAbility.spawnAngle * angleForEvenIteration);
+            SpawnBullet(parentAbility.spawnAngle * (i/2 + 1) - parentAbility.spawnAngle * angleForEvenIteration);
+            SpawnBullet(-parentAbility.spawnAngle * (i/2 + 1) + parentAbility.spawnAngle * angleForEvenIteration);
         }
     }
     

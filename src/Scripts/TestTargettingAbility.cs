@@ -5,7 +5,7 @@ public class TestTargettingAbility : Ability
 {
     public override bool Activate(Transform transf, UnityEngine.Events.UnityEvent deactivateEvent)
     {
-        Collider[] hitColliders = Physics.OverlapBox(transf.position, transf.localScale * _scale, Quaternion.identity);
+        Collider[] hitColliders = Physics.OverlapBox(transf.position, transf.localScale * _scale / 2, transf.rotation);
         for (var i = 0; i < hitColliders.Length; i++)
         {
             Debug.Log("Hit : " + hitColliders[i].name + i);

@@ -167,7 +167,7 @@ public sealed class PartyInfo
         }
 
         float max = 0;
-        PlayerInfo maxPlayer = players[0];
+        PlayerInfo maxPlayer = null;
 
         foreach (PlayerInfo player in players)
         {
@@ -177,7 +177,7 @@ public sealed class PartyInfo
                 maxPlayer = player;
             }
         }
-        return maxPlayer.obj;
+        return maxPlayer?.obj;
     }
     public GameObject GetRandomLowScorePlayer()
     {
@@ -207,9 +207,7 @@ public sealed class PartyInfo
 
                 if (playerScore1 && playerScore2)
                 {
-                    if (playerScore1.playerScore >= playerScore2.playerScore)
-                        return 1;
-                    return -1;
+                    return playerScore1.playerScore.CompareTo(playerScore2.playerScore);
                 }
                 else
                 {

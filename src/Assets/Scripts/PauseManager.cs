@@ -151,7 +151,7 @@ public class PauseManager : MenuParent
 
 	private void OnApplicationFocus(bool hasFocus)
 	{
-		if (!hasFocus && playerInputManager.GetComponent<PlayerHandler>().GetPlayers().Count > 0)
+		if (!hasFocus && !isPaused && playerInputManager.GetComponent<PlayerHandler>().GetPlayers().Count > 0)
 		{
 			TogglePause(playerInputManager.GetComponent<PlayerHandler>().GetPlayers()[0].gameObject);
 		}

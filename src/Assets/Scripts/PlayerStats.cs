@@ -186,8 +186,8 @@ public class PlayerStats : EntityStats
                     for (int i = 1; i <= PartyInfo.instance.numPlayers; i++)
                     {
                         PartyInfo.instance.GetPlayerInfoByNumber(i).obj.GetComponent<PlayerStats>().isDead = true;
-                        pController.State = PlayerController.PlayerState.dead;
-                        pController?.ZeroMovement();
+                        PartyInfo.instance.GetPlayerInfoByNumber(i).obj.GetComponent<PlayerController>().State = PlayerController.PlayerState.dead;
+                        PartyInfo.instance.GetPlayerInfoByNumber(i).obj.GetComponent<PlayerController>()?.ZeroMovement();
                         PartyInfo.instance.GetPlayerInfoByNumber(i).obj.SendMessage("OnDeath");
                     }
 
@@ -220,8 +220,8 @@ public class PlayerStats : EntityStats
                             for (int i = 1; i <= PartyInfo.instance.numPlayers; i++)
                             {
                                 GameObject obj = PartyInfo.instance.GetPlayerInfoByNumber(i).obj;
-                                pController.State = PlayerController.PlayerState.dead;
-                                pController?.ZeroMovement();
+                                obj.GetComponent<PlayerController>().State = PlayerController.PlayerState.dead;
+                                obj.GetComponent<PlayerController>()?.ZeroMovement();
                                 obj.SendMessage("OnDeath");
                             }
                             return;

@@ -61,12 +61,15 @@ public class PlayerUIManager : MonoBehaviour
         identity = this;
     }
 
-    private void Start()
+    private void OnEnable()
     {
         PlayerStats.OnPlayerTakeDamage += PlayerStats_OnPlayerTakeDamage;
         AbilitySlot.OnAbilityUpdate += AbilitySlot_OnAbilityUpdate;
         PlayerScore.OnScoreUpdate += PlayerScore_OnScoreUpdate;
+    }
 
+    private void Start()
+    {
         if (livesText)
         {
             livesText.text = "Lives: " + livesCurrent.ToString() + "/" + livesMax.ToString();

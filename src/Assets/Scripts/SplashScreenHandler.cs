@@ -68,9 +68,9 @@ public class SplashScreenHandler : MonoBehaviour
 		{
 			timePassed = mireRelLogoTime;
 		}
-		else if (timePassed < melroRixLogoTime + mireRelLogoTime)
+		else if (timePassed < wwiseLogoTime + mireRelLogoTime)
 		{
-			timePassed = melroRixLogoTime + mireRelLogoTime;
+			timePassed = wwiseLogoTime + mireRelLogoTime;
 		}
 	}
 }

@@ -133,7 +133,7 @@ public class PlayerAimMarker : MonoBehaviour
 
 	private void AimCone(float range, float angle, int rayCount, float offset=0)
 	{
-		var deg = angle/rayCount;
+		var deg = angle/(rayCount-1);
 		
 		var start = transform.position;
 

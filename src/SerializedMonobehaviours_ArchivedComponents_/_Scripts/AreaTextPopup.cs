@@ -91,7 +91,7 @@ public class AreaTextPopup : MonoBehaviour
 
     private IEnumerator FadeTextOut()
     {
-        float timer = textFadeTimer;
+        float timer = connectedTextObject.GetComponentInChildren<TextMeshProUGUI>().alpha * textFadeTimer;
         while (timer > 0.0f)
         {
             timer -= Time.deltaTime;

@@ -55,7 +55,7 @@ public class LeverDoor : InteractableObjectBase
             Vector3 direction = (targetPosition - door.transform.position).normalized;
 
             //Get our tick travel
-            float travelAmount = doorSpeed * Time.fixedDeltaTime;
+            float travelAmount = Mathf.Min(doorSpeed * Time.fixedDeltaTime, Vector3.Distance(door.transform.position, targetPosition));
 
             //Move the object closer
             door.transform.position += direction * travelAmount;

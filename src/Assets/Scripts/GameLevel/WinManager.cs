@@ -138,11 +138,11 @@ public class WinManager : MenuParent
 			}
         }
 
-        scoreTickSoundInterval = (int)((float)maxscore * (1.0f / 10.0f));
+        scoreTickSoundInterval = Mathf.Max(1, (int)((float)maxscore * (1.0f / 10.0f)));
 
         for (int i = 0; i < playerScores.Count; i++)
 		{
-			float percent = (float)playerScores[i] / (float)maxscore;
+			float percent = maxscore > 0 ? (float)playerScores[i] / (float)maxscore : 0;
 			var colorPillar = pillars[i].transform.Find("ColorBlock").GetComponent<RectTransform>();
 
             float maxHeightScale = 3.89f;

@@ -96,8 +96,8 @@ public class AbilityCapsuleSpawner : MonoBehaviour
     {
         if (spawnOnStart && PartyInfo.instance.WithinPlayerZProgress(transform.position.z))
         {
-            spawnOnStart = false;
             SpawnRandomObject();
+            spawnOnStart = false;
         }
     }
 
@@ -227,7 +227,7 @@ public class AbilityCapsuleSpawner : MonoBehaviour
         // Use random value to pick one
         foreach (SpawnableAbility spawnable in abilitiesToSpawn)
         {
-            if (UnityEngine.Random.Range(0.0f, totalWeight) < spawnable.weight)
+            if (UnityEngine.Random.Range(0.0f, totalWeight) <= spawnable.weight)
             {
                 return spawnable.ability;
             }

@@ -19,6 +19,7 @@ public class PlayerHandler : MonoBehaviour
     public PauseManager pausedManager;
     public LoseManager loseManager;
     Customizer customizer;
+    System.Action<InputDevice, InputDeviceChange> deviceChange;
 
     [SerializeField]
     Material player1Material, player2Material, player3Material, player4Material;
@@ -71,7 +72,7 @@ public class PlayerHandler : MonoBehaviour
         inputManager.onPlayerJoined += OnPlayerJoined;
         inputManager.onPlayerLeft += OnPlayerLeft;
 
-        InputSystem.onDeviceChange +=
+        InputSystem.onDeviceChange += deviceChange =
         (device, change) =>
         {
             switch (change)
@@ -107,6 +108,9 @@ public class PlayerHandler : MonoBehaviour
         _Ak_Event_UI_Join_Play.Post(this.gameObject);
 
         GameObject clone = playerInput.transform.Find("PlayerBody").gameObject;
+        // The lowest number that no player in the game holds, so a player who left frees theirs
+        playerNameIndex = 1;
+        while (players.Exists(p => p.name == "Player" + playerNameIndex)) playerNameIndex++;
         playerInput.transform.position = this.transform.position;
         playerInput.transform.gameObject.name = "Player" + playerNameIndex;
 
@@ -334,6 +338,11 @@ public class PlayerHandler : MonoBehaviour
 
     public void OnDisable()
     {
+    }
+
+    private void OnDestroy()
+    {
+        InputSystem.onDeviceChange -= deviceChange;
     }
 
     public void AddTargetGroup(GameObject objectToAdd)

@@ -158,7 +158,7 @@ public class TEST_PlayerControler : MonoBehaviour
         Vector3 movement = new Vector3(movementX, 0, movementY);
 
 
-        HandleRotation(new Vector3(movement.x, 0, movement.z));
+        HandleRotation(new Vector3(look.x, 0, look.y));
         HandleMovement(movement);
 
         if (groundPositionTimer > groundPositionResetTime)

@@ -33,7 +33,7 @@ public class LevelManager : MonoBehaviour
     {
         FadeTimer += Time.deltaTime;
 
-        FadePanel.color = Color.Lerp(OpaqueColor, TransparentColor, FadeTimer);
+        FadePanel.color = Color.Lerp(OpaqueColor, TransparentColor, FadeTimer / FadeDuration);
 
         if (FadeTimer >= FadeDuration)
         {
@@ -46,7 +46,7 @@ public class LevelManager : MonoBehaviour
     {
         FadeTimer += Time.deltaTime;
 
-        FadePanel.color = Color.Lerp(TransparentColor, OpaqueColor, FadeTimer);
+        FadePanel.color = Color.Lerp(TransparentColor, OpaqueColor, FadeTimer / FadeDuration);
 
         if (FadeTimer >= FadeDuration)
         {

@@ -57,9 +57,11 @@ public class BulletParameters
         _moveSpeed = moveSpeed;
         _maxDistance = maxDistance;
         _damageOnContact = damageOnContact;
+        _hurtTags = hurtTags;
         _healTags = healTags;
         _statusEffect = statusEffect;
         _heldAbility = heldAbility;
+        deactivationEvent = deactivateEvent;
         _numberToSpawn = numberToSpawn;
         _healOnContact = healOnContact;
         _knockbackScale = knockbackScale;

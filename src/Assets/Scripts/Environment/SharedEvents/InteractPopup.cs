@@ -23,9 +23,13 @@ public class InteractPopup : MonoBehaviour
             }
 
             popupObject.SetActive(false);
-
-            popupObject = newPopupObject;
         }
+        else
+        {
+            newPopupObject.SetActive(playersNearby > 0 && this.enabled);
+        }
+
+        popupObject = newPopupObject;
     }
 
 
@@ -91,12 +95,11 @@ public class InteractPopup : MonoBehaviour
             {
                 return;
             }
-            if(pController.State is PlayerController.PlayerState.dead || pController.State is PlayerController.PlayerState.noInput)
+            // A player that entered in range leaves it whatever its state now
+            if (pController.RemoveInteractableInRange(gameObject))
             {
-                return;
+                _SubtractPlayerNearby();
             }
-            pController.RemoveInteractableInRange(gameObject);
-            _SubtractPlayerNearby();
 
         }
     }

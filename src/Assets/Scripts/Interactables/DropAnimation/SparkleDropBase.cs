@@ -30,7 +30,7 @@ public class SparkleDropBase : MonoBehaviour
         if (sparkle == null)
         {
           var sparkletemp= Resources.Load<GameObject>("SparkleBase");
-          sparkle = Instantiate(sparkletemp);
+          sparkle = sparkletemp;
         }
         Vector3 currentPos = transform.position;
 

@@ -48,6 +48,7 @@ public class CameraRaycastOccluder : MonoBehaviour {
                         }
 
                         occludedObjects.Remove(occludedObjects[j]);
+                        j--;
                     }
                     else {
                         ObjectOcclusionFade fader = occludedObjects[j].GetComponent<ObjectOcclusionFade>();
@@ -71,6 +72,7 @@ public class CameraRaycastOccluder : MonoBehaviour {
                             }
 
                             occludedObjects.Remove(occludedObjects[j]);
+                            j--;
                         }
                         else {
                             ObjectOcclusionFade fader = occludedObjects[j].GetComponent<ObjectOcclusionFade>();

@@ -37,7 +37,9 @@ public class TraceFile
     {
         if (stringBuilder != null && stream != null)
         {
-            stream.WriteAsync(stringBuilder.ToString());
+            stream.Write(stringBuilder.ToString());
+            stream.Close();
+            stream = null;
         }
     }
 }

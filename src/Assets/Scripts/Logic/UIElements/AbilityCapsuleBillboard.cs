@@ -20,6 +20,10 @@ public class AbilityCapsuleBillboard : MonoBehaviour
 
     private void Awake()
     {
+        if (abilitySlot == null)
+        {
+            abilitySlot = GetComponentInParent<AbilitySlot>();
+        }
         if (abilitySlot != null)
         {
             if (abilitySlot._heldAbility)
@@ -33,7 +37,7 @@ public class AbilityCapsuleBillboard : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (_usageText != null)
+        if (_usageText != null && abilitySlot._heldAbility)
         {
             if (abilitySlot._heldAbility.totalDurability == 0)
             {

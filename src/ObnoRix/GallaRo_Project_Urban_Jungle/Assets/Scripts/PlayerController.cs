@@ -545,8 +545,8 @@ public class OldPlayerController : MonoBehaviour
                 break;
             }
             elapsedTime += Time.deltaTime;
-            dashX = DashLength.x * (DashTime / (elapsedTime - lastTime));
-            dashY = DashLength.z * (DashTime / (elapsedTime - lastTime));
+            dashX = DashLength.x * (DashTime / Time.fixedDeltaTime);
+            dashY = DashLength.z * (DashTime / Time.fixedDeltaTime);
             lastTime = elapsedTime;
             yield return null;
         }

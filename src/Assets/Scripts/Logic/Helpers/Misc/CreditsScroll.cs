@@ -63,6 +63,10 @@ public class CreditsScroll : MonoBehaviour
 
     public void OnCancel(InputAction.CallbackContext pressValue)
     {
-        SceneManager.LoadScene("MainMenu");
+        if (pressValue.performed)
+        {
+            MusicController.Instance.SetGameState(MusicController.GameStates.Menu);
+            SceneManager.LoadScene("MainMenu");
+        }
     }
 }

@@ -383,10 +383,7 @@ public class AbilitySlot : MonoBehaviour
     public void OnAbilityFailed()
     {
         //Play sound of failed uses
-        if (_audio)
-        {
-            _Ak_Event_FailedUse_Play.Post(gameObject);
-        }
+        _Ak_Event_FailedUse_Play.Post(gameObject);
     }
 
     public class uiInfo

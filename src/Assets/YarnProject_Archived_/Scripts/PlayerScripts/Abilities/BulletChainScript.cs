@@ -12,7 +12,7 @@ public class BulletChainScript : BulletScript
     protected override void Update()
     {
         base.Update();
-        SetChainPositions(startPos.position);
+        SetChainPositions(startPos != null ? startPos.position : transform.position);
     }
 
     public void SetChainPositions(Vector3 startPosition)
