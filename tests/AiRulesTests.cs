@@ -47,6 +47,17 @@ public class AiRulesTests
         Assert.False(ActionManager.instance.UnsubscribeSmartObjectPool(early, seen, ActionPoolTypes.AP_WHILE_SEEN));
         Assert.Equal(1, Investigations(early));
 
+        // The sense subscribes what it sees, and unsubscribes it once it is out of the scan's reach.
+        Play.Lines("join", "wait 0.1");
+        seen.gameObject.AddComponent<SphereCollider>();
+        seen.gameObject.layer = LayerMask.NameToLayer("Player");
+        seen.transform.position = early.GetComponentInChildren<SenseBase>().transform.position;
+        Play.Lines("wait 0.2");
+        Assert.Equal(2, Investigations(early));
+        seen.transform.position = early.transform.position + new Vector3(0, 0, 40);
+        Play.Lines("wait 0.2");
+        Assert.Equal(1, Investigations(early));
+
         ActionManager.instance.UnregisterSmartObject(always);
         Assert.Equal(0, Investigations(late));
         ActionManager.instance.UnregisterAgent(early);
@@ -80,7 +91,7 @@ public class AiRulesTests
         Play.Lines("wait 0.05");
         agent.GetComponentInChildren<SenseBase>().RememberPlayer(GameObject.Find("Player1"), 10);
         agent.Replan();
-        // Wander: 20 less 90 % of it; the bite: 10 + distance/2 + health term + party term, less 40 % of it.
+        // Wander: 20 less 10 % of it; the bite: 10 + distance/2 + health term + party term, less 60 % of it.
         float distance = Vector3.Distance(agent.transform.position, GameObject.Find("Player1").transform.position);
         string text = agent.GetDebugText();
         Assert.Contains("Wander:  " + (20 - 20 * 0.1f).ToString("F3"), text);

@@ -29,6 +29,18 @@ public class LevelTests
         Assert.Contains(Object.FindObjectsOfType<Transform>(), t => t.name == "SigInfo");
         Assert.True(UnityEngine.AI.NavMesh.SamplePosition(new Vector3(120, 40, -40), out _, 2, UnityEngine.AI.NavMesh.AllAreas));
         Assert.DoesNotContain("Error:", output);
+        Assert.Single(GameObject.FindObjectsOfType<UnityEngine.VFX.VisualEffect>());
+
+        // A layout thrown away for another leaves no boss pointer behind, and the default 7 x 7 map, whose middle
+        // phase holds one row between its rivers, generates.
+        Play.Scene("Level");
+        UnityEngine.Random.InitState(2);
+        Assert.Contains("Impossible Level Generated!", Play.Lines("wait 0.05"));
+        Assert.Single(GameObject.FindObjectsOfType<UnityEngine.VFX.VisualEffect>());
+        Play.Scene("Level");
+        Object.FindObjectOfType<LevelGeneration>()._SetMapData(7, 7);
+        Play.Lines("wait 0.05");
+        Assert.Single(Object.FindObjectsOfType<RoomData>(), r => r.name == "BossRoom(Clone)");
     }
 
     [Theory]

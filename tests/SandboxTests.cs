@@ -115,5 +115,7 @@ public class SandboxTests
         Assert.StartsWith("Map X Size", rows[0]);
         Assert.Equal(7 * 10, rows.Skip(1).Select(r => string.Join(",", r.Split(',').Take(2))).Distinct().Count());
         Assert.Equal(7 * 10, rows.Length - 1);
+        // The statistics run spawns no rooms, so the room prefabs keep their path arrows hidden.
+        Assert.All(Resources.LoadAll<GameObject>("LevelAreas"), room => Assert.False(room.transform.Find("SigInfo")?.gameObject.activeSelf ?? false));
     }
 }

@@ -76,6 +76,7 @@ namespace AI
                 if(ap.actions == null || ap.actions.Count <= 0)
                 {
                     Debug.Log("ActionManager.cs - RegisterSmartObject - Attempted to register empty pool of type: " + ap.poolType.ToString());
+                    continue;
                 }
                 int poolID = _RegisterActionPool(ap, obj);
                 if(smartObjects[obj].ContainsKey(ap.poolType))

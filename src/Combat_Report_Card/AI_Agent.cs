@@ -151,7 +151,7 @@ namespace AI
                 _currentAction.ActionTriggerStarted(_currentAction, this);
                 actionDuration        = _currentAction.duration;
 
-                LocomotionBase locomotion = baseNPC.GetLocomotion();
+                LocomotionBase locomotion = baseNPC?.GetLocomotion();
                 if (locomotion != null && locomotion.IsNavTargetSameAsActionTarget())
                 {
                     locomotion.StopInPlace();
@@ -213,7 +213,7 @@ namespace AI
                                 {
                                     float percent = goal.percentActionCostDiscount.ResolveAsFloat(context)
                                         * 0.01f;
-                                    target.realCost -= Mathf.Abs(target.realCost * (1.0f - percent));
+                                    target.realCost -= Mathf.Abs(target.realCost * percent);
                                 }
                             }
                         }
@@ -295,7 +295,7 @@ namespace AI
                             _currentAction.isRunning = false;
                             _currentAction = null;
                             actionDuration = 0;
-                            baseNPC.GetLocomotion()?.StopInPlace();
+                            baseNPC?.GetLocomotion()?.StopInPlace();
                             return;
                         }
                     }
@@ -356,7 +356,10 @@ namespace AI
                             if (this.giveUpTimer <= 0.0f)
                             {
                                 this.giveUpTimer = 0.0f;
+                                _currentAction.ActionTriggerInterrupted(_currentAction, this);
+                                _currentAction.isRunning = false;
                                 _currentAction = null;
+                                baseNPC?.GetLocomotion()?.StopInPlace();
                             }
                         }
                     }
@@ -402,7 +405,7 @@ namespace AI
             _currentAction        = null;
             actionDuration        = 0;
 
-            baseNPC.GetLocomotion()?.StopInPlace();
+            baseNPC?.GetLocomotion()?.StopInPlace();
 
 
             PlanNextAction();

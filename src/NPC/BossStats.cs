@@ -35,8 +35,8 @@ namespace NPC
         public override float TakeDamage(float damageAmount, bool ignoreInvulnerabilty, Vector3 knockback, float hitStun, Element elementType, GameObject damageSource)
         {
             float retVal = base.TakeDamage(damageAmount, ignoreInvulnerabilty, knockback, hitStun, elementType, damageSource);
-            float threshold = phase == 1 ? secondPhaseHealthPercent : thirdPhaseHealthPercent;
-            if (phase < 3 && GetHealthPercent() <= threshold)
+            // One hit may take the boss past both thresholds
+            while (phase < 3 && GetHealthPercent() <= (phase == 1 ? secondPhaseHealthPercent : thirdPhaseHealthPercent))
             {
                 phase++;
                 GetComponent<BossAnimationSetup>().SetNextPhase();

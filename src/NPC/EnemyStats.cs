@@ -132,7 +132,7 @@ namespace NPC
         }
         public override void ApplyKnockback(Vector3 knockback, float hitStun)
         {
-            if (rigidBody == null || navAgent == null || knockback.magnitude == 0)
+            if (rigidBody == null || knockback.magnitude == 0)
             {
                 return;
             }

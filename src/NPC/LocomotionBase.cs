@@ -117,7 +117,7 @@ namespace NPC
         public void SetTarget(NavTarget target)
         {
             currentTarget = target;
-            if (navAgent.isOnNavMesh) 
+            if (navAgent != null && navAgent.isOnNavMesh) 
             {
                 navAgent.isStopped = false;
             }
@@ -240,7 +240,7 @@ namespace NPC
             EnableNavMeshAgentSafely(navAgent);
 
             // Do a quick pause with navAgent enabled to set destination.
-            if (currentTarget != null)
+            if (currentTarget != null && navAgent.isOnNavMesh)
             {
                 navAgent.SetDestination(currentTarget.FollowTarget());
             }
@@ -272,7 +272,7 @@ namespace NPC
                 EnemyStats status = parentNPC.GetStatus();
 
                 // Lets just kill the enemy, attempt to put him out of game? delete.
-                if (handleByKilling && !status.GetIsDead())
+                if (handleByKilling && (status == null || !status.GetIsDead()))
                 {
                     // Enable falling from the sky to hit floor.
                     if(rigidBody)

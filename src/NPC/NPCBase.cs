@@ -80,7 +80,8 @@ namespace NPC
                 navMeshComponent.Warp(transform.position);
 
                 navMeshComponent.updatePosition = true;
-                navMeshComponent.updateRotation = true;
+                // Locomotion turns the NPC itself, so the agent keeps its rotation off
+                navMeshComponent.updateRotation = false;
             }
 
             if (canvas != null)

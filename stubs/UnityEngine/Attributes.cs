@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-    public sealed class SerializeField : Attribute { }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
     public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }

@@ -70,7 +70,7 @@ public class PlayerStats : EntityStats
             return;
         }
 
-        if (healthCurrent <= 0f && !isDead && !isDying)
+        if (healthCurrent <= minDeathHealth && !isDead && !isDying)
         {
             _Ak_Event_Die_Play.Post(gameObject);
 

@@ -56,6 +56,8 @@ public class LevelGeneration : MonoBehaviour
     [SerializeField] private bool unitTest = false;
 
     [SerializeField] private GameObject lightingLerp = null;
+    private GameObject lightingEffect = null;
+    private bool resetQueued = false;
     [SerializeField] private NavMeshSurface ground = null;
 
     [SerializeField] private int seed = 1000;
@@ -165,6 +167,10 @@ public class LevelGeneration : MonoBehaviour
         _InitializeRiverLists();
         _PopulateOptions();
         _DesignateRivers();
+        if (resetQueued)
+        {
+            return;
+        }
 
         // Randomly close off the corners of the map
         int firstCollapseIndex = Random.Range(0, 2);
@@ -255,7 +261,9 @@ public class LevelGeneration : MonoBehaviour
 
             if (!unitTest)
             {
-                if (travCountDev1 < minPhaseTileAmount || travCountDev2 < minPhaseTileAmount || travCountDev3 < minPhaseTileAmount)
+                // A phase may hold as little as one row of tiles between the rivers
+                int minTiles = Mathf.Min(minPhaseTileAmount, xMapSize);
+                if (travCountDev1 < minTiles || travCountDev2 < minTiles || travCountDev3 < minTiles)
                 {
                     Debug.Log("Not enough tiles spawned for a good generation (" + travCountDev1 + ", " + travCountDev2 + ", " + travCountDev3 + ")");
                     ReloadMap();
@@ -299,7 +307,8 @@ public class LevelGeneration : MonoBehaviour
                 }
 
                 Vector3 arrowRotation = Vector3.zero;
-                GameObject sigInfo = shortestPath[i].tileObject.transform.Find("SigInfo")?.gameObject;
+                // In a unit test the rooms are not spawned, so the tiles hold the prefabs themselves
+                GameObject sigInfo = unitTest ? null : shortestPath[i].tileObject.transform.Find("SigInfo")?.gameObject;
                 if (sigInfo)
                 {
                     sigInfo.SetActive(true);
@@ -338,7 +347,7 @@ public class LevelGeneration : MonoBehaviour
             }
 
             TileData lastTile = shortestPath[shortestPath.Count - 1];
-            GameObject lastSigInfo = lastTile.tileObject.transform.Find("SigInfo")?.gameObject;
+            GameObject lastSigInfo = unitTest ? null : lastTile.tileObject.transform.Find("SigInfo")?.gameObject;
             if (lastSigInfo)
             {
                 lastSigInfo.SetActive(true);
@@ -1658,7 +1667,8 @@ public class LevelGeneration : MonoBehaviour
                 GetComponent<GenerationUnitTest>().LogStats(null, true, false);
             }
             OnReset();
-
+            resetQueued = true;
+            return;
         }
         else
         {
@@ -1695,7 +1705,12 @@ public class LevelGeneration : MonoBehaviour
             // Spawning Visual Effect Pointer to Boss Tiles
             if (lightingLerp != null)
             {
-                Instantiate(lightingLerp, new Vector3(highestValue.tilePos.x * scaleFactor, (scaleFactor / 2f), highestValue.tilePos.y * scaleFactor), Quaternion.identity);
+                // A layout generated again replaces the effect of the one it discards
+                if (lightingEffect)
+                {
+                    Destroy(lightingEffect);
+                }
+                lightingEffect = Instantiate(lightingLerp, new Vector3(highestValue.tilePos.x * scaleFactor, (scaleFactor / 2f), highestValue.tilePos.y * scaleFactor), Quaternion.identity);
             }
         }
 

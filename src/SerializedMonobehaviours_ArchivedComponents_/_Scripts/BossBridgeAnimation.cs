@@ -31,7 +31,7 @@ public class BossBridgeAnimation : MonoBehaviour
         while (worldLight.color != targetColor)
         {
             timePassed += Time.deltaTime;
-            float lerpValue = timePassed / transitionDuration;
+            float lerpValue = Mathf.Min(timePassed / transitionDuration, 1f);
             worldLight.color = Color.Lerp(startColor, targetColor, lerpValue);
             worldLight.intensity = startIntensity + ((targetIntensity - startIntensity) * lerpValue);
             yield return null;

@@ -152,6 +152,7 @@ namespace NPC
         private void Scan()
         {
             count = Physics.OverlapSphereNonAlloc(transform.position, distance, colliders, layers, QueryTriggerInteraction.Collide);
+            List<GameObject> seenBefore = new List<GameObject>(inSight);
             inSight.Clear();
 
             AI.Agent agent = GetComponentInParent<AI.Agent>();
@@ -180,6 +181,16 @@ namespace NPC
                     {
                         AI.ActionManager.instance.UnsubscribeSmartObjectPool(agent, sobj, AI.ActionPoolTypes.AP_WHILE_SEEN);
                     }
+                }
+            }
+
+            // What was seen and is now out of the scan's reach is no longer seen either
+            foreach (GameObject obj in seenBefore)
+            {
+                AI.SmartObject sobj = obj != null ? obj.GetComponent<AI.SmartObject>() : null;
+                if (sobj != null && agent != null && !inSight.Contains(obj))
+                {
+                    AI.ActionManager.instance.UnsubscribeSmartObjectPool(agent, sobj, AI.ActionPoolTypes.AP_WHILE_SEEN);
                 }
             }
         }

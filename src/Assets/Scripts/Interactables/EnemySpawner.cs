@@ -47,6 +47,7 @@ public class EnemySpawner : MonoBehaviour
         float totalWeight = 0.0f;
         foreach (SpawnableEnemy spawnable in prefabs)
         {
+            if (spawnable.prefabToSpawn == null) continue;
             spawnable.CalculateWeight(context);
             totalWeight += spawnable.weight;
         }
@@ -59,7 +60,7 @@ public class EnemySpawner : MonoBehaviour
         {
             if (spawnable.prefabToSpawn == null) continue;
 
-            if (UnityEngine.Random.Range(0.0f, totalWeight) < spawnable.weight)
+            if (UnityEngine.Random.Range(0.0f, totalWeight) <= spawnable.weight)
             {
                 GameObject instantiatedObject = Instantiate(spawnable.prefabToSpawn, this.transform.position, Quaternion.identity);
                 instantiatedObject.transform.SetParent(null);

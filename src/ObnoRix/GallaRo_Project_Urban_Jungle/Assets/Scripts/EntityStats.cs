@@ -98,13 +98,18 @@ public class EntityStats : MonoBehaviour, IStatusEffectable
             healthCurrent = healthMax;
         }
 
-        if (healthCurrent <= 0 && !isDead && !isDying)
+        if (healthCurrent <= minDeathHealth && !isDead && !isDying)
         {
             _Ak_Event_Die_Play.Post(this.gameObject);
             if (animationcontroller)
             {
                 isDying = true;
                 animationcontroller.PlayDeathAnimation();
+            }
+            else
+            {
+                isDying = true;
+                CheckForDeath();
             }
         }
 

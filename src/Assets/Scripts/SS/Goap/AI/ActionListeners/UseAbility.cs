@@ -5,7 +5,6 @@ namespace AI
 {
     public class UseAbility : ActionListener
     {
-        [SerializeField]
         public override bool CheckActionShouldConsider(UnpackedAction unpacked, SmartObject obj, Agent agent)
         {
             AbilitySlot slot = null;
