@@ -52,7 +52,7 @@ public class EnemyTests
             Assert.False(agent.enabled);
             Play.Lines("wait 0.6");
             Assert.True(agent.enabled);
-            Assert.InRange(x - enemy.transform.position.x, 1.5f, 4.5f);
+            Assert.InRange(x - enemy.transform.position.x, 0.5f, 1.5f);
         }
     }
 

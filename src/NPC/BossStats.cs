@@ -35,8 +35,8 @@ namespace NPC
         public override float TakeDamage(float damageAmount, bool ignoreInvulnerabilty, Vector3 knockback, float hitStun, Element elementType, GameObject damageSource)
         {
             float retVal = base.TakeDamage(damageAmount, ignoreInvulnerabilty, knockback, hitStun, elementType, damageSource);
-            // One hit may take the boss past both thresholds
-            while (phase < 3 && GetHealthPercent() <= (phase == 1 ? secondPhaseHealthPercent : thirdPhaseHealthPercent))
+            // One hit may take the boss past both thresholds; a dead boss has no phases left
+            while (!isDead && phase < 3 && GetHealthPercent() <= (phase == 1 ? secondPhaseHealthPercent : thirdPhaseHealthPercent))
             {
                 phase++;
                 GetComponent<BossAnimationSetup>().SetNextPhase();

@@ -261,7 +261,7 @@ namespace NPC
 
             while (elapsedTime < hitStun)
             {
-                float t = elapsedTime == 0 ? 0.0f : 1 / (elapsedTime / hitStun);
+                float t = 1 - (elapsedTime / hitStun);
                 rigidBody.AddForce(knockback * Mathf.Sqrt(t));
                 elapsedTime += Time.deltaTime;
                 yield return null;
