@@ -96,8 +96,8 @@ public class AbilityCapsuleSpawner : MonoBehaviour
     {
         if (spawnOnStart && PartyInfo.instance.WithinPlayerZProgress(transform.position.z))
         {
-            SpawnRandomObject();
             spawnOnStart = false;
+            SpawnRandomObject();
         }
     }
 
