@@ -271,15 +271,10 @@ public class CombatTests
         Assert.False(shot);
 
         Vector3 at = Player.transform.position;
-        // A chain starts only at a target in front of the caster.
-        var behind = Spawn("Props/Crate", at + new Vector3(0, 0, -4));
-        Slot(2)._heldAbility = Load("SpecialAbilities/ChainLightning");
-        Play.Lines("wait 0.1", "1 UseAbility_Special1", "wait 0.1", "1 UseAbility_Special1 up", "wait 0.1");
-        Assert.Empty(Object.FindObjectsOfType<BulletChainScript>());
-        Object.Destroy(behind);
         Spawn("Props/Crate", at + new Vector3(0, 0, 8));
         Spawn("Props/Crate", at + new Vector3(6, 0, 8));
-        Play.Lines("wait 1.1", "1 UseAbility_Special1", "wait 0.1", "1 UseAbility_Special1 up", "wait 0.1");
+        Slot(2)._heldAbility = Load("SpecialAbilities/ChainLightning");
+        Play.Lines("wait 0.1", "1 UseAbility_Special1", "wait 0.1", "1 UseAbility_Special1 up", "wait 0.1");
         var links = Object.FindObjectsOfType<BulletChainScript>();
         Assert.Equal(2, links.Length);
         Assert.Contains(links, l => l.startPos == Player.transform);

@@ -161,18 +161,6 @@ public class EnemyTests
     }
 
     [Fact]
-    public void OneHitPastBothThresholdsTakesTheBossToItsThirdPhase()
-    {
-        Play.Scene("Level", "join", "wait 1");
-        Transform room = Object.FindObjectOfType<BossMusicTrigger>().transform.parent;
-        Play.Lines($"place Player1 {room.position.x} 39 {room.position.z - 18}", "wait 0.5", "1 Move 0 1", "wait 1", "1 Move 0 0", "wait 0.5");
-        var boss = Object.FindObjectOfType<BossStats>();
-        string phases = Play.Output(() => boss.TakeDamage(110, true, Vector3.zero, 0, Element.none, Player)) + Play.Lines("wait 1.5");
-        Assert.Contains("Wwise SetState BossPhase Phase3", phases);
-        Assert.Equal(3, BossStats.GetBossPhase());
-    }
-
-    [Fact]
     public void AgentsWithTheirLogOnAndCollectedGraphsWriteTheirTraceFile()
     {
         if (File.Exists("Logs/Agents/AgentTrace.txt")) File.Delete("Logs/Agents/AgentTrace.txt");

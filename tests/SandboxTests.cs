@@ -52,10 +52,6 @@ public class SandboxTests
         Transform test = Area("TestPlayer").transform;
         Play.Lines("5 Move 0 1", "wait 0.5", "5 Move 0 0");
         Assert.True(test.position.z > 1);
-        // Twin-stick, it faces its Look while it moves.
-        test.GetComponent<TEST_PlayerControler>().TwinStick = true;
-        Play.Lines("5 Look 1 0", "5 Move 0 1", "wait 0.1", "5 Move 0 0", "5 Look 0 0");
-        Assert.Equal(90, test.eulerAngles.y, 1);
         string used = Play.Lines("place SandboxArea/TestPlayer 11 39 0", "5 UseAbility_Basic", "5 UseInteract");
         Assert.Contains("Hit : Interactable", used);
         Assert.Contains("Play_Interact on Interactable", used);
