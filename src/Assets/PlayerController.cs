@@ -593,7 +593,6 @@ public class PlayerController : MonoBehaviour
     private IEnumerator _DashOverTime(Vector3 StartPosition, Vector3 DashLength, float DashTime)
     {
         float elapsedTime = 0.0f;
-        float lastTime = 0.0f;
 
         Vector2 startPositionVect2 = new Vector2(StartPosition.x, StartPosition.z);
 
@@ -609,7 +608,6 @@ public class PlayerController : MonoBehaviour
                 elapsedTime += Time.deltaTime;
                 dashX = (DashLength.x) * (DashTime / Time.fixedDeltaTime);
                 dashY = (DashLength.z) * (DashTime / Time.fixedDeltaTime);
-                lastTime = elapsedTime;
 
                 // Clamp dash if approaching dash distance
                 Vector2 currentPos = startPositionVect2 - new Vector2(gameObject.transform.position.x + dashX, gameObject.transform.position.z + dashY);

@@ -24,9 +24,6 @@ public class GenerationUnitTest : MonoBehaviour
     static StreamWriter dataStream;
     static List<string> generationData = new List<string>();
 
-    // A round that fails on its bridges logs and reloads, but its generation runs on and would log again.
-    bool logged = false;
-
 
     private void Awake()
     {
@@ -76,9 +73,6 @@ public class GenerationUnitTest : MonoBehaviour
 
     public void LogStats(List<TileData> tData, bool isBridgeErr, bool isPathErr)
     {
-        if (logged) return;
-        logged = true;
-
         // gather stats
         if (isBridgeErr)
         {

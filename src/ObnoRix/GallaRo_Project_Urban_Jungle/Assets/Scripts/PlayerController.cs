@@ -536,7 +536,6 @@ public class OldPlayerController : MonoBehaviour
     private IEnumerator _DashOverTime(Vector3 StartPosition, Vector3 DashLength, float DashTime)
     {
         float elapsedTime = 0;
-        float lastTime = 0;
         Transform transf = GetComponent<Transform>();
         while (elapsedTime < DashTime)
         {
@@ -547,7 +546,6 @@ public class OldPlayerController : MonoBehaviour
             elapsedTime += Time.deltaTime;
             dashX = DashLength.x * (DashTime / Time.fixedDeltaTime);
             dashY = DashLength.z * (DashTime / Time.fixedDeltaTime);
-            lastTime = elapsedTime;
             yield return null;
         }
         playerState = PlayerState.canInput;
