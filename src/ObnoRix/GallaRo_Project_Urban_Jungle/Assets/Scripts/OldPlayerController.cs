@@ -263,8 +263,6 @@ public class OldPlayerController : MonoBehaviour
 
         Transform positionData = GetComponent<Transform>();
 
-        Rigidbody rb = GetComponent<Rigidbody>();
-
         LayerMask mask = LayerMask.GetMask("NPC", "Default");
 
 
