@@ -228,17 +228,17 @@ public class PlayerController : MonoBehaviour
 
         if (PlayerInfoRef.dmgDealtRecent != 0)
         {
-            PlayerInfoRef.dmgDealtRecent = Mathf.Max(0, PlayerInfoRef.dmgDealtRecent - 0.15f * Time.deltaTime);
+            PlayerInfoRef.dmgDealtRecent = Mathf.Max(0, PlayerInfoRef.dmgDealtRecent - PlayerInfo.dmgDealtRecentDecayPerSecond * Time.deltaTime);
         }
 
         if (PlayerInfoRef.dmgReceivedRecent != 0)
         {
-            PlayerInfoRef.dmgReceivedRecent = Mathf.Max(0, PlayerInfoRef.dmgReceivedRecent - 0.15f * Time.deltaTime);
+            PlayerInfoRef.dmgReceivedRecent = Mathf.Max(0, PlayerInfoRef.dmgReceivedRecent - PlayerInfo.dmgReceivedRecentDecayPerSecond * Time.deltaTime);
         }
 
         if (PlayerInfoRef.timesDashedRecent != 0)
         {
-            PlayerInfoRef.timesDashedRecent = Mathf.Max(0, PlayerInfoRef.timesDashedRecent - 0.6f * Time.deltaTime);
+            PlayerInfoRef.timesDashedRecent = Mathf.Max(0, PlayerInfoRef.timesDashedRecent - PlayerInfo.timesDashedRecentDecayPerSecond * Time.deltaTime);
         }
 
         if (PauseManager.isPaused && State != PlayerState.noInput)
@@ -554,8 +554,6 @@ public class PlayerController : MonoBehaviour
             return;
         }
 
-        Rigidbody playerRb = GetComponent<Rigidbody>();
-
         // Ignore enemies to not get stuck while dashing
         LayerMask mask = LayerMask.GetMask("NPCs", "Default");
 
@@ -622,8 +620,6 @@ public class PlayerController : MonoBehaviour
 
             yield return null;
         }
-
-        float distance = Vector3.Distance(StartPosition, gameObject.transform.position);
 
         if (playerState != PlayerState.bubbled)
             playerState = PlayerState.canInput;
@@ -893,7 +889,7 @@ public class PlayerController : MonoBehaviour
                 }
 
                 Vector3 diff = (enemy.transform.position - transform.position);
-                float distance = Vector3.Angle(direction, diff);
+                float angleToEnemy = Vector3.Angle(direction, diff);
 
 
                 // PER RAY
@@ -912,8 +908,8 @@ public class PlayerController : MonoBehaviour
                     Vector3 rDir = pRight * rayDirection;
 
                     // Check left first then right
-                    bool inCones = Mathf.Abs(distance) <= angle * 0.5f
-                        || (Mathf.Abs(distance) <= angle * 0.75f // Increased range for strict NPC aim per ability def
+                    bool inCones = Mathf.Abs(angleToEnemy) <= angle * 0.5f
+                        || (Mathf.Abs(angleToEnemy) <= angle * 0.75f // Increased range for strict NPC aim per ability def
                         && (Physics.Raycast(transform.position, lDir, out hitInfo1, range, mask)
                         || Physics.Raycast(transform.position, rDir, out hitInfo2, range, mask)));
 
@@ -940,7 +936,7 @@ public class PlayerController : MonoBehaviour
 
             if (closestEnemy != null)
             {
-                Vector3 newDir = closestEnemy.transform.position - transform.position;
+                Vector3 newDir = closestEnemy.position - transform.position;
                 newDir = newDir.normalized;
 
                 look = new Vector2(newDir.x, newDir.z);
@@ -974,8 +970,6 @@ public class PlayerController : MonoBehaviour
 
 
 
-
-            EntityStats eStats = GetComponent<EntityStats>();
 
             float maxHP = eStats.GetMaxHealth();
             float percentDmgtoPlayer = maxHP * 0.2f;

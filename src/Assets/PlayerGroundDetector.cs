@@ -13,11 +13,11 @@ public class PlayerGroundDetector : MonoBehaviour
 
     private void OnTriggerEnter(Collider other)
     {
-        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == (int)ground)
+        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == ground)
         {
             ContactCount++;
         }
-        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == (int)unsafeGround)
+        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == unsafeGround)
         {
             unsafeContactCount++;
         }
@@ -25,11 +25,11 @@ public class PlayerGroundDetector : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == (int)ground)
+        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == ground)
         {
             ContactCount--;
         }
-        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == (int)unsafeGround)
+        if (!other.isTrigger && other.tag != "DeathPlane" && other.gameObject.layer == unsafeGround)
         {
             unsafeContactCount--;
         }

@@ -227,7 +227,6 @@ public class BulletScript : MonoBehaviour
         {
             if (!healIgnores.Contains(other.gameObject))
             {
-                Vector3 newDir = transform.position - other.ClosestPoint(transform.position);
                 other.gameObject.GetComponent<EntityStats>().Heal(_healOnContact, false);
                 if (_statusEffect != null)
                 {

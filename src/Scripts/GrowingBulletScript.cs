@@ -11,9 +11,6 @@ public class GrowingBulletScript : BulletScript
     {
         base.Update();
 
-        float newScale = transform.localScale.y;
         transform.localScale = Vector3.one * (_heldAbility._scale + _totalDistance * growthRate);
-
-        newScale = (transform.localScale.y - newScale);
     }
 }

@@ -74,7 +74,6 @@ public class MultishotScript : BulletScript
         var baseTransform = transform;
         Vector3 pos = baseTransform.position;
         var groundedRotation = Quaternion.Euler(baseTransform.rotation.eulerAngles.x, 0, baseTransform.rotation.eulerAngles.z);
-        Vector3 adjustedPos = pos + groundedRotation * (baseTransform.forward * 1);
         BulletScript bullet = Instantiate(parentAbility._spawnerPrefabs[0], pos, groundedRotation).GetComponent<BulletScript>();
 
         if (bullet)

@@ -13,7 +13,6 @@ public class ShotOnDeath : BulletScript
         var baseTransform = transform;
         Vector3 pos = baseTransform.position;
         var groundedRotation = Quaternion.Euler(baseTransform.rotation.eulerAngles.x, 0, baseTransform.rotation.eulerAngles.z);
-        Vector3 adjustedPos = pos + groundedRotation * (baseTransform.forward * 1);
         BulletScript bullet = Instantiate(parentAbility._spawnerPrefabs[0], pos, groundedRotation).GetComponent<BulletScript>();
 
         if (bullet)
@@ -22,7 +21,6 @@ public class ShotOnDeath : BulletScript
             bullet.transform.localScale *= parentAbility._spawnedObjParam._scale;
             bullet.transform.Rotate(baseTransform.localRotation.eulerAngles, Space.Self);
 
-            Vector3 forward = baseTransform.forward;
             var forwardVec = new Vector3(transform.forward.x, 0, transform.forward.z).normalized;
             //grab a random angle between -45 and 45 degrees
             var spawnAngle = Quaternion.Euler(0,Random.Range(-45,45),0);

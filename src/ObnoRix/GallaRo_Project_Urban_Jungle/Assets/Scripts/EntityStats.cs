@@ -318,9 +318,8 @@ public class EntityStats : MonoBehaviour, IStatusEffectable
                 RemoveEffect(statusEffect._statusEffect);
             }
         }
-
-        #endregion
     }
+    #endregion
 
     public float GetHealth()
     {
