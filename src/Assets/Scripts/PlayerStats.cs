@@ -305,30 +305,30 @@ public class PlayerStats : EntityStats
             }
         }
 
-        GameObject test = GameObject.Find("CMVCam");
-        bool greater = false;
-        if (test != null)
+        GameObject vcamObject = GameObject.Find("CMVCam");
+        bool atMaxDistance = false;
+        if (vcamObject != null)
         {
-            var component = test.GetComponent<Cinemachine.CinemachineVirtualCamera>();
+            var vcam = vcamObject.GetComponent<Cinemachine.CinemachineVirtualCamera>();
 
-            var framingTransposer = component.GetCinemachineComponent<Cinemachine.CinemachineFramingTransposer>();
+            var framingTransposer = vcam.GetCinemachineComponent<Cinemachine.CinemachineFramingTransposer>();
 
             if (framingTransposer != null)
             {
-                var cameraPosition = component.transform.position;
+                var cameraPosition = vcam.transform.position;
                 var targetPosition = framingTransposer.FollowTarget.transform.position;
 
                 var distance = Vector3.Distance(cameraPosition, targetPosition);
 
                 if (distance >= framingTransposer.m_MaximumDistance)
                 {
-                    greater = true;
+                    atMaxDistance = true;
                 }
             }
         }
         Vector3 screenPoint = Camera.main.WorldToViewportPoint(transform.position);
 
-        if ((bubbled == false && (screenPoint.y >= .9f || screenPoint.y <= .15f || screenPoint.x >= .9f || screenPoint.x <= .1f) && greater) && others == true)
+        if ((bubbled == false && (screenPoint.y >= .9f || screenPoint.y <= .15f || screenPoint.x >= .9f || screenPoint.x <= .1f) && atMaxDistance) && others == true)
         {
             return true;
         }
@@ -372,11 +372,11 @@ public class PlayerStats : EntityStats
         {
             if (player.obj.GetComponent<PlayerController>().State != PlayerController.PlayerState.dead && player.obj.GetComponent<PlayerStats>().bubbled == false && player.obj != gameObject)
             {
-                float test = Vector3.Distance(transform.position, player.obj.transform.position);
-                if (test < closestDist)
+                float distance = Vector3.Distance(transform.position, player.obj.transform.position);
+                if (distance < closestDist)
                 {
                     playerToFollow = player.obj;
-                    closestDist = test;
+                    closestDist = distance;
                 }
             }
         }

@@ -107,18 +107,18 @@ public class PlayerHandler : MonoBehaviour
 
         _Ak_Event_UI_Join_Play.Post(this.gameObject);
 
-        GameObject clone = playerInput.transform.Find("PlayerBody").gameObject;
+        GameObject playerBody = playerInput.transform.Find("PlayerBody").gameObject;
         // The lowest number that no player in the game holds, so a player who left frees theirs
         playerNameIndex = 1;
         while (players.Exists(p => p.name == "Player" + playerNameIndex)) playerNameIndex++;
         playerInput.transform.position = this.transform.position;
         playerInput.transform.gameObject.name = "Player" + playerNameIndex;
 
-        head = clone.transform.GetChild(1).gameObject;
-        ears = clone.transform.GetChild(2).gameObject;
-        tail = clone.transform.GetChild(3).gameObject;
-        accessory1 = clone.transform.GetChild(6).gameObject;
-        accessory2 = clone.transform.GetChild(7).gameObject;
+        head = playerBody.transform.GetChild(1).gameObject;
+        ears = playerBody.transform.GetChild(2).gameObject;
+        tail = playerBody.transform.GetChild(3).gameObject;
+        accessory1 = playerBody.transform.GetChild(6).gameObject;
+        accessory2 = playerBody.transform.GetChild(7).gameObject;
 
         Material characterMaterial = player1Material;
         RenderTexture currRender = player1RT;
@@ -198,12 +198,12 @@ public class PlayerHandler : MonoBehaviour
         defaultArr.Add(matToChangeOutline);
         defaultArr.Add(matToChange);
 
-        Renderer[] renderers = clone.GetComponentsInChildren<Renderer>();
+        Renderer[] renderers = playerBody.GetComponentsInChildren<Renderer>();
         foreach (Renderer rend in renderers)
         {
             if (rend.gameObject.name == "CatBase")
             {
-                rend.GetComponent<Renderer>().material = characterMaterial;
+                rend.material = characterMaterial;
             }
             else if(rend.gameObject == head)
             {
@@ -222,33 +222,33 @@ public class PlayerHandler : MonoBehaviour
 
 
         //PLAYER MARKERTS AND IDENTIFIERS
-        GameObject marker = playerInput.transform.Find("InfoMarker").gameObject;
-        if (marker)
+        GameObject infoMarker = playerInput.transform.Find("InfoMarker").gameObject;
+        if (infoMarker)
         {
-            var textColor = marker.GetComponentInChildren<TextMeshProUGUI>();
+            var markerText = infoMarker.GetComponentInChildren<TextMeshProUGUI>();
 
-            textColor.color = characterMaterial.color;
-            textColor.alpha = 0.75f;
-            textColor.text = "P" + playerNameIndex;
+            markerText.color = characterMaterial.color;
+            markerText.alpha = 0.75f;
+            markerText.text = "P" + playerNameIndex;
 
-            var tempColor = characterMaterial.color;
-            tempColor.a = 0.75f;
+            var markerColor = characterMaterial.color;
+            markerColor.a = 0.75f;
 
-            foreach (var image in marker.GetComponentsInChildren<Image>())
+            foreach (var image in infoMarker.GetComponentsInChildren<Image>())
             {
-                image.color = tempColor;
+                image.color = markerColor;
             }
         }
 
         playerInput.transform.Find("InfoMarker/DownIcon").gameObject.SetActive(false);
 
-        GameObject marker2 = playerInput.transform.Find("RingMarker").gameObject;
-        if (marker2)
+        GameObject ringMarker = playerInput.transform.Find("RingMarker").gameObject;
+        if (ringMarker)
         {
-            var temp = characterMaterial.color;
-            temp.a = 0.75f;
+            var ringColor = characterMaterial.color;
+            ringColor.a = 0.75f;
 
-            marker2.GetComponentInChildren<Image>().color = temp;
+            ringMarker.GetComponentInChildren<Image>().color = ringColor;
         }
 
         //player renderering 
@@ -258,49 +258,49 @@ public class PlayerHandler : MonoBehaviour
 
         playerInput.transform.GetComponentInChildren<Camera>().cullingMask ^= 1 << LayerMask.NameToLayer("P" + playerNameIndex + "ModelRender");
 
-        clone.layer = LayerMask.NameToLayer("P" + playerNameIndex + "ModelRender");
+        playerBody.layer = LayerMask.NameToLayer("P" + playerNameIndex + "ModelRender");
 
-        for (int i = 0; i < clone.transform.childCount; i++)
+        for (int i = 0; i < playerBody.transform.childCount; i++)
         {
-            clone.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("P" + playerNameIndex + "ModelRender");
+            playerBody.transform.GetChild(i).gameObject.layer = LayerMask.NameToLayer("P" + playerNameIndex + "ModelRender");
         }
 
-        int ranNumb = UnityEngine.Random.Range(0, accessories1.Count);
+        int accessory1Index = UnityEngine.Random.Range(0, accessories1.Count);
         if (customizer)
         {
-            while (customizer.inUse.Contains(accessories1[ranNumb]))
+            while (customizer.inUse.Contains(accessories1[accessory1Index]))
             {
-                ranNumb = UnityEngine.Random.Range(0, accessories1.Count);
+                accessory1Index = UnityEngine.Random.Range(0, accessories1.Count);
             }
         }
 
-        accessory1.GetComponent<MeshFilter>().mesh = accessories1[ranNumb].mesh;
-        accessory1.GetComponent<Renderer>().materials = accessories1[ranNumb].mats.ToArray();
+        accessory1.GetComponent<MeshFilter>().mesh = accessories1[accessory1Index].mesh;
+        accessory1.GetComponent<Renderer>().materials = accessories1[accessory1Index].mats.ToArray();
         if (customizer)
         {
-            customizer.inUse.Add(accessories1[ranNumb]);
+            customizer.inUse.Add(accessories1[accessory1Index]);
         }
 
-        playerInput.GetComponent<PlayerStats>().acc1 = accessories1[ranNumb];
+        playerInput.GetComponent<PlayerStats>().acc1 = accessories1[accessory1Index];
 
-        int ranNumb2 = UnityEngine.Random.Range(0, accessories2.Count);
+        int accessory2Index = UnityEngine.Random.Range(0, accessories2.Count);
         if (customizer)
         {
-            while (customizer.inUse.Contains(accessories2[ranNumb2]))
+            while (customizer.inUse.Contains(accessories2[accessory2Index]))
             {
-                ranNumb2 = UnityEngine.Random.Range(0, accessories2.Count);
+                accessory2Index = UnityEngine.Random.Range(0, accessories2.Count);
             }
         }
 
-        accessory2.GetComponent<MeshFilter>().mesh = accessories2[ranNumb2].mesh;
-        accessory2.GetComponent<Renderer>().materials = accessories2[ranNumb2].mats.ToArray();
+        accessory2.GetComponent<MeshFilter>().mesh = accessories2[accessory2Index].mesh;
+        accessory2.GetComponent<Renderer>().materials = accessories2[accessory2Index].mats.ToArray();
 
         if (customizer)
         {
-            customizer.inUse.Add(accessories2[ranNumb2]);
+            customizer.inUse.Add(accessories2[accessory2Index]);
         }
 
-        playerInput.GetComponent<PlayerStats>().acc2 = accessories2[ranNumb2];
+        playerInput.GetComponent<PlayerStats>().acc2 = accessories2[accessory2Index];
 
         playerNameIndex++;
 

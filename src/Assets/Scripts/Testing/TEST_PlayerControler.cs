@@ -178,14 +178,14 @@ public class TEST_PlayerControler : MonoBehaviour
         {
             transform.position = StoredPos;
             HandleRotation(new Vector3(movementX, 0, movementY));
-            EntityStats enemyStat = GetComponent<EntityStats>();
-            float damage = enemyStat.GetMaxHealth()*0.2f;
-            if (enemyStat.GetHealth() - damage <= 0)
+            EntityStats stats = GetComponent<EntityStats>();
+            float damage = stats.GetMaxHealth()*0.2f;
+            if (stats.GetHealth() - damage <= 0)
             {
-                damage = enemyStat.GetHealth() - 0.01f;
+                damage = stats.GetHealth() - 0.01f;
             }
-            enemyStat.TakeDamage(damage, true, Vector3.zero, 0, Element.none, other.gameObject);
-            Debug.Log(enemyStat.GetHealth());
+            stats.TakeDamage(damage, true, Vector3.zero, 0, Element.none, other.gameObject);
+            Debug.Log(stats.GetHealth());
         }
     }
 

@@ -113,7 +113,7 @@ public class Ability : ScriptableObject
             Gradient ParticleGradient = vfx.GetGradient("ParticleGradient");
             List<GradientColorKey> ColorKeysBright = new List<GradientColorKey>();
             List<GradientColorKey> ColorKeysDark = new List<GradientColorKey>();
-            List<GradientColorKey> ColorKeysParteilce = new List<GradientColorKey>();
+            List<GradientColorKey> ColorKeysParticle = new List<GradientColorKey>();
             for(int i =0; i< BrightGradient.colorKeys.Length;i++)
             {
                 GradientColorKey colorKey = new GradientColorKey(BrightGradient.colorKeys[i].color * playerColor, BrightGradient.colorKeys[i].time);
@@ -127,12 +127,12 @@ public class Ability : ScriptableObject
             for (int i = 0; i < ParticleGradient.colorKeys.Length; i++)
             {
                 GradientColorKey colorKey = new GradientColorKey(ParticleGradient.colorKeys[i].color * playerColor, ParticleGradient.colorKeys[i].time);
-                ColorKeysParteilce.Add(colorKey);
+                ColorKeysParticle.Add(colorKey);
             }
 
             BrightGradient.SetKeys(ColorKeysBright.ToArray(), BrightGradient.alphaKeys);
             DarkGradient.SetKeys(ColorKeysDark.ToArray(), DarkGradient.alphaKeys);
-            ParticleGradient.SetKeys(ColorKeysParteilce.ToArray(), ParticleGradient.alphaKeys);
+            ParticleGradient.SetKeys(ColorKeysParticle.ToArray(), ParticleGradient.alphaKeys);
             vfx.SetGradient("BrightGradient", BrightGradient);
             vfx.SetGradient("DarkGradient", DarkGradient);
             vfx.SetGradient("ParticleGradient", ParticleGradient);

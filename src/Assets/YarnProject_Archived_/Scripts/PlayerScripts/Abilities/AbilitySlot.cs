@@ -162,8 +162,8 @@ public class AbilitySlot : MonoBehaviour
             return false;
         }
         //Distance check for available ability pick ups
-        List<Collider> abilitySlots = new List<Collider>(Physics.OverlapSphere(transform.position, 1));
-        foreach (var hitCollider in abilitySlots)
+        List<Collider> nearbyColliders = new List<Collider>(Physics.OverlapSphere(transform.position, 1));
+        foreach (var hitCollider in nearbyColliders)
         {
             if (hitCollider.gameObject.tag == "Ability")
             {
@@ -182,11 +182,11 @@ public class AbilitySlot : MonoBehaviour
                 }
 
                 //Take abilities to hold while swapping
-                float thisCooldownTimer = slotToGetAbility.CooldownTimer;
-                float thisActiveTimer = slotToGetAbility.ActiveTimer;
-                int thisDurability = slotToGetAbility.Durability;
-                Ability thisAbility = slotToGetAbility._heldAbility;
-                AbilityState thisState = slotToGetAbility._state;
+                float otherCooldownTimer = slotToGetAbility.CooldownTimer;
+                float otherActiveTimer = slotToGetAbility.ActiveTimer;
+                int otherDurability = slotToGetAbility.Durability;
+                Ability otherAbility = slotToGetAbility._heldAbility;
+                AbilityState otherState = slotToGetAbility._state;
 
 				//Involves stopping ability on use
 			    if (_state == AbilityState.active)
@@ -208,7 +208,7 @@ public class AbilitySlot : MonoBehaviour
                     SetStateCooldown();
                 }
 
-                ReplaceAbility(thisAbility, thisCooldownTimer, thisActiveTimer, thisDurability, thisState);
+                ReplaceAbility(otherAbility, otherCooldownTimer, otherActiveTimer, otherDurability, otherState);
                 return true;
             }
         }
@@ -218,12 +218,12 @@ public class AbilitySlot : MonoBehaviour
 
     public void UseOrSwap()
     {
-        bool tryToSwap = false;
+        bool swapped = false;
         if (canSwap)
         {
-            tryToSwap = TryToSwap();
+            swapped = TryToSwap();
         }
-        if (!tryToSwap)
+        if (!swapped)
         {
             UseAbility();
         }
@@ -233,14 +233,14 @@ public class AbilitySlot : MonoBehaviour
     {
         if (_heldAbility.totalDurability == 0 || Durability > 0)
         {
-            Transform thisTransform = transform.parent.GetComponent<Transform>();
+            Transform ownerTransform = transform.parent;
             switch (_state)
             {
             case AbilityState.active:
                 break;
             case AbilityState.ready:
 
-                if (_heldAbility.Activate(thisTransform, e_OnAbilityDeactivate))
+                if (_heldAbility.Activate(ownerTransform, e_OnAbilityDeactivate))
                 {
                     if (_heldAbility.totalDurability > 0 && (_removesDurability))
                     {
@@ -260,7 +260,7 @@ public class AbilitySlot : MonoBehaviour
 
                 if (CooldownTimer < 0.2f)
                 {
-                if (_heldAbility.Activate(thisTransform, e_OnAbilityDeactivate))
+                if (_heldAbility.Activate(ownerTransform, e_OnAbilityDeactivate))
                 {
                     if (_heldAbility.totalDurability > 0 && (_removesDurability))
                     {
