@@ -193,7 +193,7 @@ public class PlayerController : MonoBehaviour
         eStats = GetComponent<EntityStats>();
         aimMarker = GetComponentInChildren<PlayerAimMarker>();
 
-        playerUIManager = PlayerUIManager.identity;
+        playerUIManager = PlayerUIManager.instance;
         eStats.SetUIManager(playerUIManager);
 
         aSlot1 = transform.Find("AbilitySlot1").GetComponent<AbilitySlot>();

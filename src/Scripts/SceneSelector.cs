@@ -36,10 +36,10 @@ public class SceneSelector : MonoBehaviour
     {
         foreach (var card in Scenes)
         {
-            GameObject temp = Instantiate(SceneCardPrefab, ButtonArea);
-            temp.transform.Find("Name").GetComponent<TextMeshProUGUI>().text = card.Name;
-            temp.transform.Find("Description").GetComponent<TextMeshProUGUI>().text = card.Description;
-            temp.GetComponentInChildren<Button>().onClick.AddListener(() => { LevelLoader.FadeAndLoadScene(card.SceneToLoad); });
+            GameObject cardObject = Instantiate(SceneCardPrefab, ButtonArea);
+            cardObject.transform.Find("Name").GetComponent<TextMeshProUGUI>().text = card.Name;
+            cardObject.transform.Find("Description").GetComponent<TextMeshProUGUI>().text = card.Description;
+            cardObject.GetComponentInChildren<Button>().onClick.AddListener(() => { LevelLoader.FadeAndLoadScene(card.SceneToLoad); });
 
         }
 

@@ -248,8 +248,8 @@ public sealed class PartyInfo
         return GetMostBase("Enemies Killed");
     }
 
-    // Returns the player with the most amount of healing recieved
-    public GameObject GetMostHealingRevieved()
+    // Returns the player with the most amount of healing received
+    public GameObject GetMostHealingReceived()
     {
         return GetMostBase("Healing Received");
     }

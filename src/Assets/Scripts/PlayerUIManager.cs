@@ -7,7 +7,7 @@ using TMPro;
 
 public class PlayerUIManager : MonoBehaviour
 {
-    public static PlayerUIManager identity;
+    public static PlayerUIManager instance;
     [SerializeField] public int livesMax = 3;
     [SerializeField] public int livesCurrent = 3;
     public TMP_Text livesText;
@@ -58,7 +58,7 @@ public class PlayerUIManager : MonoBehaviour
 
     void Awake()
     {
-        identity = this;
+        instance = this;
     }
 
     private void OnEnable()

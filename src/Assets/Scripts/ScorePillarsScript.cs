@@ -9,7 +9,7 @@ public class ScorePillarsScript : MonoBehaviour
     public List<GameObject> pillars;
     List<int> playerScores;
     float winLerpValue = 0;
-    float plillarHeightLerpValue = 0;
+    float pillarHeightLerpValue = 0;
 
     void Start()
     {
@@ -54,16 +54,16 @@ public class ScorePillarsScript : MonoBehaviour
             }
             winLerpValue += Time.unscaledDeltaTime * 0.5f;
 
-            plillarHeightLerpValue += Time.unscaledDeltaTime * 0.5f;
+            pillarHeightLerpValue += Time.unscaledDeltaTime * 0.5f;
 
 
             if (winLerpValue > 1f)
             {
                 winLerpValue = 1f;
             }
-            if(plillarHeightLerpValue> 1f)
+            if(pillarHeightLerpValue> 1f)
             {
-                plillarHeightLerpValue = 1f;
+                pillarHeightLerpValue = 1f;
             }
 
         }

@@ -27,27 +27,27 @@ public class Customizer : InteractableObjectBase
         GameObject acc1 = body.transform.GetChild(6).gameObject;
         GameObject acc2 = body.transform.GetChild(7).gameObject;
 
-        int val = Random.Range(0, playerHandler.accessories1.Count);
-        while(inUse.Contains(playerHandler.accessories1[val]))
+        int accessory1Index = Random.Range(0, playerHandler.accessories1.Count);
+        while(inUse.Contains(playerHandler.accessories1[accessory1Index]))
         {
-            val = Random.Range(0, playerHandler.accessories1.Count);
+            accessory1Index = Random.Range(0, playerHandler.accessories1.Count);
         }
-        acc1.GetComponent<MeshFilter>().mesh = playerHandler.accessories1[val].mesh;
-        acc1.GetComponent<Renderer>().materials = playerHandler.accessories1[val].mats.ToArray();
+        acc1.GetComponent<MeshFilter>().mesh = playerHandler.accessories1[accessory1Index].mesh;
+        acc1.GetComponent<Renderer>().materials = playerHandler.accessories1[accessory1Index].mats.ToArray();
         inUse.Remove(player.GetComponent<PlayerStats>().acc1);
-        player.GetComponent<PlayerStats>().acc1 = playerHandler.accessories1[val];
-        inUse.Add(playerHandler.accessories1[val]);
+        player.GetComponent<PlayerStats>().acc1 = playerHandler.accessories1[accessory1Index];
+        inUse.Add(playerHandler.accessories1[accessory1Index]);
 
-        int val2 = Random.Range(0, playerHandler.accessories2.Count);
-        while (inUse.Contains(playerHandler.accessories2[val2]))
+        int accessory2Index = Random.Range(0, playerHandler.accessories2.Count);
+        while (inUse.Contains(playerHandler.accessories2[accessory2Index]))
         {
-            val2 = Random.Range(0, playerHandler.accessories2.Count);
+            accessory2Index = Random.Range(0, playerHandler.accessories2.Count);
         }
-        acc2.GetComponent<MeshFilter>().mesh = playerHandler.accessories2[val2].mesh;
-        acc2.GetComponent<Renderer>().materials = playerHandler.accessories2[val2].mats.ToArray();
+        acc2.GetComponent<MeshFilter>().mesh = playerHandler.accessories2[accessory2Index].mesh;
+        acc2.GetComponent<Renderer>().materials = playerHandler.accessories2[accessory2Index].mats.ToArray();
         inUse.Remove(player.GetComponent<PlayerStats>().acc2);
-        player.GetComponent<PlayerStats>().acc2 = playerHandler.accessories2[val2];
-        inUse.Add(playerHandler.accessories2[val2]);
+        player.GetComponent<PlayerStats>().acc2 = playerHandler.accessories2[accessory2Index];
+        inUse.Add(playerHandler.accessories2[accessory2Index]);
 
         playerHandler.RenderImages(PartyInfo.instance.GetPlayerInfoByObject(player).playerNum);
     }

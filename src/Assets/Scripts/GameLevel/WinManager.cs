@@ -31,7 +31,7 @@ public class WinManager : MenuParent
     public AK.Wwise.RTPC _Ak_RTPC_ScoreTallyPercent;
 
     private float winLerpValue = 0.0f;
-    private float plillarHeightLerpValue = 0.0f;
+    private float pillarHeightLerpValue = 0.0f;
 
     void Awake()
     {
@@ -120,8 +120,8 @@ public class WinManager : MenuParent
         
         foreach(var pillar in pillars)
         {
-            var color = pillar.transform.Find("ColorBlock").GetComponent<RectTransform>();
-            color.localScale = new Vector3(color.localScale.x, 0, color.localScale.z);
+            var colorBlock = pillar.transform.Find("ColorBlock").GetComponent<RectTransform>();
+            colorBlock.localScale = new Vector3(colorBlock.localScale.x, 0, colorBlock.localScale.z);
         }
     }
 
@@ -138,11 +138,11 @@ public class WinManager : MenuParent
 			}
         }
 
-        scoreTickSoundInterval = Mathf.Max(1, (int)((float)maxscore * (1.0f / 10.0f)));
+        scoreTickSoundInterval = Mathf.Max(1, (int)(maxscore * (1.0f / 10.0f)));
 
         for (int i = 0; i < playerScores.Count; i++)
 		{
-			float percent = maxscore > 0 ? (float)playerScores[i] / (float)maxscore : 0;
+			float percent = maxscore > 0 ? playerScores[i] / maxscore : 0;
 			var colorPillar = pillars[i].transform.Find("ColorBlock").GetComponent<RectTransform>();
 
             float maxHeightScale = 3.89f;
@@ -182,9 +182,9 @@ public class WinManager : MenuParent
 			winLerpValue += Time.unscaledDeltaTime * 0.5f;
         }
 
-        if (plillarHeightLerpValue < 1)
+        if (pillarHeightLerpValue < 1)
         {
-            plillarHeightLerpValue += Time.unscaledDeltaTime * 0.5f;
+            pillarHeightLerpValue += Time.unscaledDeltaTime * 0.5f;
         }
 
         if (winLerpValue > 1)
@@ -193,9 +193,9 @@ public class WinManager : MenuParent
             _Ak_Event_ScoreTallyEnd_Play.Post(pillars[0].gameObject);
         }
 
-        if (plillarHeightLerpValue > 1)
+        if (pillarHeightLerpValue > 1)
         {
-            plillarHeightLerpValue = 1.0f;
+            pillarHeightLerpValue = 1.0f;
         }
 
     }

@@ -49,13 +49,13 @@ public class AbilityCapsuleSpawner : MonoBehaviour
     private void _LoadAbilities()
     {
         // load and cast the resources in their folders
-        UnityEngine.Object[] basicAbilityTemp = Resources.LoadAll("BasicAbilities", typeof(Ability));
+        UnityEngine.Object[] basicAbilityTemp = Resources.LoadAll(Constants.PATH_ABILITIES_BASIC, typeof(Ability));
         Ability[] basicAbilityObjs = (basicAbilityTemp == null) ? null : Array.ConvertAll<UnityEngine.Object, Ability>(basicAbilityTemp, delegate (UnityEngine.Object item) { return item as Ability; });
 
-        UnityEngine.Object[] consumableTemp = Resources.LoadAll("ConsumableAbilities", typeof(Ability));
+        UnityEngine.Object[] consumableTemp = Resources.LoadAll(Constants.PATH_ABILITIES_CONSUMABLE, typeof(Ability));
         Ability[] consumableObjs = (consumableTemp == null) ? null : Array.ConvertAll<UnityEngine.Object, Ability>(consumableTemp, delegate (UnityEngine.Object item) { return item as Ability; });
 
-        UnityEngine.Object[] specialTemp = Resources.LoadAll("SpecialAbilities", typeof(Ability));
+        UnityEngine.Object[] specialTemp = Resources.LoadAll(Constants.PATH_ABILITIES_SPECIAL, typeof(Ability));
         Ability[] specialObjs = (specialTemp == null) ? null : Array.ConvertAll<UnityEngine.Object, Ability>(specialTemp, delegate (UnityEngine.Object item) { return item as Ability; });
 
         // initialize the lists
@@ -163,10 +163,10 @@ public class AbilityCapsuleSpawner : MonoBehaviour
             {
                 while (abilityQueue.Count > 0)
                 {
-                    Ability temp = abilityQueue.Dequeue();
-                    if (temp.elementType == elementType)
+                    Ability candidate = abilityQueue.Dequeue();
+                    if (candidate.elementType == elementType)
                     {
-                        ability = temp;
+                        ability = candidate;
                         break;
                     }
                 }

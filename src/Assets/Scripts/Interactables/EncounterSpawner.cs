@@ -40,16 +40,16 @@ public class EncounterSpawner : MonoBehaviour
     {
         if (spawner == null) return;
 
-        GameObject temp = spawner.SpawnRandomObject();
-        if (temp == null) return;
+        GameObject enemy = spawner.SpawnRandomObject();
+        if (enemy == null) return;
 
-        EnemyStats  stats = temp.GetComponent<EnemyStats>();
+        EnemyStats  stats = enemy.GetComponent<EnemyStats>();
         if (stats == null) return;
 
         stats.AddDeathListener(this.RemoveEnemyFromEncounter);
-        enemies.Add(temp);
+        enemies.Add(enemy);
 
-        SenseBase senses = temp.GetComponentInChildren<SenseBase>();
+        SenseBase senses = enemy.GetComponentInChildren<SenseBase>();
         if (senses != null && autoAggroEnemies)
         {
             foreach (PlayerInfo player in PartyInfo.instance.players)

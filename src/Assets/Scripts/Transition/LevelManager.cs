@@ -16,9 +16,9 @@ public class LevelManager : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        if (IsFinding)
+        if (IsFading)
         {
-            if (IsFindingIn)
+            if (IsFadingIn)
             {
                 FadeIn();
             }
@@ -38,7 +38,7 @@ public class LevelManager : MonoBehaviour
         if (FadeTimer >= FadeDuration)
         {
             FadeTimer = 0;
-            IsFinding = false;
+            IsFading = false;
         }
     }
 
@@ -51,15 +51,15 @@ public class LevelManager : MonoBehaviour
         if (FadeTimer >= FadeDuration)
         {
             FadeTimer = 0;
-            IsFinding = false;
+            IsFading = false;
         }
 
     }
 
     public void FadeAndLoadScene(string newSceneName)
     {
-        IsFinding = true;
-        IsFindingIn = false;
+        IsFading = true;
+        IsFadingIn = false;
         SceneToLoadName = newSceneName;
 
         Invoke("ActualLoadScene", FadeDuration);
@@ -88,8 +88,8 @@ public class LevelManager : MonoBehaviour
 
     private float FadeTimer;
     public float FadeDuration = 1f;
-    private bool IsFinding = true;
-    private bool IsFindingIn = true;
+    private bool IsFading = true;
+    private bool IsFadingIn = true;
 
     public UnityEngine.UI.Image FadePanel;
     public Color OpaqueColor = new Color(0, 0, 0, 1);

@@ -15,10 +15,10 @@ public class SparkleAttraction : MonoBehaviour
         if (this.hasTarget)
         {
             float step = Time.deltaTime * this.speed;
-            var computerdTransform = gameObject.transform.parent.gameObject.transform;
-            computerdTransform.position = Vector3.MoveTowards(computerdTransform.position, this.targetPosition, step);
+            var parentTransform = transform.parent;
+            parentTransform.position = Vector3.MoveTowards(parentTransform.position, this.targetPosition, step);
 
-            if (Vector3.Distance(computerdTransform.position, this.targetPosition) < 0.0001f)  // Small distance threshold
+            if (Vector3.Distance(parentTransform.position, this.targetPosition) < 0.0001f)  // Small distance threshold
             {
                 this.hasTarget = false;
             }

@@ -29,8 +29,7 @@ public class SparkleDropBase : MonoBehaviour
        
         if (sparkle == null)
         {
-          var sparkletemp= Resources.Load<GameObject>("SparkleBase");
-          sparkle = sparkletemp;
+          sparkle = Resources.Load<GameObject>("SparkleBase");
         }
         Vector3 currentPos = transform.position;
 

@@ -18,14 +18,12 @@ public class FadeMoveDelete : MonoBehaviour
     {
         timeElapsed += Time.deltaTime;
         
-        float deltaTime = Time.deltaTime;
-        
         if (timeElapsed > maxLifespan)
         {
             Destroy(gameObject);
             return;
         }
         
-        transform.position += directionToMove * deltaTime;
+        transform.position += directionToMove * Time.deltaTime;
     }
 }

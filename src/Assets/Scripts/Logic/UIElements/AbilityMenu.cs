@@ -40,34 +40,34 @@ public class AbilityMenu : MonoBehaviour
     //Gets the two lists of abilities from the capsule spawner, and then creates card objects to display them each in their own containers
     private void SpawnCards()
     {
-        foreach(var card in AbilityCapsuleSpawner.basicAbilities)
+        foreach(var ability in AbilityCapsuleSpawner.basicAbilities)
         {
 
             var obj = Instantiate(AbilityCardPrefab, CantripsArea);
 
             var name = obj.transform.Find("Name").GetComponent<TextMeshProUGUI>();
-            name.text = card.name;
+            name.text = ability.name;
 
             var icon = obj.transform.Find("Icon").GetComponent<Image>();
-            icon.sprite = card._Sprite;
+            icon.sprite = ability._Sprite;
 
             var button = obj.GetComponentInChildren<Button>();
-            button.onClick.AddListener(() => SpawnAbility(card));
+            button.onClick.AddListener(() => SpawnAbility(ability));
         };
 
-        foreach (var card in AbilityCapsuleSpawner.specialAbilities)
+        foreach (var ability in AbilityCapsuleSpawner.specialAbilities)
         {
 
             var obj = Instantiate(AbilityCardPrefab, SpecialsArea);
 
             var name = obj.transform.Find("Name").GetComponent<TextMeshProUGUI>();
-            name.text = card.name;
+            name.text = ability.name;
 
             var icon = obj.transform.Find("Icon").GetComponent<Image>();
-            icon.sprite = card._Sprite;
+            icon.sprite = ability._Sprite;
 
             var button = obj.GetComponentInChildren<Button>();
-            button.onClick.AddListener(() => SpawnAbility(card));
+            button.onClick.AddListener(() => SpawnAbility(ability));
         };
 
         Generated = true;
@@ -75,15 +75,15 @@ public class AbilityMenu : MonoBehaviour
 
     public void SpawnAbility(Ability ability)
     {
-        var AbilityCapsule = Instantiate(abilityCapsulePrefab, transform.position, Quaternion.identity);
-        AbilityCapsule.transform.position = FindAnyObjectByType<PlayerController>().transform.position;
-        var abilitySlotAttach = AbilityCapsule.GetComponent<AbilitySlot>();
+        var abilityCapsule = Instantiate(abilityCapsulePrefab, transform.position, Quaternion.identity);
+        abilityCapsule.transform.position = FindAnyObjectByType<PlayerController>().transform.position;
+        var abilitySlotAttach = abilityCapsule.GetComponent<AbilitySlot>();
 
         if (abilitySlotAttach)
         {
             abilitySlotAttach._heldAbility = ability;
             abilitySlotAttach.slotType = ability.abilityType;
-            var ui = AbilityCapsule.GetComponentInChildren<AbilityCapsuleBillboard>();
+            var ui = abilityCapsule.GetComponentInChildren<AbilityCapsuleBillboard>();
 
             if (ui)
             {

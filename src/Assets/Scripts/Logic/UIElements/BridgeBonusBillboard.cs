@@ -39,7 +39,7 @@ public class BridgeBonusBillboard : MonoBehaviour
 
     private void PickBonus()
     {
-        //instance this is like a globalIt might not be clear why this is a great way of counting which bridge is which, but for now it works.
+        //instance is like a global. It might not be clear why this is a great way of counting which bridge is which, but for now it works.
         PartyInfo.instance.bridgeBonusesClaimed++;
         switch (PartyInfo.instance.bridgeBonusesClaimed)
         {
@@ -67,7 +67,7 @@ public class BridgeBonusBillboard : MonoBehaviour
         //determine the internal reasons for giving the bonus
         mostDash = PartyInfo.instance.GetMostDashes();
         mostKills = PartyInfo.instance.GetMostKills();
-        mostHealing = PartyInfo.instance.GetMostHealingRevieved();
+        mostHealing = PartyInfo.instance.GetMostHealingReceived();
         lowestPlayer = PartyInfo.instance.GetRandomLowScorePlayer();
 
         //for single player mode if player has one of the top 3 stat, any of the top stat bonuses can go to them.
@@ -129,8 +129,8 @@ public class BridgeBonusBillboard : MonoBehaviour
         bonusScoreNumText.SetText(currentBonus.ToString());
         SetPlayerImageRender(PartyInfo.instance.GetPlayerInfoByObject(bonusPlayer).playerNum);
 
-        int temp = Random.Range(0, 3);
-        switch (temp)
+        int reason = Random.Range(0, 3);
+        switch (reason)
         {
             case 0:
                 bonusReasonText.SetText("The Most Silly!");

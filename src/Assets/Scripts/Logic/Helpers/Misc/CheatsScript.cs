@@ -146,11 +146,11 @@ public class CheatsScript : MonoBehaviour
     {
         if (islandNameAttributers.Count == 0)
         {
-            string tag = "IslandNameMusicTrigger";
+            string triggerName = "IslandNameMusicTrigger";
             GameObject[] allObjects = FindObjectsOfType<GameObject>();
             foreach (GameObject go in allObjects)
             {
-                if (go.name == tag)
+                if (go.name == triggerName)
                 {
                     islandNameAttributers.Add(go);
                 }
