@@ -974,18 +974,18 @@ public class LevelGeneration : MonoBehaviour
     /// <returns></returns>
     private PhaseSpawnBits _CalculateCurrentPhase(int x, int z)
     {
-        float tileProgressInTerms = 0f;
+        float tileProgress = 0f;
         PhaseSpawnBits currentPhase = PhaseSpawnBits.PHASE_NONE;
 
         // Calculate what percentage of the map has passed for phase calculations
-        tileProgressInTerms = (float) z / (float) zMapSize;
+        tileProgress = (float) z / zMapSize;
 
         // Check to see what phase the current tile is within
-        if (tileProgressInTerms > dev3BeginPercent)
+        if (tileProgress > dev3BeginPercent)
         {
             currentPhase = PhaseSpawnBits.PHASE_DEV3;
         }
-        else if (tileProgressInTerms > dev2BeginPercent)
+        else if (tileProgress > dev2BeginPercent)
         {
             currentPhase = PhaseSpawnBits.PHASE_DEV2;
         }

@@ -138,11 +138,11 @@ public class ResponseCurve
     {
         if (self != null && target != null)
         {
-            Vector3 selfPosNew = self.transform.position;
-            Vector3 targetPosNew = target.transform.position;
-            selfPosNew.y = 0;
-            targetPosNew.y = 0;
-            return Vector3.Distance(selfPosNew, targetPosNew);
+            Vector3 selfPos = self.transform.position;
+            Vector3 targetPos = target.transform.position;
+            selfPos.y = 0;
+            targetPos.y = 0;
+            return Vector3.Distance(selfPos, targetPos);
         }
         else
         {

@@ -67,54 +67,54 @@ namespace GraphViz
         // Uh, nodes???
         public bool PostNode(Node node)
         {
-            string _nodeKey = node.uniqueName;
+            string nodeKey = node.uniqueName;
             // If this exists in the graph already, update it to the new version
-            if (nodes.ContainsKey(_nodeKey))
+            if (nodes.ContainsKey(nodeKey))
             {
-                nodes[_nodeKey] = node;
+                nodes[nodeKey] = node;
                 return false;
             }
             // Otherwise add it
             else
             {
-                nodes.Add(_nodeKey, node);
+                nodes.Add(nodeKey, node);
                 return true;
             }
         }
         public void DeleteNode(Node node)
         {
-            string _nodeKey = node.uniqueName;
+            string nodeKey = node.uniqueName;
             // If this exists in the graph, delete it
-            if (nodes.ContainsKey(_nodeKey))
+            if (nodes.ContainsKey(nodeKey))
             {
-                nodes.Remove(_nodeKey);
+                nodes.Remove(nodeKey);
             }
         }
 
         // And like edges!
         public bool PostEdge(Edge edge)
         {
-            string _edgeKey = edge.uniqueName;
+            string edgeKey = edge.uniqueName;
             // If this exists in the graph already, update it to the new version
-            if (edges.ContainsKey(_edgeKey))
+            if (edges.ContainsKey(edgeKey))
             {
-                edges[_edgeKey] = edge;
+                edges[edgeKey] = edge;
                 return false;
             }
             // Otherwise add it
             else
             {
-                edges.Add(_edgeKey, edge);
+                edges.Add(edgeKey, edge);
                 return true;
             }
         }
         public void DeleteEdge(Edge edge)
         {
-            string _edgeKey = edge.uniqueName;
+            string edgeKey = edge.uniqueName;
             // If this exists in the graph, delete it
-            if (edges.ContainsKey(_edgeKey))
+            if (edges.ContainsKey(edgeKey))
             {
-                edges.Remove(_edgeKey);
+                edges.Remove(edgeKey);
             }
         }
 

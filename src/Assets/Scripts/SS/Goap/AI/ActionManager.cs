@@ -210,8 +210,7 @@ namespace AI
                         {
                             if (actionID < actions.Count)
                             {
-                                UnpackedAction value = actions[actionID];
-                                retlist.Add(value);
+                                retlist.Add(actions[actionID]);
                             }
                             else
                             {

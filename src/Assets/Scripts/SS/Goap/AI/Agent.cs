@@ -250,18 +250,17 @@ namespace AI
         /// Begins actions, given prechecks.</summary>
         private void LateUpdate()
         {
-            List<string> temp = new();
+            List<string> coolingActions = new();
             foreach(var kv in _actionCooldowns)
             {
                 if(kv.Value >= 0.0f)
                 {
-                    temp.Add(kv.Key);
+                    coolingActions.Add(kv.Key);
                 }
             }
-            foreach (var kv in temp)
+            foreach (var actionName in coolingActions)
             {
-                var value = _actionCooldowns[kv] - Time.deltaTime;
-                _actionCooldowns[kv] = value;
+                _actionCooldowns[actionName] -= Time.deltaTime;
             }
 
             if(isRecovering)
