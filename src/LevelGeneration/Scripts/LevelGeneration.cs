@@ -792,7 +792,7 @@ public class LevelGeneration : MonoBehaviour
                 roomChoices = roomList_E;
                 break;
             case ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_EAST:
-                if (tData.isMiniBossEnconter)
+                if (tData.isMiniBossEncounter)
                 {
                     roomChoices = roomList_NE_MiniBoss;
                 }
@@ -805,7 +805,7 @@ public class LevelGeneration : MonoBehaviour
                 roomChoices = roomList_S;
                 break;
             case ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_SOUTH:
-                if (tData.isMiniBossEnconter)
+                if (tData.isMiniBossEncounter)
                 {
                     roomChoices = roomList_NS_MiniBoss;
                 }
@@ -822,7 +822,7 @@ public class LevelGeneration : MonoBehaviour
                 roomChoices = roomList_ES;
                 break;
             case ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_EAST | ConnectDirectionBits.DIR_SOUTH:
-                if (tData.isMiniBossEnconter)
+                if (tData.isMiniBossEncounter)
                 {
                     roomChoices = roomList_NES_MiniBoss;
                 }
@@ -835,7 +835,7 @@ public class LevelGeneration : MonoBehaviour
                 roomChoices = roomList_W;
                 break;
             case ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_WEST:
-                if (tData.isMiniBossEnconter)
+                if (tData.isMiniBossEncounter)
                 {
                     roomChoices = roomList_NW_MiniBoss;
                 }
@@ -848,7 +848,7 @@ public class LevelGeneration : MonoBehaviour
                 roomChoices = roomList_EW;
                 break;
             case ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_EAST | ConnectDirectionBits.DIR_WEST:
-                if (tData.isMiniBossEnconter)
+                if (tData.isMiniBossEncounter)
                 {
                     roomChoices = roomList_NEW_MiniBoss;
                 }
@@ -861,7 +861,7 @@ public class LevelGeneration : MonoBehaviour
                 roomChoices = roomList_SW;
                 break;
             case ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_SOUTH | ConnectDirectionBits.DIR_WEST:
-                if (tData.isMiniBossEnconter)
+                if (tData.isMiniBossEncounter)
                 {
                     roomChoices = roomList_NSW_MiniBoss;
                 }
@@ -874,7 +874,7 @@ public class LevelGeneration : MonoBehaviour
                 roomChoices = roomList_ESW;
                 break;
             case ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_EAST | ConnectDirectionBits.DIR_SOUTH | ConnectDirectionBits.DIR_WEST:
-                if (tData.isMiniBossEnconter)
+                if (tData.isMiniBossEncounter)
                 {
                     roomChoices = roomList_NESW_MiniBoss;
                 }
@@ -1307,34 +1307,34 @@ public class LevelGeneration : MonoBehaviour
             {
                 if (tilePos.x != xMapSize/2)
                 {
-                    GameObject o = _ChooseEdgeTile(tile);
+                    GameObject edgePrefab = _ChooseEdgeTile(tile);
                     float y = Random.Range(2f, 5f);
                     if (tile.isRiver || tile.isBridge)
                     {
                         if (tilePos == new Vector2Int(0, 0) && tileMap[tilePos.x + tilePos.y * xMapSize].isRiver == true)
                         {
                             float scaleRandomRange = Random.Range(-(scaleFactor / 10f), scaleFactor / 10f);
-                            GameObject instantiateObject = Instantiate(o, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                         }
                         if (tilePos == new Vector2Int(xMapSize - 1, 0) && tileMap[tilePos.x + tilePos.y * xMapSize].isRiver == true)
                         {
                             float scaleRandomRange = Random.Range(-(scaleFactor / 10f), scaleFactor / 10f);
-                            GameObject instantiateObject = Instantiate(o, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                         }
                         if (tilePos == new Vector2Int(0, zMapSize - 1) && tileMap[tilePos.x + tilePos.y * xMapSize].isRiver == true)
                         {
                             float scaleRandomRange = Random.Range(-(scaleFactor / 10f), scaleFactor / 10f);
-                            GameObject instantiateObject = Instantiate(o, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
 
                         }
                         if (tilePos == new Vector2Int(xMapSize - 1, zMapSize - 1) && tileMap[tilePos.x + tilePos.y * xMapSize].isRiver == true)
                         {
                             float scaleRandomRange = Random.Range(-(scaleFactor / 10f), scaleFactor / 10f);
-                            GameObject instantiateObject = Instantiate(o, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3(tilePos.x * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                         }
                     }
 
@@ -1343,8 +1343,8 @@ public class LevelGeneration : MonoBehaviour
                         float scaleRandomRange = Random.Range(-(scaleFactor / 25f), scaleFactor / 10f);
                         if (tilePos.x == 0)
                         {
-                            GameObject instantiateObject = Instantiate(o, new Vector3((-1) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3((-1) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                             if (tilePos.y - 1 >= 0 && tilePos.y + 1 < zMapSize)
                             {
                                 if (tileMap[tilePos.x + (tilePos.y - 1) * xMapSize].isRiver == false && tileMap[tilePos.x + (tilePos.y - 1) * xMapSize].isBridge == false &&
@@ -1352,16 +1352,16 @@ public class LevelGeneration : MonoBehaviour
                                 {
                                     scaleRandomRange = Random.Range(-(scaleFactor / 25f), scaleFactor / 10f);
                                     y = Random.Range(2f, 5f);
-                                    GameObject instantiateObject1 = Instantiate(o, new Vector3((-2) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                                    instantiateObject1.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                                    GameObject outerEdgeObject = Instantiate(edgePrefab, new Vector3((-2) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                                    outerEdgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                                 }
 
                             }
                         }
                         if (tilePos.x == xMapSize - 1)
                         {
-                            GameObject instantiateObject = Instantiate(o, new Vector3((xMapSize) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3((xMapSize) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                             if (tilePos.y - 1 >= 0 && tilePos.y + 1 < zMapSize)
                             {
                                 if (tileMap[tilePos.x + (tilePos.y - 1) * xMapSize].isRiver == false && tileMap[tilePos.x + (tilePos.y - 1) * xMapSize].isBridge == false &&
@@ -1369,16 +1369,16 @@ public class LevelGeneration : MonoBehaviour
                                 {
                                     scaleRandomRange = Random.Range(-(scaleFactor / 25f), scaleFactor / 10f);
                                     y = Random.Range(2f, 5f);
-                                    GameObject instantiateObject1 = Instantiate(o, new Vector3((xMapSize+1) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
-                                    instantiateObject1.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                                    GameObject outerEdgeObject = Instantiate(edgePrefab, new Vector3((xMapSize+1) * scaleFactor, y, tilePos.y * scaleFactor), Quaternion.identity);
+                                    outerEdgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                                 }
 
                             }
                         }
                         if (tilePos.y == 0)
                         {
-                            GameObject instantiateObject = Instantiate(o, new Vector3(tilePos.x * scaleFactor, y, (-1) * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3(tilePos.x * scaleFactor, y, (-1) * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                             if (tilePos.x - 1 >= 0 && tilePos.x + 1 < xMapSize)
                             {
                                 if (tileMap[(tilePos.x - 1) + tilePos.y * xMapSize].isRiver == false && tileMap[(tilePos.x - 1) + tilePos.y * xMapSize].isBridge == false &&
@@ -1387,8 +1387,8 @@ public class LevelGeneration : MonoBehaviour
 
                                     scaleRandomRange = Random.Range(-(scaleFactor / 25f), scaleFactor / 10f);
                                     y = Random.Range(2f, 5f);
-                                    GameObject instantiateObject1 = Instantiate(o, new Vector3(tilePos.x * scaleFactor, y, (-2) * scaleFactor), Quaternion.identity);
-                                    instantiateObject1.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
+                                    GameObject outerEdgeObject = Instantiate(edgePrefab, new Vector3(tilePos.x * scaleFactor, y, (-2) * scaleFactor), Quaternion.identity);
+                                    outerEdgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange, scaleFactor);
                                 }
 
                             }
@@ -1397,8 +1397,8 @@ public class LevelGeneration : MonoBehaviour
 
                         if (tilePos.y == zMapSize - 1)
                         {
-                            GameObject instantiateObject = Instantiate(o, new Vector3(tilePos.x * scaleFactor, y, (zMapSize) * scaleFactor), Quaternion.identity);
-                            instantiateObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange + scaleRandomRange, scaleFactor);
+                            GameObject edgeObject = Instantiate(edgePrefab, new Vector3(tilePos.x * scaleFactor, y, (zMapSize) * scaleFactor), Quaternion.identity);
+                            edgeObject.transform.localScale = new Vector3(scaleFactor, scaleFactor + scaleRandomRange + scaleRandomRange, scaleFactor);
                         }
                     }
 
@@ -1440,12 +1440,12 @@ public class LevelGeneration : MonoBehaviour
         int riverOneYPos = Mathf.CeilToInt(zMapSize * dev2BeginPercent) - 1;
         int riverTwoYPos = Mathf.CeilToInt(zMapSize * dev3BeginPercent) - 1;
 
-        Vector2Int tilePosControl1 = new Vector2Int(0, riverOneYPos);
-        Vector2Int tilePosControl2 = new Vector2Int(0, riverTwoYPos);
+        Vector2Int riverOnePos = new Vector2Int(0, riverOneYPos);
+        Vector2Int riverTwoPos = new Vector2Int(0, riverTwoYPos);
 
-        tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize].isRiver = true;
-        riverOneToTwo.Add(tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize]);
-        while (tilePosControl1.x < xMapSize)
+        tileMap[riverOnePos.x + riverOnePos.y * xMapSize].isRiver = true;
+        riverOneToTwo.Add(tileMap[riverOnePos.x + riverOnePos.y * xMapSize]);
+        while (riverOnePos.x < xMapSize)
         {
             if (zMapSize > 10)
             {
@@ -1453,24 +1453,24 @@ public class LevelGeneration : MonoBehaviour
                 switch (desiredWeightRandom)
                 {
                     case 0:
-                        tilePosControl1.x += 1;
+                        riverOnePos.x += 1;
                         break;
                     case 1:
-                        tilePosControl1.x += 1;
+                        riverOnePos.x += 1;
                         break;
                     case 2:
-                        tilePosControl1.y += 1;
-                        if (tilePosControl1.y > riverOneYPos + 1 || tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize].isRiver == true)
+                        riverOnePos.y += 1;
+                        if (riverOnePos.y > riverOneYPos + 1 || tileMap[riverOnePos.x + riverOnePos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl1.y -= 1;
+                            riverOnePos.y -= 1;
                             break;
                         }
                         break;
                     case 3:
-                        tilePosControl1.y -= 1;
-                        if (tilePosControl1.y < riverOneYPos || tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize].isRiver == true)
+                        riverOnePos.y -= 1;
+                        if (riverOnePos.y < riverOneYPos || tileMap[riverOnePos.x + riverOnePos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl1.y += 1;
+                            riverOnePos.y += 1;
                             break;
                         }
                         break;
@@ -1482,24 +1482,24 @@ public class LevelGeneration : MonoBehaviour
                 switch (desiredWeightRandom)
                 {
                     case 0:
-                        tilePosControl1.x += 1;
+                        riverOnePos.x += 1;
                         break;
                     case 1:
-                        tilePosControl1.x += 1;
+                        riverOnePos.x += 1;
                         break;
                     case 2:
-                        tilePosControl1.y += 1;
-                        if (tilePosControl1.y > riverOneYPos + 1 || tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize].isRiver == true)
+                        riverOnePos.y += 1;
+                        if (riverOnePos.y > riverOneYPos + 1 || tileMap[riverOnePos.x + riverOnePos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl1.y -= 1;
+                            riverOnePos.y -= 1;
                             break;
                         }
                         break;
                     case 3:
-                        tilePosControl1.y -= 1;
-                        if (tilePosControl1.y < riverOneYPos || tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize].isRiver == true)
+                        riverOnePos.y -= 1;
+                        if (riverOnePos.y < riverOneYPos || tileMap[riverOnePos.x + riverOnePos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl1.y += 1;
+                            riverOnePos.y += 1;
                             break;
                         }
                         break;
@@ -1508,23 +1508,23 @@ public class LevelGeneration : MonoBehaviour
             }
             else
             {
-                tilePosControl1.x += 1;
+                riverOnePos.x += 1;
             }
 
-            if (tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize].isRiver == false && tilePosControl1.x >= 0
-                && tilePosControl1.x < xMapSize && tilePosControl1.y >= 0 && tilePosControl1.y < zMapSize)
+            if (tileMap[riverOnePos.x + riverOnePos.y * xMapSize].isRiver == false && riverOnePos.x >= 0
+                && riverOnePos.x < xMapSize && riverOnePos.y >= 0 && riverOnePos.y < zMapSize)
             {
-                tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize].isRiver = true;
-                riverOneToTwo.Add(tileMap[tilePosControl1.x + tilePosControl1.y * xMapSize]);
+                tileMap[riverOnePos.x + riverOnePos.y * xMapSize].isRiver = true;
+                riverOneToTwo.Add(tileMap[riverOnePos.x + riverOnePos.y * xMapSize]);
             }
         }
 
 
 
-        tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize].isRiver = true;
-        riverTwoToThree.Add(tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize]);
+        tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize].isRiver = true;
+        riverTwoToThree.Add(tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize]);
 
-        while (tilePosControl2.x < xMapSize)
+        while (riverTwoPos.x < xMapSize)
         {
             if (zMapSize > 10)
             {
@@ -1532,24 +1532,24 @@ public class LevelGeneration : MonoBehaviour
                 switch (desiredWeightRandom)
                 {
                     case 0:
-                        tilePosControl2.x += 1;
+                        riverTwoPos.x += 1;
                         break;
                     case 1:
-                        tilePosControl2.x += 1;
+                        riverTwoPos.x += 1;
                         break;
                     case 2:
-                        tilePosControl2.y += 1;
-                        if (tilePosControl2.y > riverTwoYPos + 1 || tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize].isRiver == true)
+                        riverTwoPos.y += 1;
+                        if (riverTwoPos.y > riverTwoYPos + 1 || tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl2.y -= 1;
+                            riverTwoPos.y -= 1;
                             break;
                         }
                         break;
                     case 3:
-                        tilePosControl2.y -= 1;
-                        if (tilePosControl2.y < riverTwoYPos || tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize].isRiver == true)
+                        riverTwoPos.y -= 1;
+                        if (riverTwoPos.y < riverTwoYPos || tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl2.y += 1;
+                            riverTwoPos.y += 1;
                             break;
                         }
                         break;
@@ -1561,24 +1561,24 @@ public class LevelGeneration : MonoBehaviour
                 switch (desiredWeightRandom)
                 {
                     case 0:
-                        tilePosControl2.x += 1;
+                        riverTwoPos.x += 1;
                         break;
                     case 1:
-                        tilePosControl2.x += 1;
+                        riverTwoPos.x += 1;
                         break;
                     case 2:
-                        tilePosControl2.y += 1;
-                        if (tilePosControl2.y > riverTwoYPos + 1 || tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize].isRiver == true)
+                        riverTwoPos.y += 1;
+                        if (riverTwoPos.y > riverTwoYPos + 1 || tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl2.y -= 1;
+                            riverTwoPos.y -= 1;
                             break;
                         }
                         break;
                     case 3:
-                        tilePosControl2.y -= 1;
-                        if (tilePosControl2.y < riverTwoYPos || tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize].isRiver == true)
+                        riverTwoPos.y -= 1;
+                        if (riverTwoPos.y < riverTwoYPos || tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize].isRiver == true)
                         {
-                            tilePosControl2.y += 1;
+                            riverTwoPos.y += 1;
                             break;
                         }
                         break;
@@ -1587,20 +1587,20 @@ public class LevelGeneration : MonoBehaviour
             }
             else
             {
-                tilePosControl2.x += 1;
+                riverTwoPos.x += 1;
             }
 
-            if (tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize].isRiver == false && tilePosControl2.x >= 0
-                && tilePosControl2.x < xMapSize && tilePosControl2.y >= 0 && tilePosControl2.y < zMapSize)
+            if (tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize].isRiver == false && riverTwoPos.x >= 0
+                && riverTwoPos.x < xMapSize && riverTwoPos.y >= 0 && riverTwoPos.y < zMapSize)
             {
-                tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize].isRiver = true;
-                riverTwoToThree.Add(tileMap[tilePosControl2.x + tilePosControl2.y * xMapSize]);
+                tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize].isRiver = true;
+                riverTwoToThree.Add(tileMap[riverTwoPos.x + riverTwoPos.y * xMapSize]);
             }
         }
 
         int selection = Random.Range(1,3);
-        TileData lowestValue = null;
-        TileData highestValue = null;
+        TileData bridgeOneToTwo = null;
+        TileData bridgeTwoToThree = null;
 
         switch (selection)
         {
@@ -1611,9 +1611,9 @@ public class LevelGeneration : MonoBehaviour
                     if (riverOneToTwo[i].tilePos.y + 1 < zMapSize && tileMap[riverOneToTwo[i].tilePos.x + (riverOneToTwo[i].tilePos.y + 1) * xMapSize].isRiver == false
                         && riverOneToTwo[i].tilePos.y - 1 >= 0 && tileMap[riverOneToTwo[i].tilePos.x + (riverOneToTwo[i].tilePos.y - 1) * xMapSize].isRiver == false)
                     {
-                        if (lowestValue == null || riverOneToTwo[i].tilePos.x < lowestValue.tilePos.x)
+                        if (bridgeOneToTwo == null || riverOneToTwo[i].tilePos.x < bridgeOneToTwo.tilePos.x)
                         {
-                            lowestValue = riverOneToTwo[i];
+                            bridgeOneToTwo = riverOneToTwo[i];
                         }
                     }
                 }
@@ -1624,9 +1624,9 @@ public class LevelGeneration : MonoBehaviour
                     if (riverTwoToThree[i].tilePos.y + 1 < zMapSize && tileMap[riverTwoToThree[i].tilePos.x + (riverTwoToThree[i].tilePos.y + 1) * xMapSize].isRiver == false
                         && riverTwoToThree[i].tilePos.y - 1 >= 0 && tileMap[riverTwoToThree[i].tilePos.x + (riverTwoToThree[i].tilePos.y - 1) * xMapSize].isRiver == false)
                     {
-                        if (highestValue == null || riverTwoToThree[i].tilePos.x > highestValue.tilePos.x)
+                        if (bridgeTwoToThree == null || riverTwoToThree[i].tilePos.x > bridgeTwoToThree.tilePos.x)
                         {
-                            highestValue = riverTwoToThree[i];
+                            bridgeTwoToThree = riverTwoToThree[i];
                         }
                     }
                 }
@@ -1639,9 +1639,9 @@ public class LevelGeneration : MonoBehaviour
                     if (riverOneToTwo[i].tilePos.y + 1 < zMapSize && tileMap[riverOneToTwo[i].tilePos.x + (riverOneToTwo[i].tilePos.y + 1) * xMapSize].isRiver == false
                         && riverOneToTwo[i].tilePos.y - 1 >= 0 && tileMap[riverOneToTwo[i].tilePos.x + (riverOneToTwo[i].tilePos.y - 1) * xMapSize].isRiver == false)
                     {
-                        if (lowestValue == null || riverOneToTwo[i].tilePos.x > lowestValue.tilePos.x)
+                        if (bridgeOneToTwo == null || riverOneToTwo[i].tilePos.x > bridgeOneToTwo.tilePos.x)
                         {
-                            lowestValue = riverOneToTwo[i];
+                            bridgeOneToTwo = riverOneToTwo[i];
                         }
                     }
                 }
@@ -1650,16 +1650,16 @@ public class LevelGeneration : MonoBehaviour
                     if (riverTwoToThree[i].tilePos.y + 1 < zMapSize && tileMap[riverTwoToThree[i].tilePos.x + (riverTwoToThree[i].tilePos.y + 1) * xMapSize].isRiver == false
                         && riverTwoToThree[i].tilePos.y - 1 >= 0 && tileMap[riverTwoToThree[i].tilePos.x + (riverTwoToThree[i].tilePos.y - 1) * xMapSize].isRiver == false)
                     {
-                        if (highestValue == null || riverTwoToThree[i].tilePos.x < highestValue.tilePos.x)
+                        if (bridgeTwoToThree == null || riverTwoToThree[i].tilePos.x < bridgeTwoToThree.tilePos.x)
                         {
-                            highestValue = riverTwoToThree[i];
+                            bridgeTwoToThree = riverTwoToThree[i];
                         }
                     }
                 }
                 break;
         }
 
-        if (lowestValue == null || highestValue == null)
+        if (bridgeOneToTwo == null || bridgeTwoToThree == null)
         {
             Debug.Log("Unable to connect bridges, regenerating level!");
             if (unitTest)
@@ -1672,35 +1672,35 @@ public class LevelGeneration : MonoBehaviour
         }
         else
         {
-            lowestValue.isBridge = true;
-            lowestValue.isRiver = false;
-            lowestValue.tileOrientation = ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_SOUTH;
-            highestValue.isBridge = true;
-            highestValue.isRiver = false;
-            highestValue.tileOrientation = ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_SOUTH;
-            if (lowestValue.tilePos.x == 0)
+            bridgeOneToTwo.isBridge = true;
+            bridgeOneToTwo.isRiver = false;
+            bridgeOneToTwo.tileOrientation = ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_SOUTH;
+            bridgeTwoToThree.isBridge = true;
+            bridgeTwoToThree.isRiver = false;
+            bridgeTwoToThree.tileOrientation = ConnectDirectionBits.DIR_NORTH | ConnectDirectionBits.DIR_SOUTH;
+            if (bridgeOneToTwo.tilePos.x == 0)
             {
-                tileMap[lowestValue.tilePos.x + (lowestValue.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_WEST));
+                tileMap[bridgeOneToTwo.tilePos.x + (bridgeOneToTwo.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_WEST));
             }
-            else if (lowestValue.tilePos.x == xMapSize - 1)
+            else if (bridgeOneToTwo.tilePos.x == xMapSize - 1)
             {
-                tileMap[lowestValue.tilePos.x + (lowestValue.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_EAST));
+                tileMap[bridgeOneToTwo.tilePos.x + (bridgeOneToTwo.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_EAST));
             }
-            tileMap[lowestValue.tilePos.x + (lowestValue.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => !dir.HasFlag(ConnectDirectionBits.DIR_NORTH));
-            tileMap[lowestValue.tilePos.x + (lowestValue.tilePos.y - 1) * xMapSize].isMiniBossEnconter = true;
+            tileMap[bridgeOneToTwo.tilePos.x + (bridgeOneToTwo.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => !dir.HasFlag(ConnectDirectionBits.DIR_NORTH));
+            tileMap[bridgeOneToTwo.tilePos.x + (bridgeOneToTwo.tilePos.y - 1) * xMapSize].isMiniBossEncounter = true;
 
-            if (highestValue.tilePos.x == 0)
+            if (bridgeTwoToThree.tilePos.x == 0)
             {
-                tileMap[highestValue.tilePos.x + (highestValue.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_WEST));
+                tileMap[bridgeTwoToThree.tilePos.x + (bridgeTwoToThree.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_WEST));
             }
-            else if (highestValue.tilePos.x == xMapSize - 1)
+            else if (bridgeTwoToThree.tilePos.x == xMapSize - 1)
             {
-                tileMap[highestValue.tilePos.x + (highestValue.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_EAST));
+                tileMap[bridgeTwoToThree.tilePos.x + (bridgeTwoToThree.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => dir.HasFlag(ConnectDirectionBits.DIR_EAST));
             }
-            tileMap[highestValue.tilePos.x + (highestValue.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => !dir.HasFlag(ConnectDirectionBits.DIR_NORTH));
-            tileMap[highestValue.tilePos.x + (highestValue.tilePos.y - 1) * xMapSize].isMiniBossEnconter = true;
-            riverOneToTwo.Remove(lowestValue);
-            riverTwoToThree.Remove(highestValue);
+            tileMap[bridgeTwoToThree.tilePos.x + (bridgeTwoToThree.tilePos.y - 1) * xMapSize].tileOrientationPool.RemoveAll(dir => !dir.HasFlag(ConnectDirectionBits.DIR_NORTH));
+            tileMap[bridgeTwoToThree.tilePos.x + (bridgeTwoToThree.tilePos.y - 1) * xMapSize].isMiniBossEncounter = true;
+            riverOneToTwo.Remove(bridgeOneToTwo);
+            riverTwoToThree.Remove(bridgeTwoToThree);
 
             // Spawning Visual Effect Pointer to Boss Tiles
             if (lightingLerp != null)
@@ -1710,7 +1710,7 @@ public class LevelGeneration : MonoBehaviour
                 {
                     Destroy(lightingEffect);
                 }
-                lightingEffect = Instantiate(lightingLerp, new Vector3(highestValue.tilePos.x * scaleFactor, (scaleFactor / 2f), highestValue.tilePos.y * scaleFactor), Quaternion.identity);
+                lightingEffect = Instantiate(lightingLerp, new Vector3(bridgeTwoToThree.tilePos.x * scaleFactor, (scaleFactor / 2f), bridgeTwoToThree.tilePos.y * scaleFactor), Quaternion.identity);
             }
         }
 
@@ -1797,9 +1797,9 @@ public class LevelGeneration : MonoBehaviour
             if (tile.tileObject != null && !unitTest && !tile.isRiver)
             {
                 // This actually instantiates and sets the object's current spawn indexes and scale
-                GameObject o = Instantiate(tile.tileObject, new Vector3(tilePos.x * scaleFactor, 0, tilePos.y * scaleFactor), Quaternion.identity);
-                o.transform.localScale = new Vector3(scaleFactor, scaleFactor, scaleFactor);
-                tile.tileObject = o;
+                GameObject room = Instantiate(tile.tileObject, new Vector3(tilePos.x * scaleFactor, 0, tilePos.y * scaleFactor), Quaternion.identity);
+                room.transform.localScale = new Vector3(scaleFactor, scaleFactor, scaleFactor);
+                tile.tileObject = room;
             }
         }
     }

@@ -31,5 +31,5 @@ public class TileData
     public float tileWeight;
     public bool isRiver;
     public bool isBridge;
-    public bool isMiniBossEnconter;
+    public bool isMiniBossEncounter;
 }
