@@ -34,7 +34,7 @@ namespace NPC
 
         public override float TakeDamage(float damageAmount, bool ignoreInvulnerabilty, Vector3 knockback, float hitStun, Element elementType, GameObject damageSource)
         {
-            float retVal = base.TakeDamage(damageAmount, ignoreInvulnerabilty, knockback, hitStun, elementType, damageSource);
+            float damageDone = base.TakeDamage(damageAmount, ignoreInvulnerabilty, knockback, hitStun, elementType, damageSource);
             // One hit may take the boss past both thresholds; a dead boss has no phases left
             while (!isDead && phase < 3 && GetHealthPercent() <= (phase == 1 ? secondPhaseHealthPercent : thirdPhaseHealthPercent))
             {
@@ -42,7 +42,7 @@ namespace NPC
                 GetComponent<BossAnimationSetup>().SetNextPhase();
                 MusicController.Instance?.SetBossPhase((MusicController.BossPhases)(phase - 1));
             }
-            return retVal;
+            return damageDone;
         }
 
         public int GetPhase()

@@ -60,8 +60,7 @@ namespace NPC
             rbCollider = GetComponent<Collider>();
             navAgent = GetComponent<NavMeshAgent>();
 
-            GameObject stunParticlesRef = transform.Find("Expression/StunStatusEffect")?.gameObject;
-            stunParticles = stunParticlesRef?.gameObject;
+            stunParticles = transform.Find("Expression/StunStatusEffect")?.gameObject;
             if (stunParticles != null)
             {
                 stunParticles.SetActive(false);
@@ -90,7 +89,7 @@ namespace NPC
         private GameObject stunParticles;
         public override float TakeDamage(float damageAmount, bool ignoreInvulnerabilty, Vector3 knockback, float hitStun, Element elementType, GameObject damageSource)
         {
-            float retVal = base.TakeDamage(damageAmount, ignoreInvulnerabilty, knockback, hitStun, elementType,damageSource);
+            float damageDone = base.TakeDamage(damageAmount, ignoreInvulnerabilty, knockback, hitStun, elementType,damageSource);
 
             // Being hit by the player makes the enemy remember them and move its home towards them.
             if (damageSource != null && damageSource.CompareTag("Player"))
@@ -109,7 +108,7 @@ namespace NPC
             }
 
             // Only need if damage is applied.
-            if (retVal != 0)
+            if (damageDone != 0)
             {
                 if (CheckIfDead())
                 {
@@ -125,10 +124,10 @@ namespace NPC
                     slowHealthTimer = 0;
                 }
 
-                UpdatePartyInfo(damageSource, retVal,0);
+                UpdatePartyInfo(damageSource, damageDone,0);
             }
 
-            return retVal;
+            return damageDone;
         }
         public override void ApplyKnockback(Vector3 knockback, float hitStun)
         {

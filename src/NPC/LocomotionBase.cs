@@ -208,10 +208,10 @@ namespace NPC
             }
 
             // Check navmesh.
-            if (NavMesh.SamplePosition(point, out NavMeshHit m_Hit, 1f, NavMesh.AllAreas))
+            if (NavMesh.SamplePosition(point, out NavMeshHit hit, 1f, NavMesh.AllAreas))
             {
                 // Calculate distance from surface
-                float distanceToSurface = Vector3.Distance(point, m_Hit.position);
+                float distanceToSurface = Vector3.Distance(point, hit.position);
                 value +=  distanceToSurface;
             }
             else
@@ -237,7 +237,7 @@ namespace NPC
             }
 
             navAgent.enabled = false;
-            EnableNavMeshAgentSafely(navAgent);
+            EnableNavMeshAgentSafely();
 
             // Do a quick pause with navAgent enabled to set destination.
             if (currentTarget != null && navAgent.isOnNavMesh)
@@ -303,7 +303,7 @@ namespace NPC
             adjustedPos.y = adjustedPos.y - transform.localScale.x;
 
             // Checks the surface for if it is near a navmesh.
-            if (NavMesh.SamplePosition(adjustedPos, out NavMeshHit m_Hit, onMeshThreshold, NavMesh.AllAreas))
+            if (NavMesh.SamplePosition(adjustedPos, out NavMeshHit hit, onMeshThreshold, NavMesh.AllAreas))
             {
                 return true;
             }

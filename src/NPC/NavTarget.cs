@@ -139,11 +139,11 @@ namespace NPC
             float score = 0f;
             
             // Penalty for not being on a NavMesh
-            NavMeshHit m_Hit;
-            if (NavMesh.SamplePosition(point, out m_Hit, _range, NavMesh.AllAreas))
+            NavMeshHit hit;
+            if (NavMesh.SamplePosition(point, out hit, _range, NavMesh.AllAreas))
             {
                 // Calculate distance from surface
-                float distanceToSurface = Vector3.Distance(point, m_Hit.position);
+                float distanceToSurface = Vector3.Distance(point, hit.position);
                 score += distanceToSurface;
             }
             else

@@ -43,9 +43,8 @@ namespace NPC
 
         public float GetClosestPlayerDistance()
         {
-            List<PlayerInfo> pi = PartyInfo.instance.players;
             float closest = float.MaxValue;
-            foreach (PlayerInfo info in pi)
+            foreach (PlayerInfo info in PartyInfo.instance.players)
             {
                 if (info.obj == null)
                     continue;
@@ -255,8 +254,8 @@ namespace NPC
         private Mesh CreateVisionCone()
         {
             Mesh mesh = new Mesh();
-            int rayOffset = 10;
-            int numTriangles = (rayOffset + 1) * 4 * 3;
+            int segmentCount = 10;
+            int numTriangles = (segmentCount + 1) * 4 * 3;
             Vector3[] vertices = new Vector3[numTriangles];
             int[] triangles = new int[numTriangles];
 
@@ -288,8 +287,8 @@ namespace NPC
             vertices[vert++] = bottomCenter;
 
             float currentAngle = -angle;
-            float deltaAngle = (angle * 2) / rayOffset;
-            for (int i = 0; i < rayOffset; ++i)
+            float deltaAngle = (angle * 2) / segmentCount;
+            for (int i = 0; i < segmentCount; ++i)
             {
                 bottomLeft = Quaternion.Euler(0, currentAngle, 0) * Vector3.forward * distance + Vector3.up * yPos;
                 bottomRight = Quaternion.Euler(0, currentAngle + deltaAngle, 0) * Vector3.forward * distance + Vector3.up * yPos;
@@ -361,9 +360,9 @@ namespace NPC
                 if (enemySense != null && enemySense.enabled)
                 {
                     bool shouldReplan = false;
-                    foreach (var obj in playersInMemory)
+                    foreach (var remembered in playersInMemory)
                     {
-                        bool alreadyKnew = enemySense.RememberPlayer(obj.Key, obj.Value);
+                        bool alreadyKnew = enemySense.RememberPlayer(remembered.Key, remembered.Value);
                         if (!alreadyKnew)
                         {
                             shouldReplan = true;

@@ -19,8 +19,7 @@ namespace NPC
         void Update()
         {
             HandleEffects();
-            
-            Vector3 camPos = Camera.main.transform.position;
+
             if (healthbar) {
                 Vector3 lookAt = new Vector3(healthbar.GetComponentInParent<Transform>().position.x, healthbar.GetComponentInParent<Transform>().position.y, healthbar.GetComponentInParent<Transform>().position.z + 10);
                 healthbar.transform.LookAt(lookAt);
